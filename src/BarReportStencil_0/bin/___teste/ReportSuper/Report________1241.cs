@@ -1,0 +1,219 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using DBComTables;
+using DBComTables.HSPR;
+
+using Common.Excel;
+
+using BusinessRule;
+
+namespace ReportSuper
+{
+    class Report报事派工协调单1241 : Report
+    {
+        public Report报事派工协调单1241()
+        {
+        }
+        /// <summary>
+        /// 调本类，查数据－－》传DataSet
+        /// </summary>
+        /// <posr Des>报事派工协调单</posr>
+        public string GetIncidentReport(string LoginSQLConnStr, string LoginCommID, string LoginCorpID, string LoginCorpRegionCode, string LoginUserCode, string LoginUserName, string ApplicationPath, string IncidentID, string LoginImgLogo1)
+        {
+            string ReportNum = "";
+
+            TbHSPRIncidentAccept Obj = new TbHSPRIncidentAccept();
+            Obj.IncidentID = AppGlobal.StrToLong(IncidentID);
+
+            DataTable vTable = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentAccept_Filter(ref Obj);
+
+            AppPrint vPrint = new AppPrint();
+            vPrint.ApplicationPath = ApplicationPath;
+            vPrint.IsFormatDate = true;
+            vPrint.UserName = LoginUserName;
+            vPrint.UserCode = LoginUserCode;
+            vPrint.Rnd = AppGlobal.ReportRnd();
+            if (vTable.Rows.Count > 0)
+            {
+                DataRow NewRow = vTable.Rows[0];
+
+                if (NewRow["DispType"].ToString() == "2")
+                {
+                    //派工
+
+                    #region 报事协调单B
+                    string Sql = " and CommID = " + AppGlobal.StrToInt(LoginCommID).ToString() + " and IncidentID = " + AppGlobal.StrToLong(IncidentID).ToString() + " and IsDelete = 0  order by CoordinateDate asc ";
+                    TbHSPRIncidentCoordinate bj = new TbHSPRIncidentCoordinate();
+                    bj.SQLEx = Sql;
+                    DataTable Temp_bj = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref bj); //按照时间顺序显示全部
+
+                    if (Temp_bj.Rows.Count > 0)
+                    {
+                        //协调件证明
+                        vPrint.SetCell(4, 3, NewRow["CustName"].ToString());
+                        vPrint.SetCell(4, 8, NewRow["CoordinateNum"].ToString());
+
+                        vPrint.SetCell(5, 3, NewRow["IncidentNum"].ToString());
+                        vPrint.SetCell(5, 6, NewRow["IncidentPlace"].ToString());
+                        vPrint.SetCell(5, 8, NewRow["TypeName"].ToString());
+
+                        vPrint.SetCell(6, 3, NewRow["IncidentDate"].ToString());
+                        vPrint.SetCell(6, 6, NewRow["RoomSign"].ToString());
+                        vPrint.SetCell(6, 8, NewRow["IncidentMan"].ToString());
+
+                        vPrint.SetCell(7, 3, NewRow["ReserveDate"].ToString());
+                        vPrint.SetCell(7, 6, NewRow["Phone"].ToString());
+
+                        vPrint.SetCell(8, 3, NewRow["IncidentContent"].ToString());
+
+                        DataTable RowData = new System.Data.DataTable();
+                        RowData.Columns.Add("Rowdata", typeof(string));
+                        RowData.Columns.Add("CommandData", typeof(string));
+                        DataRow NewRows = RowData.NewRow();
+                        System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                        for (int i = 0; i < Temp_bj.Rows.Count; i++)
+                        {
+                            sb.Append("<Row>"); /* ROW 标志 */
+                            //添加数据
+                            sb.Append("<xtr>" + Temp_bj.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            sb.Append("<xtsj>" + Temp_bj.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
+                            sb.Append("<xtnr>" + Temp_bj.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            sb.Append("</Row>");
+
+                        }
+                        NewRows["Rowdata"] = sb.ToString();
+                        NewRows["CommandData"] = "";
+                        RowData.Rows.Add(NewRows);
+                        RowData.AcceptChanges();
+
+                        //设置某段报事内容的行数
+                        int MergerRow = 20 + 1 + (Temp_bj.Rows.Count - 1) * 4;
+
+                        vPrint.SetCommand("MergeCells 18,2," + MergerRow.ToString() + ",2", true);//合并单元格
+
+                        vPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
+
+                        ReportNum = vPrint.PrintRow(ref RowData, AppGlobal.StrToInt(LoginCommID), "报事协调单B");
+                    }
+                    else
+                    {
+                        #region 报事协调单A
+                        vPrint.SetCell(2, 4, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "协调单");
+                        vPrint.SetCell(4, 3, NewRow["CustName"].ToString());
+                        vPrint.SetCell(4, 8, NewRow["CoordinateNum"].ToString());
+
+                        vPrint.SetCell(5, 3, NewRow["IncidentNum"].ToString());
+                        vPrint.SetCell(5, 6, NewRow["IncidentPlace"].ToString());
+                        vPrint.SetCell(5, 8, NewRow["TypeName"].ToString());
+
+                        vPrint.SetCell(6, 3, NewRow["IncidentDate"].ToString());
+                        vPrint.SetCell(6, 8, NewRow["IncidentMan"].ToString());
+
+                        vPrint.SetCell(7, 3, NewRow["ReserveDate"].ToString());
+                        vPrint.SetCell(7, 6, NewRow["Phone"].ToString());
+
+                        vPrint.SetCell(8, 3, NewRow["IncidentContent"].ToString());
+
+                        vPrint.SetCell(34, 3, NewRow["DealMan"].ToString());
+                        vPrint.SetCell(34, 5, "时间:" + AppGlobal.StrToDate(NewRow["DispDate"].ToString()).ToShortDateString());
+
+                        vPrint.SetCell(7, 8, vTable.Rows[0]["AdmiMan"].ToString());
+
+                        if (NewRow["RoomSign"].ToString() == "")
+                        {
+                            vPrint.SetCell(6, 6, NewRow["RegionalName"].ToString());
+                        }
+                        else
+                        {
+                            vPrint.SetCell(6, 6, NewRow["RoomSign"].ToString());
+                        }
+
+                        vPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
+
+                        ReportNum = vPrint.Print(ref vTable, AppGlobal.StrToInt(LoginCommID), "报事协调单A");
+                        #endregion
+                    }
+                    #endregion
+                }
+                else
+                {
+                    //派工单
+                    vPrint.SetCell(2, 2, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "派工单");
+
+                    vPrint.SetCell(5, 3, NewRow["IncidentNum"].ToString());
+                    vPrint.SetCell(5, 6, NewRow["IncidentPlace"].ToString());
+                    vPrint.SetCell(5, 8, NewRow["TypeName"].ToString());
+
+                    vPrint.SetCell(6, 3, NewRow["IncidentDate"].ToString());
+                    vPrint.SetCell(6, 8, NewRow["IncidentMan"].ToString());
+
+                    vPrint.SetCell(7, 3, NewRow["ReserveDate"].ToString());
+                    vPrint.SetCell(7, 6, NewRow["Phone"].ToString());
+                    vPrint.SetCell(7, 8, NewRow["AdmiMan"].ToString());
+
+                    vPrint.SetCell(8, 3, NewRow["IncidentContent"].ToString());
+
+                    vPrint.SetCell(18, 3, NewRow["DealMan"].ToString());
+
+                    if (NewRow["RoomSign"].ToString() == "")
+                    {
+                        vPrint.SetCell(4, 3, NewRow["RegionalName"].ToString());
+                        vPrint.SetCell(6, 6, NewRow["RegionalName"].ToString());
+                    }
+                    else
+                    {
+                        vPrint.SetCell(4, 3, NewRow["CustName"].ToString());
+                        vPrint.SetCell(6, 6, NewRow["RoomSign"].ToString());
+                    }
+
+                    #region 特殊处理
+                    if (LoginCommID == "124104")
+                    {
+                        vPrint.SetCell(4, 7, NewRow["CoordinateNum"].ToString());
+
+                        if (NewRow["RegionalID"].ToString() == "0")
+                        {
+                            vPrint.SetCell(4, 8, "编号：SCDSKF-J-22");
+                        }
+                        else
+                        {
+                            vPrint.SetCell(4, 8, "编号：SCDSKF-J-23");
+                        }
+                    }
+                    else
+                    {
+                        vPrint.SetCell(4, 8, NewRow["CoordinateNum"].ToString());
+                    }
+                    #endregion
+
+                    ReportNum = vPrint.Print(ref vTable, AppGlobal.StrToInt(LoginCommID), "报事派工单");
+                }
+            }
+            return ReportNum;
+        }
+        /// <Des>
+        /// 重载实现
+        /// </Des>
+        /// <returns>打印类数据－－》XML编码</returns>
+        public override string GetReportData(DataSet Ds, string Attribute)
+        {
+            string ReportData = ""; //要给打印机传的值 XML编码
+
+            DataTable vData = Ds.Tables[0].Copy();//必须是拷贝, fill 的值
+
+            DataTable vAtt = XmlToDatatTable(Attribute);
+
+            if (vAtt.Rows.Count > 0)
+            {
+                DataRow RowAtt = vAtt.Rows[0];
+
+                ReportData = GetIncidentReport(RowAtt["LoginSQLConnStr"].ToString(), RowAtt["LoginCommID"].ToString(), RowAtt["LoginCorpID"].ToString(), RowAtt["LoginCorpRegionCode"].ToString(), RowAtt["LoginUserCode"].ToString(), RowAtt["LoginUserName"].ToString(), RowAtt["ApplicationPath"].ToString(), RowAtt["IncidentID"].ToString(), RowAtt["LoginImgLogo1"].ToString()); //获取所有列；源 TABLE
+
+            }
+
+            vData.Dispose();
+            return ReportData;  //打印报表，调用此函数
+        }//GetReportData
+    }
+}

@@ -1,0 +1,191 @@
+using System;
+using System.Linq;
+using BLL;
+using Model;
+using System.Data;
+using BusinessRule;
+using System.Web.Security;
+using DBUtility;
+using Common;
+using DBComTables.Pub;
+using DBComTables.HSPR;
+namespace ReportSuper
+{
+    /// <summary>
+    /// 功能描述：打印报事派工协调单(142921客服单模板)
+    /// </summary>
+    class Report报事派工协调单142921 : Report
+    {
+        public Report报事派工协调单142921()
+        {
+        }
+
+        public string GetIncidentReport(string LoginSQLConnStr, string LoginCommID, string LoginCorpID,
+            string LoginCorpRegionCode, string LoginUserCode, string LoginUserName, string ApplicationPath
+            , string IncidentID, string LoginImgLogo1)
+        {
+            string result = "";
+            TbHSPRIncidentAccept tb_model = new TbHSPRIncidentAccept();
+            tb_model.IncidentID = Common.AppGlobal.StrToLong(IncidentID);
+            DataTable dt = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentAccept_Filter(ref tb_model);
+
+            AppPrint app = new AppPrint();
+            app.ApplicationPath = ApplicationPath; // 当前控制器的；执行的磁盘路径
+            app.IsFormatDate = true;
+            app.UserName = LoginUserName;
+            app.UserCode = LoginUserCode;
+            app.Rnd = Common.AppGlobal.ReportRnd();
+            string DepName = "";
+            if (dt.Rows.Count > 0)
+            {
+                DataRow row = dt.Rows[0];                
+                if (row["DispType"].ToString() == "2")
+                {
+                    string sqlEx = " and CommID = " + Common.AppGlobal.StrToInt(LoginCommID)
+                                    + " and IncidentID = " + tb_model.IncidentID
+                                    + " and IsDelete = 0 "
+                                    + " order by CoordinateDate asc ";
+                    TbHSPRIncidentCoordinate tb_model1 = new TbHSPRIncidentCoordinate();
+                    tb_model1.SQLEx = sqlEx;
+                    DataTable dt1 = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref tb_model1);
+                    if (dt1.Rows.Count > 0)
+                    {
+                        app.SetCell(2, 2, Common.AppGlobal.GetCommName(Common.AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "协调单");
+                        //协调编码
+                        app.SetCell(4, 3, row["CoordinateNum"].ToString());
+                        //报事编码
+                        app.SetCell(4, 8, row["IncidentNum"].ToString());
+                        //客户名称
+                        app.SetCell(5, 6, row["CustName"].ToString());
+                        //联系方式
+                        app.SetCell(5, 8, row["Phone"].ToString());
+                        //协调时间
+                        app.SetCell(6, 3, row["IncidentDate"].ToString());
+                        //进场时间
+                        app.SetCell(6, 6, row["ReserveDate"].ToString());
+                        //预约部门
+                        app.SetCell(7, 3, row["AdmiMan"].ToString());
+                        //完工部门
+                        app.SetCell(7, 6, row["DealMan"].ToString());
+                        //投诉内容
+                        app.SetCell(9, 2, row["IncidentContent"].ToString());
+                        if (row["RoomSign"].ToString() == "")
+                        {
+                            //房屋编号
+                            app.SetCell(5, 3, row["RegionalName"].ToString());
+                        }
+                        else
+                        {
+                            //房屋编号
+                            app.SetCell(5, 3, row["RoomSign"].ToString());
+                        }
+                        result = app.Print(ref dt, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单B");
+                    }
+                    else
+                    {
+                        app.SetCell(2, 2, Common.AppGlobal.GetCommName(Common.AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "协调单");
+                        //协调编码
+                        app.SetCell(4, 3, row["CoordinateNum"].ToString());
+                        //报事编码
+                        app.SetCell(4, 8, row["IncidentNum"].ToString());
+                        //客户名称
+                        app.SetCell(5, 6, row["CustName"].ToString());
+                        //联系方式
+                        app.SetCell(5, 8, row["Phone"].ToString());
+                        //协调时间
+                        app.SetCell(6, 3, row["IncidentDate"].ToString());
+                        //进场时间
+                        app.SetCell(6, 6, row["ReserveDate"].ToString());
+                        //预约部门
+                        app.SetCell(7, 3, row["AdmiMan"].ToString());
+                        //完工部门
+                        app.SetCell(7, 6, row["DealMan"].ToString());
+                        //投诉内容
+                        app.SetCell(9, 2, row["IncidentContent"].ToString());
+                        if (row["RoomSign"].ToString() == "")
+                        {
+                            //房屋编号
+                            app.SetCell(5, 3, row["RegionalName"].ToString());
+                        }
+                        else
+                        {
+                            //房屋编号
+                            app.SetCell(5, 3, row["RoomSign"].ToString());
+                        }
+                        result = app.Print(ref dt, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单A");
+                    }
+                }
+                else
+                {
+                    app.SetCell(2, 2, Common.AppGlobal.GetCommName(Common.AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "派工单");
+                    //客户名称
+                    app.SetCell(4, 3, row["CustName"].ToString());
+                    //派工单编码
+                    app.SetCell(4, 8, row["CoordinateNum"].ToString());
+                    //报事编码
+                    app.SetCell(5, 3, row["IncidentNum"].ToString());
+                    //报事地点
+                    app.SetCell(5, 6, row["IncidentPlace"].ToString()+row["RegionalPlace"].ToString());
+                    //投诉分类
+                    app.SetCell(5, 8, row["TypeName"].ToString());
+                    //报事时间
+                    app.SetCell(6, 3, row["IncidentDate"].ToString());
+                    //报事人
+                    app.SetCell(6, 8, row["IncidentMan"].ToString());
+                    //预约时间
+                    app.SetCell(7, 3, row["ReserveDate"].ToString());
+                    //联系方式
+                    app.SetCell(7, 6, row["Phone"].ToString());
+                    //投诉内容
+                    app.SetCell(8, 3, row["IncidentContent"].ToString());
+                    if (row.Table.Columns.Contains("DepName")&&!string.IsNullOrEmpty(row["DepName"].ToString()))
+                    {
+                        DepName = "【"+row["DepName"].ToString()+"】";
+                    }
+                    //完工部门
+                    app.SetCell(16, 3, row["DealMan"].ToString()+DepName);
+                    if (row["RoomSign"].ToString() == "")
+                    {
+                        //房屋编号
+                        app.SetCell(4, 3, row["RegionalName"].ToString());
+                        //报事地点
+                        app.SetCell(6, 6, row["RegionalName"].ToString());
+                    }
+                    else
+                    {
+                        //客户名称
+                        app.SetCell(4, 3, row["CustName"].ToString());
+                        //报事地点
+                        app.SetCell(6, 6, row["RoomSign"].ToString());
+                    }
+                    result = app.Print(ref dt, Common.AppGlobal.StrToInt(LoginCommID), "报事派工单");
+                }
+            }
+            return result;
+        }
+
+        public override string GetReportData(DataSet Ds, string Attribute)
+        {
+            /*
+             * 将Attribute 格式 $LoginSQLConnStr$=;$LoginCommID$=3;$LoginCorpID$=10;$LoginUserCode$=admin;$LoginUserName$=系统管理员;
+             * $LoginCorpRegionCode$=01010000$RecoderID$=
+             * 转换成DataTable 其列名等于$ 符号中间的单词； 对应的值是等于 =符号后面的值； 表名可以随便取；
+             */
+            string result = "";
+            DataTable ds1 = Ds.Tables[0].Copy();
+            DataTable p = XmlToDatatTable(Attribute);
+            if (p.Rows.Count > 0)
+            {
+                DataRow row = p.Rows[0];
+                result = GetIncidentReport(row["LoginSQLConnStr"].ToString(), row["LoginCommID"].ToString(), row["LoginCorpID"].ToString()
+                    , row["LoginCorpRegionCode"].ToString(), row["LoginUserCode"].ToString(), row["LoginUserName"].ToString(), row["ApplicationPath"].ToString()
+                    , row["IncidentID"].ToString(), row["LoginImgLogo1"].ToString());
+            }
+            ds1.Dispose();
+            return result;
+        }
+
+
+
+    }
+}
