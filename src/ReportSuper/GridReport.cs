@@ -15,6 +15,7 @@ namespace ReportSuper
         public string ReportDataUrl = AppWebSettings("ReportDataUrl");
         public string ReportGrfUrl = AppWebSettings("ReportGrfUrl");
 
+        public string Data = "";
         public string Data_1 = "";
         public string Data_2 = "";
 
@@ -45,7 +46,9 @@ namespace ReportSuper
         public abstract void PrintReport(Page DataPage);
         public abstract void PrintScript(Page DataPage);
 
-        protected string DefaultLoginCorpId = "1000";
+        protected const string DefaultLoginCorpId = "1000";
+
+        public Libraries.ReportData ReportData = new Libraries.ReportData();
 
         public GridReport()
         {

@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Data;
 using System.Text;
-using ReportData;
+using Libraries;
 using BusinessRule;
 using DBComTables.OAPublicWork;
 
@@ -257,7 +257,7 @@ namespace ReportSuper
             DataSet Ds_Active = new DataSet();
             Ds_Active.Tables.Add(dt_Active);
 
-            return ReportData.ReportData.GenNodeXmlData(DataPage, Ds_Active, Ds_Form, this.ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, Ds_Active, Ds_Form, this.ToCompress);
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Data;
 using System.Text;
-using ReportData;
+using Libraries;
 using BusinessRule;
 using DBComTables.OAPublicWork;
 
@@ -242,7 +242,7 @@ namespace ReportSuper
             dt_Params_2 = dt_Active.Copy();
             DataSet Ds_Params_2 = new DataSet();
             Ds_Params_2.Tables.Add(dt_Params_2);
-            return ReportData.ReportData.GenNodeXmlData(DataPage, Ds_Params_2, Ds_Form, this.ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, Ds_Params_2, Ds_Form, this.ToCompress);
         }
     }
 }

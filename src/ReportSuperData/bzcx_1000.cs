@@ -3,7 +3,7 @@ using System.Web;
 using System.Web.UI;
 using System.Data;
 using System.Text;
-using ReportData;
+using Libraries;
 using BusinessRule;
 using DBComTables.OAPublicWork;
 
@@ -237,7 +237,7 @@ namespace ReportSuper
             drP2["CommListName"] = Dr_One["StartDate"].ToString() + "至" + Dr_One["EndDate"].ToString();
             Dt_Params_2.Rows.Add(drP2);
             Ds_Params_2.Tables.Add(Dt_Params_2);
-            return ReportData.ReportData.GenNodeXmlData(DataPage, Ds_Params1, Ds_Params_2, this.ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, Ds_Params1, Ds_Params_2, this.ToCompress);
         }
     }
 }

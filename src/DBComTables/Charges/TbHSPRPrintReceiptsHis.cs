@@ -1,0 +1,10 @@
+namespace DBComTables.Charges
+{
+    /// <summary>
+    /// 收据补打记录
+    /// </summary>
+    public class TbHSPRPrintReceiptsHis
+    {
+        public string SQLEx { get; set; }
+    }
+}

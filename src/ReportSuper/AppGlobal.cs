@@ -1,0 +1,4 @@
+namespace ReportSuper
+{
+    public class AppGlobal : Common.AppGlobal { }
+}
