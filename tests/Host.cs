@@ -1,0 +1,38 @@
+using System;
+using System.Data.SqlClient;
+using System.Net;
+using System.Text;
+
+namespace ReportSuper.Tests
+{
+    /// <summary>
+    /// The program as tests/run started it: the web host (REPORTSUPER_URL) and the SQL Server stand-in
+    /// (REPORTSUPER_CONNSTR).
+    /// </summary>
+    public static class Host
+    {
+        public static string Url { get { return Environment.GetEnvironmentVariable("REPORTSUPER_URL"); } }
+
+        public static string ConnStr { get { return Environment.GetEnvironmentVariable("REPORTSUPER_CONNSTR"); } }
+
+        /// <summary>GET a page of the program (path and query after the root), the body as text.</summary>
+        public static string Get(string PathAndQuery)
+        {
+            using (WebClient client = new WebClient())
+            {
+                client.Encoding = Encoding.UTF8;
+                return client.DownloadString(Url + PathAndQuery);
+            }
+        }
+
+        /// <summary>Run a SQL batch on the stand-in's database.</summary>
+        public static void Exec(string Sql)
+        {
+            using (SqlConnection conn = new SqlConnection(ConnStr))
+            {
+                conn.Open();
+                new SqlCommand(Sql, conn).ExecuteNonQuery();
+            }
+        }
+    }
+}
