@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SqlClient;
 using System.Net;
 using System.Text;
@@ -23,6 +24,14 @@ namespace ReportSuper.Tests
                 client.Encoding = Encoding.UTF8;
                 return client.DownloadString(Url + PathAndQuery);
             }
+        }
+
+        /// <summary>Read rows back from the stand-in's database.</summary>
+        public static DataTable Query(string Sql)
+        {
+            DataTable dt = new DataTable();
+            new SqlDataAdapter(Sql, ConnStr).Fill(dt);
+            return dt;
         }
 
         /// <summary>Run a SQL batch on the stand-in's database.</summary>
