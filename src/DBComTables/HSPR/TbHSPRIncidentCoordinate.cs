@@ -1,0 +1,10 @@
+namespace DBComTables.HSPR
+{
+    /// <summary>
+    /// 报事协调记录
+    /// </summary>
+    public class TbHSPRIncidentCoordinate
+    {
+        public string SQLEx { get; set; }
+    }
+}
