@@ -46,7 +46,7 @@ namespace ReportSuper
         public abstract void PrintReport(Page DataPage);
         public abstract void PrintScript(Page DataPage);
 
-        protected const string DefaultLoginCorpId = "1000";
+        protected string DefaultLoginCorpId = "1000";
 
         public Libraries.ReportData ReportData = new Libraries.ReportData();
 

@@ -64,7 +64,7 @@ namespace ReportSuper
 
         public CheckOut_1862()
         {
-            this.LoginCorpId        = GridReport.DefaultLoginCorpId;
+            this.LoginCorpId        = this.DefaultLoginCorpId;
             this.ReportViewPage     = "ReportViewCommon.aspx";                      //多模板时，可以统一指定报表页面，模板编号就放在联接参数中
             this.ReportGrf          = "Mt_CheckOut_1862.grf";                //指定一个默认报表模板
             this.ReportDataPage     = "ReportDataCommon.aspx";                      //多模板时，可以统一指明报表数据页面
