@@ -26,3 +26,24 @@ GO
 CREATE TABLE Tb_OAWorkFlow_WorkFlowNodeRecord (RecordId INT PRIMARY KEY, InstanceId INT, InstanceTypeCode NVARCHAR(20),
     NodeName NVARCHAR(100), RecordUserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
 GO
+
+-- asset: asset requisition and equipment QR code sheets
+CREATE TABLE Tb_Asset_Receipt (ReceiptID NVARCHAR(50) PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME,
+    DepName NVARCHAR(100), UserName NVARCHAR(50), Memo NVARCHAR(500))
+GO
+CREATE TABLE Tb_Asset_ReceiptDetail (ReceiptDetailID INT PRIMARY KEY, ReceiptID NVARCHAR(50), AssetName NVARCHAR(100),
+    Spec NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Eq_Equipment (EquipmentId BIGINT PRIMARY KEY, EquipmentCode NVARCHAR(50), EquipmentName NVARCHAR(100),
+    Sort INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_Eq_EquipmentFilter AS SELECT * FROM Tb_Eq_Equipment
+GO
+CREATE TABLE Tb_Eq_Space (SpaceId NVARCHAR(50) PRIMARY KEY, SpaceName NVARCHAR(100), SpaceAddress NVARCHAR(200), Sort INT, IsDelete INT)
+GO
+CREATE VIEW VIEW_Tb_EQ_Space_Filter AS SELECT * FROM Tb_Eq_Space
+GO
+CREATE TABLE Tb_Cp_Point (PointId NVARCHAR(50) PRIMARY KEY, PointName NVARCHAR(100), Sort INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_Cp_PointList AS SELECT * FROM Tb_Cp_Point
+GO

@@ -115,5 +115,20 @@ namespace ReportSuper
             return XmlToDataSet(xmlStr).Tables[0];
         }
 
+        /// <summary>
+        /// 分页取视图数据：条件 strWhere 以 " AND ..." 开头，按 SortField 排序(OrderType 1 升序，否则降序)，取第 StartIndex 到 EndIndex 行
+        /// </summary>
+        public DataSet GetList(out int RecordCount, out int PageCount, string SQLConnStr, string strWhere, int StartIndex, int EndIndex,
+            string ViewName, string SortField, string KeyField, int OrderType)
+        {
+            string order = SortField + (OrderType == 1 ? " ASC, " : " DESC, ") + KeyField;
+            string from = " FROM " + ViewName + " WHERE 1 = 1 " + strWhere;
+            DataSet ds = BusinessRule.DbHelperSQL.Query(SQLConnStr, "SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY " + order + ") AS RowNum, *" + from
+                + ") t WHERE RowNum BETWEEN " + StartIndex + " AND " + EndIndex + " ORDER BY RowNum");
+            RecordCount = System.Convert.ToInt32(BusinessRule.DbHelperSQL.Query(SQLConnStr, "SELECT COUNT(*)" + from).Tables[0].Rows[0][0]);
+            PageCount = EndIndex >= StartIndex ? (RecordCount + EndIndex - StartIndex) / (EndIndex - StartIndex + 1) : 0;
+            return ds;
+        }
+
     }
 }

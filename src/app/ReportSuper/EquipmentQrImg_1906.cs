@@ -267,7 +267,7 @@ namespace ReportSuper
                     dtVEQEquipmentList = GetList(out recordCount, out recordCount, DataPage.Session["LoginSQLConnStr"].ToString(), pWhere1, startIndex, endIndex,
                        "View_Tb_Eq_EquipmentFilter", "Sort", "EquipmentId", 1).Tables[0];
 
-                    if (dtVEQEquipmentList.Rows.Count > 0)
+                    if (strIdList1.Length > 0)
                     {
                         dtEquipmentList.Merge(dtVEQEquipmentList);
                     }

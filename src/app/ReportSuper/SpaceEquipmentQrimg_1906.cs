@@ -265,6 +265,7 @@ namespace ReportSuper
 
                     dtVEQEquipmentList = GetList(out recordCount, out recordCount, DataPage.Session["LoginSQLConnStr"].ToString(), pWhere1, startIndex, endIndex,
                        "VIEW_Tb_EQ_Space_Filter", "Sort", "SpaceId", 1).Tables[0];
+                    if (strIdList1.Length > 0) dtEquipmentList.Merge(dtVEQEquipmentList);
 
                     for (int i = 0; i < dtEquipmentList.Rows.Count; i++)
                     {

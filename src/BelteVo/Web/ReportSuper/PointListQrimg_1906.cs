@@ -303,7 +303,7 @@ namespace ReportSuper
                     dtPriceHeight = this.GetList(out  Pagesize, out PageCount,
                     DataPage.Session["LoginSQLConnStr"].ToString(),
                    strWherePriceHeight, intBeginPageIndex, intEndPageIndex, "View_Tb_Cp_PointList", "Sort", "PointId", 1).Tables[0];
-                    if (dtPriceHeight.Rows.Count > 0)
+                    if (IdListHeight.Length > 0)
                     {
                         dtPriceLow.Merge(dtPriceHeight);
                     }
