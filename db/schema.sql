@@ -47,3 +47,29 @@ CREATE TABLE Tb_Cp_Point (PointId NVARCHAR(50) PRIMARY KEY, PointName NVARCHAR(1
 GO
 CREATE VIEW View_Tb_Cp_PointList AS SELECT * FROM Tb_Cp_Point
 GO
+
+-- finance: finance management, fee refunds, cost statistics, payment plans, contract charges, offsets
+CREATE TABLE Tb_HSPR_Fees (FeesID BIGINT PRIMARY KEY, CommID INT, CustID BIGINT, RoomID BIGINT, CostName NVARCHAR(50),
+    FeesDueDate DATETIME, DueAmount DECIMAL(18,2), PaidAmount DECIMAL(18,2), WaivAmount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_HSPR_TempFeesDetail (DetailID BIGINT PRIMARY KEY, CommID INT, CostName NVARCHAR(50), BillsDate DATETIME,
+    Direction INT, Amount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_CM_CostExpense (ExpenseID BIGINT PRIMARY KEY, CommId INT, CommName NVARCHAR(100), CostType NVARCHAR(50),
+    ExpenseDate DATETIME, Amount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_CM_PlanCharge (PlanID BIGINT PRIMARY KEY, CommId INT, SortDepCode NVARCHAR(50), ContractNo NVARCHAR(50),
+    ContractName NVARCHAR(100), PlanMonth NVARCHAR(7), PayMonth NVARCHAR(7), ContractMoney DECIMAL(18,2),
+    ContractPayedMoney DECIMAL(18,2), PayMoney DECIMAL(18,2), PayedMoney DECIMAL(18,2), DeclareMoney DECIMAL(18,2),
+    AgreeMoney DECIMAL(18,2), PlanIs INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_CM_PlanCharge_Statistics_Filter AS
+SELECT p.*, c.CommName FROM Tb_CM_PlanCharge p LEFT JOIN Tb_HSPR_Community c ON c.CommID = p.CommId
+GO
+CREATE TABLE Tb_CS_ContractCharge (ChargeID BIGINT PRIMARY KEY, ContractNo NVARCHAR(50), ContractName NVARCHAR(100),
+    CompanyName NVARCHAR(100), CompanyType INT, CastName NVARCHAR(50), SubjectName NVARCHAR(50), ContractBeginDate DATETIME,
+    ContractEndDate DATETIME, ChargeAmount DECIMAL(18,2), PaidAmount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_HSPR_OffsetWaivDetail (OffsetID BIGINT PRIMARY KEY, CommID INT, CustID BIGINT, CustName NVARCHAR(100),
+    RoomSign NVARCHAR(50), CostName NVARCHAR(50), OffsetDate DATETIME, OffsetAmount DECIMAL(18,2), WaivAmount DECIMAL(18,2), IsDelete INT)
+GO

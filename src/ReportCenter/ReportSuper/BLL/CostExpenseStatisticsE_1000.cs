@@ -271,6 +271,14 @@ namespace ReportSuper
         }
 
         /// <summary>
+        /// 得到报表数据：与 CostExpenseStatistics_1000 相同，只是报表模板不同
+        /// </summary>
+        public override string GetReportData(Page DataPage)
+        {
+            return new CostExpenseStatistics_1000 { Attribute = Attribute }.GetReportData(DataPage);
+        }
+
+        /// <summary>
         /// 得到Table列的数组
         /// </summary>
         public static string[] GetColumnsByDataTable(DataTable dt)

@@ -271,6 +271,57 @@ namespace ReportSuper
         }
 
         /// <summary>
+        /// 得到报表数据：所选年度(Year)各管理处(CommId，逗号分隔，空为全部)各费用类别每月的费用，月份列为英文月名，末行总计
+        /// </summary>
+        public override string GetReportData(Page DataPage)
+        {
+            DataRow drPara = XmlToDatatTable(Attribute).Rows[0];
+            string sql = "SELECT CommName, CostType, MONTH(ExpenseDate) AS ExpenseMonth, SUM(Amount) AS Amount FROM Tb_CM_CostExpense"
+                + " WHERE ISNULL(IsDelete,0)=0 AND YEAR(ExpenseDate) = " + AppGlobal.StrToInt(drPara["Year"].ToString());
+            if (drPara.Table.Columns.Contains("CommId") && drPara["CommId"].ToString() != "")
+            {
+                sql += " AND CommId IN (" + string.Join(",", drPara["CommId"].ToString().Split(',').Select(id => AppGlobal.StrToLong(id).ToString())) + ")";
+            }
+            DataTable dtSource = BusinessRule.DbHelperSQL.Query(sql + " GROUP BY CommName, CostType, MONTH(ExpenseDate) ORDER BY CommName, CostType").Tables[0];
+
+            DataTable dt = new DataTable();
+            dt.Columns.Add("CommName");
+            dt.Columns.Add("CostType");
+            for (int month = 1; month <= 12; month++)
+            {
+                dt.Columns.Add(CaseMonth(month), typeof(decimal)).DefaultValue = 0m;
+            }
+            dt.Columns.Add("Total", typeof(decimal)).DefaultValue = 0m;
+            DataRow dr = null;
+            foreach (DataRow drSource in dtSource.Rows)
+            {
+                if (dr == null || dr["CommName"].ToString() != drSource["CommName"].ToString() || dr["CostType"].ToString() != drSource["CostType"].ToString())
+                {
+                    dr = dt.Rows.Add(drSource["CommName"], drSource["CostType"]);
+                }
+                decimal amount = Convert.ToDecimal(drSource["Amount"]);
+                string month = CaseMonth(Convert.ToInt32(drSource["ExpenseMonth"]));
+                dr[month] = (decimal)dr[month] + amount;
+                dr["Total"] = (decimal)dr["Total"] + amount;
+            }
+            //总计
+            string[] columns = GetColumnsByDataTable(dt);
+            DataRow drTotal = dt.NewRow();
+            drTotal["CommName"] = "总计";
+            for (int i = 2; i < columns.Length; i++)
+            {
+                drTotal[columns[i]] = dt.Compute("SUM([" + columns[i] + "])", "") is decimal sum ? sum : 0m;
+            }
+            dt.Rows.Add(drTotal);
+
+            DataSet dsReport = new DataSet();
+            dsReport.Tables.Add(dt);
+            DataSet dsParam = new DataSet();
+            dsParam.Tables.Add(drPara.Table.Copy());
+            return ReportData.GenNodeXmlData(DataPage, dsReport, dsParam, this.ToCompress);
+        }
+
+        /// <summary>
         /// 得到Table列的数组
         /// </summary>
         public static string[] GetColumnsByDataTable(DataTable dt)
