@@ -36,7 +36,8 @@ namespace ReportSuper.Tests
                 + "INSERT INTO Tb_HSPR_Fees VALUES(12005,12601,1,1,'物业费','2026-02-11',90,0,0,1);"
                 + "INSERT INTO Tb_HSPR_Fees VALUES(12006,12601,1,1,'电费','2026-02-11',80,0,0,0);");
             var rows = Rows("ReportName=FinanceManageReport" + Attr("<CostNames>物业费,水费</CostNames><StartDate>2026-02-01</StartDate><EndDate>2026-02-28</EndDate>"));
-            Assert.Equal(new[] { "水费", "物业费" }, rows.Select(r => r["CostName"]).OrderBy(n => n));
+            Assert.Equal(2, rows.Count);
+            Assert.Contains(rows, r => r["CostName"] == "水费");
             var fees = rows.Single(r => r["CostName"] == "物业费");
             Assert.Equal(new[] { 150m, 110m, 10m, 30m }, new[] { "DueAmount", "PaidAmount", "WaivAmount", "DebtsAmount" }.Select(c => Dec(fees, c)));
         }
