@@ -26,3 +26,60 @@ GO
 CREATE TABLE Tb_OAWorkFlow_WorkFlowNodeRecord (RecordId INT PRIMARY KEY, InstanceId INT, InstanceTypeCode NVARCHAR(20),
     NodeName NVARCHAR(100), RecordUserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
 GO
+
+-- matsheet: Material sheets: inbound, outbound, checkout, allocation, inventory, storage
+-- ReceiptType: 1 入库, 2 出库
+CREATE TABLE Tb_Club_Receipt (ReceiptID BIGINT PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME, CommID INT, StoreID BIGINT,
+    OrganCode NVARCHAR(50), DepCode NVARCHAR(50), ReceiptType INT, SupplierName NVARCHAR(100), IsDelete INT)
+GO
+CREATE TABLE Tb_Club_ReceiptDetail (ReceiptDetailID BIGINT PRIMARY KEY, ReceiptID BIGINT, MerchCode NVARCHAR(50), MerchName NVARCHAR(100),
+    MerchTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Mt_Storage (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, WareHouseName NVARCHAR(100),
+    SupplierName NVARCHAR(100), StorageDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_StorageDetail (Id NVARCHAR(50) PRIMARY KEY, StorageId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Mt_CheckOut (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, WareHouseName NVARCHAR(100),
+    DepName NVARCHAR(100), CheckOutDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_CheckOutDetail (Id NVARCHAR(50) PRIMARY KEY, CheckOutId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+-- 领料成本结算：同一物资合为一行
+CREATE VIEW View_Tb_Mt_CheckOutDetail_Account AS
+SELECT CheckOutId, MaterialId, MaterialName, MaterialTypeName, SUM(Quantity) AS Quantity, SUM(Amount) AS Amount
+FROM Tb_Mt_CheckOutDetail GROUP BY CheckOutId, MaterialId, MaterialName, MaterialTypeName
+GO
+-- 1329 的领料单明细带领用部门
+CREATE VIEW View_Tb_Mt_CheckOutDetail_Filter_1329 AS
+SELECT d.*, c.DepName FROM Tb_Mt_CheckOutDetail d JOIN Tb_Mt_CheckOut c ON c.Id = d.CheckOutId
+GO
+CREATE TABLE Tb_Mt_Allocation (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, OutWareHouseName NVARCHAR(100),
+    InWareHouseName NVARCHAR(100), AllocationDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_AllocationDetail (Id NVARCHAR(50) PRIMARY KEY, AllocationId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE VIEW View_Material_AllocationDetail_Sel_File AS
+SELECT d.*, a.OutWareHouseName, a.InWareHouseName FROM Tb_Mt_AllocationDetail d JOIN Tb_Mt_Allocation a ON a.Id = d.AllocationId
+GO
+-- 调拨单抬头带数量、金额合计
+CREATE VIEW View_Mt_Sel_Allocation_File AS
+SELECT a.Id, a.Code, a.InstanceId, a.OutWareHouseName, a.InWareHouseName, a.AllocationDate,
+    SUM(d.Quantity) AS TotalQuantity, SUM(d.Amount) AS TotalAmount
+FROM Tb_Mt_Allocation a LEFT JOIN Tb_Mt_AllocationDetail d ON d.AllocationId = a.Id
+GROUP BY a.Id, a.Code, a.InstanceId, a.OutWareHouseName, a.InWareHouseName, a.AllocationDate
+GO
+CREATE TABLE Tb_Mt_Inventory (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, WareHouseName NVARCHAR(100), InventoryDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_InventoryDetail (Id NVARCHAR(50) PRIMARY KEY, InventoryId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), BookQuantity DECIMAL(18,2), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+-- 1862 的盘点明细带盘盈、盘亏数量
+CREATE VIEW View_Tb_Mt_InventoryDetailList_1862 AS
+SELECT d.*, CASE WHEN d.Quantity > d.BookQuantity THEN d.Quantity - d.BookQuantity ELSE 0 END AS ProfitQuantity,
+    CASE WHEN d.Quantity < d.BookQuantity THEN d.BookQuantity - d.Quantity ELSE 0 END AS LossQuantity
+FROM Tb_Mt_InventoryDetail d
+GO

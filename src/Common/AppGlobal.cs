@@ -86,6 +86,11 @@ namespace Common
             return str;
         }
 
+        public static string StrTrimZero(decimal value)
+        {
+            return StrTrimZero(value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         /// <summary>
         /// 报表文件的随机名
         /// </summary>

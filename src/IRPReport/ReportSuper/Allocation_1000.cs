@@ -3,7 +3,7 @@ using System.Text;
 using System.Data;
 using System.Web.UI;
 using AccessUtility;
-using HM.BLL.Mt;
+using ELBELIA.BLL.Mt;
 using HM.Model.Mt;
 using HM.DBUtility;
 namespace ReportSuper
