@@ -83,3 +83,24 @@ SELECT d.*, CASE WHEN d.Quantity > d.BookQuantity THEN d.Quantity - d.BookQuanti
     CASE WHEN d.Quantity < d.BookQuantity THEN d.BookQuantity - d.Quantity ELSE 0 END AS LossQuantity
 FROM Tb_Mt_InventoryDetail d
 GO
+
+-- asset: asset requisition and equipment QR code sheets
+CREATE TABLE Tb_Asset_Receipt (ReceiptID NVARCHAR(50) PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME,
+    DepName NVARCHAR(100), UserName NVARCHAR(50), Memo NVARCHAR(500))
+GO
+CREATE TABLE Tb_Asset_ReceiptDetail (ReceiptDetailID INT PRIMARY KEY, ReceiptID NVARCHAR(50), AssetName NVARCHAR(100),
+    Spec NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Eq_Equipment (EquipmentId BIGINT PRIMARY KEY, EquipmentCode NVARCHAR(50), EquipmentName NVARCHAR(100),
+    Sort INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_Eq_EquipmentFilter AS SELECT * FROM Tb_Eq_Equipment
+GO
+CREATE TABLE Tb_Eq_Space (SpaceId NVARCHAR(50) PRIMARY KEY, SpaceName NVARCHAR(100), SpaceAddress NVARCHAR(200), Sort INT, IsDelete INT)
+GO
+CREATE VIEW VIEW_Tb_EQ_Space_Filter AS SELECT * FROM Tb_Eq_Space
+GO
+CREATE TABLE Tb_Cp_Point (PointId NVARCHAR(50) PRIMARY KEY, PointName NVARCHAR(100), Sort INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_Cp_PointList AS SELECT * FROM Tb_Cp_Point
+GO
