@@ -148,8 +148,8 @@ namespace ReportSuper.Tests
             Assert.Contains("<ReportTitle>一号仓进仓单</ReportTitle>", Mt("Storage", 1862, 7020));
             Assert.Contains("<ReportTitle>物资调拨单</ReportTitle>", Mt("Allocation", 1862, 7040));
             string inventory = Mt("Inventory", 1862, 7050);
-            Assert.Contains("<ProfitQuantity>2.00</ProfitQuantity>", inventory);
-            Assert.Contains("<LossQuantity>1.00</LossQuantity>", inventory);
+            Assert.Matches("<ProfitQuantity>2(\\.00)?</ProfitQuantity><LossQuantity>0(\\.00)?</LossQuantity>", inventory);
+            Assert.Matches("<ProfitQuantity>0(\\.00)?</ProfitQuantity><LossQuantity>1(\\.00)?</LossQuantity>", inventory);
             Assert.Contains("<ReportTitle>一号仓物资盘点单</ReportTitle>", inventory);
         }
 
