@@ -158,7 +158,7 @@ namespace ReportSuper.Tests
         {
             string xml = Mt("CheckOutAccount", 1000, 7030);
             Assert.Equal(2, Count(xml, "row"));
-            Assert.Matches("<MaterialName>螺丝</MaterialName><Quantity>12(\\.00)?</Quantity><Amount>18(\\.00)?</Amount>", xml);
+            Assert.Matches("<MaterialName>螺丝</MaterialName><MaterialTypeName>五金</MaterialTypeName><Quantity>12(\\.00)?</Quantity><Amount>18(\\.00)?</Amount>", xml);
         }
 
         [Theory]

@@ -58,7 +58,11 @@ namespace BusinessRule
         /// </summary>
         public static DataTable Filter(string ConnStr, string TableName, string SQLEx)
         {
-            return Query(ConnStr, "SELECT * FROM " + TableName + " WHERE 1 = 1 " + (SQLEx ?? "")).Tables[0];
+            //取出的表不属于任何 DataSet，调用方可以把它加入自己的 DataSet
+            DataSet ds = Query(ConnStr, "SELECT * FROM " + TableName + " WHERE 1 = 1 " + (SQLEx ?? ""));
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            return dt;
         }
 
         /// <summary>
