@@ -8,9 +8,9 @@ namespace ReportSuper.Tests
 {
     public class AssetTests
     {
-        private static string Data(string ReportName, string Attribute)
+        private static string Data(string ReportName, string Attribute, string CorpId = "1906")
         {
-            return Host.Get("ReportDataCommon.aspx?ReportName=" + ReportName + "&Attribute=" + HttpUtility.UrlEncode(Attribute));
+            return Host.Get("ReportDataCommon.aspx?ReportName=" + ReportName + "&LoginCorpID=" + CorpId + "&Attribute=" + HttpUtility.UrlEncode(Attribute));
         }
 
         private static int Count(string Xml, string Node)
@@ -35,7 +35,7 @@ namespace ReportSuper.Tests
             Host.Exec("INSERT INTO Tb_Asset_Receipt VALUES('A12001','ZC-001','2026-03-02','工程部','张三','');"
                 + "INSERT INTO Tb_Asset_ReceiptDetail VALUES(12001,'A12001','打印机','P1',1,300,300);"
                 + "INSERT INTO Tb_Asset_ReceiptDetail VALUES(12002,'A12001','硒鼓','T2',2,25.25,50.5);");
-            string xml = Data("Asset", "<Attribute><ReceiptID>A12001</ReceiptID><Amount>350.5</Amount></Attribute>");
+            string xml = Data("Asset", "<Attribute><ReceiptID>A12001</ReceiptID><Amount>350.5</Amount></Attribute>", "1000");
             Assert.Equal(2, Count(xml, "row"));
             Assert.Contains("<AssetName>硒鼓</AssetName>", xml);
             Assert.Contains("<Amount>50.50</Amount>", xml);
