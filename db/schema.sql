@@ -26,3 +26,8 @@ GO
 CREATE TABLE Tb_OAWorkFlow_WorkFlowNodeRecord (RecordId INT PRIMARY KEY, InstanceId INT, InstanceTypeCode NVARCHAR(20),
     NodeName NVARCHAR(100), RecordUserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
 GO
+
+-- web start: 暂收费用收退汇总(RefundReport)
+CREATE TABLE Tb_HSPR_TempFeesDetail (DetailID BIGINT PRIMARY KEY, CommID INT, CostName NVARCHAR(50), BillsDate DATETIME,
+    ChargeAmount DECIMAL(18,2), RefundAmount DECIMAL(18,2), IsDelete INT)
+GO

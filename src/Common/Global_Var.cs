@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Web.Hosting;
 
 namespace Common
 {
@@ -9,7 +10,11 @@ namespace Common
     {
         public static string SaveFileUrl
         {
-            get { return ConfigurationManager.AppSettings["SaveFileUrl"] ?? ""; }
+            get
+            {
+                string url = ConfigurationManager.AppSettings["SaveFileUrl"] ?? "";
+                return url.StartsWith("~/") ? HostingEnvironment.MapPath(url) + "/" : url;
+            }
         }
 
         public static string PrintFileUrl

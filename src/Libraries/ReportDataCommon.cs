@@ -1,0 +1,92 @@
+using System;
+using System.Data;
+using System.Text;
+using System.Web;
+using ReportSuper;
+
+namespace Libraries
+{
+    /// <summary>
+    /// 报表数据页：请求参数存入 Session，按报表名找到报表类，写出报表数据(批量打印写出打印地址)
+    /// </summary>
+    public class ReportDataCommon : BasePage
+    {
+        /// <summary>
+        /// 按类名依次找报表类(ReportSuper.类名)，找不到时答 404
+        /// </summary>
+        public T FindReport<T>(params string[] Names) where T : class
+        {
+            foreach (string name in Names)
+            {
+                Type type = Array.Find(typeof(GridReport).Assembly.GetTypes(), t => t.FullName == "ReportSuper." + name);
+                if (type != null && !type.IsAbstract && typeof(T).IsAssignableFrom(type))
+                {
+                    return (T)Activator.CreateInstance(type);
+                }
+            }
+            return null;
+        }
+
+        public void NotFound()
+        {
+            Response.StatusCode = 404;
+            Response.ContentType = "text/plain";
+            Response.Write("没有此报表: " + Request["ReportName"]);
+        }
+
+        /// <summary>
+        /// 设定报表名、参数与打印后事件
+        /// </summary>
+        public void SetReport(GridReport Report)
+        {
+            Report.ReportName = Request["ReportName"];
+            Report.Attribute = Request["Attribute"] ?? "";
+            Report.SubReportEvent = Request["SubReportEvent"] ?? "";
+            Report.Data = Report.ReportDataUrl + Report.ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(Report.ReportName)
+                + "&Attribute=" + HttpUtility.UrlEncode(Report.Attribute);
+            Report.Data_1 = Report.Data;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Response.ContentEncoding = Encoding.UTF8;
+            DataTable dtPara = new DataTable();
+            DataRow dr = dtPara.NewRow();
+            foreach (string key in Request.QueryString.AllKeys)
+            {
+                Session[key] = Request.QueryString[key];
+                dtPara.Columns.Add(key);
+                dr[key] = Request.QueryString[key];
+            }
+            foreach (string key in Request.Form.AllKeys)
+            {
+                Session[key] = Request.Form[key];
+                if (!dtPara.Columns.Contains(key))
+                {
+                    dtPara.Columns.Add(key);
+                }
+                dr[key] = Request.Form[key];
+            }
+            dtPara.Rows.Add(dr);
+            string name = Request["ReportName"];
+            string corpId = Convert.ToString(Session["LoginCorpID"]);
+            GridReport grid = FindReport<GridReport>(name + "_" + corpId, name + "_1000");
+            if (grid != null)
+            {
+                SetReport(grid);
+                Response.Write(grid.GetReportData(this));
+                return;
+            }
+            Report report = FindReport<Report>("Report" + name + corpId, "Report" + name + "公共");
+            if (report == null)
+            {
+                NotFound();
+                return;
+            }
+            DataSet ds = new DataSet();
+            ds.Tables.Add(dtPara);
+            Response.Write(report.GetReportData(ds, Request["Attribute"] ?? ""));
+        }
+    }
+}

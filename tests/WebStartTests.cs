@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Xunit;
+
+namespace ReportSuper.Tests
+{
+    public class WebStartTests
+    {
+        [Fact]
+        public void ViewPageLeadsToTheDataOfTheSameReport()
+        {
+            Host.Exec("INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4001, 4000, '装修押金4000', '2026-03-02', 500, 0, 0);"
+                + "INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4002, 4000, '装修押金4000', '2026-03-31 18:00:00', 0, 200, 0);"
+                + "INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4003, 4000, '装修押金4000', '2026-03-05', 900, 0, 1);"
+                + "INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4004, 4000, '装修押金4000', '2026-04-01', 70, 0, 0)");
+            string attr = "<Attribute><StartDate>2026-03-01</StartDate><EndDate>2026-03-31</EndDate><CostNames>装修押金4000</CostNames></Attribute>";
+            string view = Host.Get("ReportViewCommon.aspx?ReportName=RefundReport&Attribute=" + Uri.EscapeDataString(attr));
+            Assert.Contains("var ReportGrf = \"/grf/StatisReport_RefundReport.grf\";", view);
+            Assert.Contains("Report.DesignPaperWidth = 29.7;", view);
+            Assert.Contains("Report.DesignPaperLength = 143;", view);
+            Assert.Contains("Report.DesignPaperOrientation = 2;", view);
+
+            string data = Regex.Match(view, "var ReportDataPage = \"/(ReportDataCommon.aspx[^\"]*)\"").Groups[1].Value;
+            XElement xml = XElement.Parse(Host.Get(data));
+            XElement row = xml.Element("row");
+            Assert.Equal(new[] { "装修押金4000", "500", "200", "300" }, new[] { (string)row.Element("CostName"),
+                ((decimal)row.Element("ChargeAmount")).ToString("0"), ((decimal)row.Element("RefundAmount")).ToString("0"),
+                ((decimal)row.Element("BalanceAmount")).ToString("0") });
+            Assert.Single(xml.Elements("row"));
+            Assert.Equal("演示小区 暂收费用收退汇总表", (string)xml.Element("_grparam").Element("ReportTitle"));
+            // 没有 1329 的报表类时用 _1000 的
+            Assert.Equal(xml.ToString(), XElement.Parse(Host.Get(data + "&LoginCorpID=1329")).ToString());
+        }
+
+        [Theory]
+        [InlineData("ReportViewCommon.aspx")]
+        [InlineData("ReportDataCommon.aspx")]
+        public void UnknownReportAnswersAPlainError(string Page)
+        {
+            WebException e = Assert.Throws<WebException>(() => Host.Get(Page + "?ReportName=NoSuchReport"));
+            HttpWebResponse response = (HttpWebResponse)e.Response;
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+            Assert.Equal("没有此报表: NoSuchReport", new StreamReader(response.GetResponseStream()).ReadToEnd());
+        }
+    }
+}
