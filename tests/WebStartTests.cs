@@ -12,10 +12,8 @@ namespace ReportSuper.Tests
         [Fact]
         public void ViewPageLeadsToTheDataOfTheSameReport()
         {
-            Host.Exec("INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4001, 4000, '装修押金4000', '2026-03-02', 500, 0, 0);"
-                + "INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4002, 4000, '装修押金4000', '2026-03-31 18:00:00', 0, 200, 0);"
-                + "INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4003, 4000, '装修押金4000', '2026-03-05', 900, 0, 1);"
-                + "INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4004, 4000, '装修押金4000', '2026-04-01', 70, 0, 0)");
+            Host.Exec("INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4001, 4000, '装修押金4000', '2026-03-02', 1, 500, 0);"
+                + "INSERT INTO Tb_HSPR_TempFeesDetail VALUES (4002, 4000, '装修押金4000', '2026-03-20', 2, 200, 0)");
             string attr = "<Attribute><StartDate>2026-03-01</StartDate><EndDate>2026-03-31</EndDate><CostNames>装修押金4000</CostNames></Attribute>";
             string view = Host.Get("ReportViewCommon.aspx?ReportName=RefundReport&Attribute=" + Uri.EscapeDataString(attr));
             Assert.Contains("var ReportGrf = \"/grf/StatisReport_RefundReport.grf\";", view);

@@ -1,40 +1,20 @@
-using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
-using System.Web;
-using BusinessRule;
-using Common;
 
 namespace Libraries
 {
     /// <summary>
-    /// 暂收费用收退汇总：按费用项目合计期间内的收取、退还金额及结余
+    /// 暂收费用收退汇总：期间内各费用的暂收与退款
     /// </summary>
     public class RefundReport
     {
         public static DataTable LoadReortData(DataTable dtPara)
         {
-            DataRow drPara = dtPara.Rows[0];
-            List<SqlParameter> parms = new List<SqlParameter>();
-            parms.Add(new SqlParameter("@StartDate", AppGlobal.StrToDate(drPara["StartDate"].ToString())));
-            parms.Add(new SqlParameter("@EndDate", AppGlobal.StrToDate(drPara["EndDate"].ToString()).AddDays(1)));
-            string sql = "SELECT CostName, SUM(ChargeAmount) AS ChargeAmount, SUM(RefundAmount) AS RefundAmount,"
-                + " SUM(ChargeAmount) - SUM(RefundAmount) AS BalanceAmount FROM Tb_HSPR_TempFeesDetail"
-                + " WHERE IsDelete = 0 AND BillsDate >= @StartDate AND BillsDate < @EndDate";
-            string costNames = drPara["CostNames"].ToString();
-            if (costNames != "")
-            {
-                string[] names = costNames.Split(',');
-                for (int i = 0; i < names.Length; i++)
-                {
-                    sql += (i == 0 ? " AND CostName IN (" : ",") + "@c" + i;
-                    parms.Add(new SqlParameter("@c" + i, names[i]));
-                }
-                sql += ")";
-            }
-            sql += " GROUP BY CostName ORDER BY CostName";
-            string connStr = HttpContext.Current.Session["LoginSQLConnStr"].ToString();
-            return DbHelperSQL.Query(connStr, sql, parms.ToArray()).Tables[0];
+            string sql = "SELECT CostName, SUM(CASE WHEN Direction = 1 THEN Amount ELSE 0 END) AS ChargeAmount,"
+                + " SUM(CASE WHEN Direction = 2 THEN Amount ELSE 0 END) AS RefundAmount,"
+                + " SUM(CASE WHEN Direction = 1 THEN Amount ELSE 0 - Amount END) AS BalanceAmount"
+                + " FROM Tb_HSPR_TempFeesDetail WHERE ISNULL(IsDelete,0) = 0" + BaseFun.PeriodCostSql(dtPara.Rows[0], "BillsDate")
+                + " GROUP BY CostName ORDER BY CostName";
+            return ELBELIA.DBUtility.DbHelperSQL.Query(sql).Tables[0];
         }
     }
 }
