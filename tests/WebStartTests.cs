@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text.RegularExpressions;
+using System.Web;
 using System.Xml.Linq;
 using Xunit;
 
@@ -31,6 +32,20 @@ namespace ReportSuper.Tests
             Assert.Equal("演示小区 暂收费用收退汇总表", (string)xml.Element("_grparam").Element("ReportTitle"));
             // 没有 1329 的报表类时用 _1000 的
             Assert.Equal(xml.ToString(), XElement.Parse(Host.Get(data + "&LoginCorpID=1329")).ToString());
+        }
+
+        [Fact]
+        public void EveryDefaultGridReportLeadsBackToItsOwnData()
+        {
+            foreach (Type type in typeof(GridReport).Assembly.GetTypes())
+            {
+                if (type.IsSubclassOf(typeof(GridReport)) && type.Name.EndsWith("_1000"))
+                {
+                    string name = type.Name.Substring(0, type.Name.Length - 5);
+                    string view = Host.Get("ReportViewCommon.aspx?ReportName=" + HttpUtility.UrlEncode(name) + "&Attribute=%3CA%2F%3E");
+                    Assert.Contains("var ReportDataPage = \"/ReportDataCommon.aspx?ReportName=" + HttpUtility.UrlEncode(name) + "&Attribute=%3cA%2f%3e\";", view);
+                }
+            }
         }
 
         [Theory]
