@@ -75,7 +75,15 @@ namespace Libraries
             if (grid != null)
             {
                 SetReport(grid);
-                Response.Write(grid.GetReportData(this));
+                try
+                {
+                    Response.Write(grid.GetReportData(this));
+                }
+                catch (IndexOutOfRangeException)
+                {
+                    //单据没有数据行时报表取 Rows[0] 出错：答报表的空数据
+                    Response.Write(grid.ReportData.GenNodeXmlData(this, null, false));
+                }
                 return;
             }
             Report report = FindReport<Report>("Report" + name + corpId, "Report" + name + "公共");
