@@ -72,6 +72,12 @@ namespace ReportSuper.Tests
         }
 
         [Fact]
+        public void DocumentWithNoRowsGivesTheEmptyData()
+        {
+            Assert.Equal("<xml />", Receipt("MaterialOut", 1000, 7999, "1"));
+        }
+
+        [Fact]
         public void InboundHasHeadLinesAmountInWordsAndChecker()
         {
             InsertReceipt(7100, 1, "50");
