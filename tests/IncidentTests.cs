@@ -49,7 +49,7 @@ namespace ReportSuper.Tests
         }
 
         /// <summary>Batch print of one incident as corporation Corp in management office 5001 (or CommID).</summary>
-        public static string Print(string Corp, long IncidentID, int CommID = 5001)
+        internal static string Print(string Corp, long IncidentID, int CommID = 5001)
         {
             Setup();
             string attr = "<Attribute><LoginSQLConnStr>" + Host.ConnStr + "</LoginSQLConnStr><LoginCommID>" + CommID + "</LoginCommID><LoginCorpID>" + Corp
@@ -60,7 +60,7 @@ namespace ReportSuper.Tests
         }
 
         /// <summary>The print file stored in Tb_Print for a print result (its address or its id).</summary>
-        public static XmlDocument Sheet(string Result)
+        internal static XmlDocument Sheet(string Result)
         {
             int at = Result.IndexOf("PrintId=");
             string id = at < 0 ? Result : Result.Substring(at + 8);
@@ -70,7 +70,7 @@ namespace ReportSuper.Tests
         }
 
         /// <summary>Asserts cells given as "row,col=value".</summary>
-        public static void Cells(XmlDocument Doc, params string[] Cells)
+        internal static void Cells(XmlDocument Doc, params string[] Cells)
         {
             foreach (string c in Cells)
             {

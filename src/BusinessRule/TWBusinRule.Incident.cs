@@ -1,5 +1,4 @@
 using System.Data;
-using System.Data.SqlClient;
 using DBComTables.HSPR;
 
 namespace BusinessRule
@@ -14,8 +13,7 @@ namespace BusinessRule
         /// </summary>
         public DataTable HSPR_IncidentAccept_Filter(ref TbHSPRIncidentAccept Table)
         {
-            return DbHelperSQL.Query(ConnStr, "SELECT * FROM View_HSPR_IncidentAccept_Filter WHERE IncidentID = @IncidentID",
-                new SqlParameter("@IncidentID", Table.IncidentID)).Tables[0];
+            return DbHelperSQL.Filter(ConnStr, "View_HSPR_IncidentAccept_Filter", " and IncidentID = " + Table.IncidentID.ToString());
         }
 
         /// <summary>
