@@ -98,20 +98,18 @@ namespace Common
         }
 
         /// <summary>
-        /// 从标准备注($Key$=Value;)中取值
+        /// 从标准备注(Key:Value|Key:Value)中取值
         /// </summary>
         public static string GetStanMemoValue(string StanMemo, string Key)
         {
-            StanMemo = StanMemo ?? "";
-            string sign = "$" + Key + "$=";
-            int start = StanMemo.IndexOf(sign);
-            if (start < 0)
+            foreach (string Item in (StanMemo ?? "").Split('|'))
             {
-                return "";
+                if (Item.Trim().StartsWith(Key + ":"))
+                {
+                    return Item.Trim().Substring(Key.Length + 1).Trim();
+                }
             }
-            start += sign.Length;
-            int end = StanMemo.IndexOfAny(new char[] { ';', '$' }, start);
-            return (end < 0 ? StanMemo.Substring(start) : StanMemo.Substring(start, end - start)).Trim();
+            return "";
         }
 
         /// <summary>

@@ -1,0 +1,10 @@
+namespace DBComTables.Charges
+{
+    /// <summary>
+    /// 垫付收款收据
+    /// </summary>
+    public class TbHSPRAdvanceFeesReceipts
+    {
+        public long ReceID { get; set; }
+    }
+}

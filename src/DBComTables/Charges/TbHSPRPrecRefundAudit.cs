@@ -1,0 +1,10 @@
+namespace DBComTables.Charges
+{
+    /// <summary>
+    /// 预交退款审核
+    /// </summary>
+    public class TbHSPRPrecRefundAudit
+    {
+        public string SQLEx { get; set; }
+    }
+}
