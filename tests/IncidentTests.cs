@@ -59,11 +59,12 @@ namespace ReportSuper.Tests
                 + "&Attribute=" + Uri.EscapeDataString(attr)).Trim();
         }
 
-        /// <summary>The print file stored in Tb_Print for a print result (its address or its id).</summary>
+        /// <summary>The print file stored in Tb_Print for a print address.</summary>
         internal static XmlDocument Sheet(string Result)
         {
             int at = Result.IndexOf("PrintId=");
-            string id = at < 0 ? Result : Result.Substring(at + 8);
+            Assert.True(at >= 0, "not a print address: " + Result);
+            string id = Result.Substring(at + 8);
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(Host.Query("SELECT PrintText FROM Tb_Print WHERE Id = '" + id.Replace("'", "") + "'").Rows[0][0].ToString());
             return doc;

@@ -820,7 +820,7 @@ namespace ReportSuper
                 _ETFile = FileNameEt;
                 _XMLFile = FileNameXml;
             }
-            return id;
+            return PrintUrl;
         }
 
     }
