@@ -26,3 +26,62 @@ GO
 CREATE TABLE Tb_OAWorkFlow_WorkFlowNodeRecord (RecordId INT PRIMARY KEY, InstanceId INT, InstanceTypeCode NVARCHAR(20),
     NodeName NVARCHAR(100), RecordUserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
 GO
+
+-- OA and HR: OA forms (reimbursement, purchase plan check, leave applications); personnel documents, salary data, rewards and punishments
+ALTER TABLE Tb_OAWorkFlow_WorkFlowNodeRecord ADD UserCode NVARCHAR(50)
+GO
+CREATE TABLE Tb_Sys_User (UserCode NVARCHAR(50) PRIMARY KEY, UserName NVARCHAR(50), HandSign NVARCHAR(200))
+GO
+CREATE TABLE Tb_OAPublicWork_Reimbursement (InfoId INT PRIMARY KEY, Title NVARCHAR(200), InfoContent NVARCHAR(MAX), UserName NVARCHAR(50),
+    DepName NVARCHAR(100), OrganName NVARCHAR(100), ReimbursementDate DATETIME)
+GO
+CREATE TABLE Tb_OAPublicWork_ReimbursementDetail (Id INT PRIMARY KEY, Tb_OAPublicWork_Reimbursement_InfoId INT, CostName NVARCHAR(100),
+    Money DECIMAL(18,2), FileCount INT, BankName NVARCHAR(100), BankAccount NVARCHAR(50), CustName NVARCHAR(100))
+GO
+CREATE VIEW View_OAPublicWork_Reimbursement_Filter AS
+SELECT r.*, ISNULL((SELECT SUM(d.Money) FROM Tb_OAPublicWork_ReimbursementDetail d WHERE d.Tb_OAPublicWork_Reimbursement_InfoId = r.InfoId), 0) AS SumMoney
+FROM Tb_OAPublicWork_Reimbursement r
+GO
+CREATE TABLE Tb_OAPublicWork_BuyPlanCheck (InfoId INT PRIMARY KEY, Title NVARCHAR(200), InfoContent NVARCHAR(MAX))
+GO
+CREATE TABLE Tb_OAPublicWork_BuyPlanCheckDetail (InfoId INT PRIMARY KEY, Tb_OAPublicWork_BuyPlanCheck_InfoId INT, Num INT, SubjectName NVARCHAR(100),
+    SubjectType NVARCHAR(100), BuyPlanMoney DECIMAL(18,2), HowMany DECIMAL(18,2), IsTempDelete INT)
+GO
+CREATE VIEW View_OAPublicWork_BuyPlanCheck_Filter AS
+SELECT b.*, ISNULL((SELECT SUM(d.BuyPlanMoney * d.HowMany) FROM Tb_OAPublicWork_BuyPlanCheckDetail d
+    WHERE d.Tb_OAPublicWork_BuyPlanCheck_InfoId = b.InfoId AND d.IsTempDelete = 0), 0) AS SumMoney
+FROM Tb_OAPublicWork_BuyPlanCheck b
+GO
+CREATE TABLE Tb_Club_AskForReceipt (ReceiptSign NVARCHAR(50) PRIMARY KEY, PurchaseOrderNum NVARCHAR(50))
+GO
+CREATE TABLE Tb_Club_AskForReceiptDetail (Id INT PRIMARY KEY, ReceiptSign NVARCHAR(50), MerchName NVARCHAR(100), Standard NVARCHAR(100),
+    MerchUnitName NVARCHAR(20), Price DECIMAL(18,2), Quantity DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Pm_Leave (LeaveFlowId NVARCHAR(50) PRIMARY KEY, UserName NVARCHAR(50), DepName NVARCHAR(100), Reason NVARCHAR(500), BeOnLeave INT)
+GO
+CREATE TABLE Tb_Pm_LeaveDetail (Id INT PRIMARY KEY, LeaveFlowId NVARCHAR(50), CheckId INT, LeaveType NVARCHAR(50), BeginDate DATETIME,
+    EndDate DATETIME, Days DECIMAL(18,2))
+GO
+CREATE VIEW View_Pm_LeaveFilter AS
+SELECT l.*, ISNULL((SELECT SUM(d.Days) FROM Tb_Pm_LeaveDetail d WHERE d.LeaveFlowId = l.LeaveFlowId), 0) AS SumDays
+FROM Tb_Pm_Leave l
+GO
+CREATE VIEW View_Pm_LeaveShowFilter AS
+SELECT d.*, l.UserName FROM Tb_Pm_LeaveDetail d JOIN Tb_Pm_Leave l ON l.LeaveFlowId = d.LeaveFlowId
+GO
+CREATE TABLE Tb_Personnel_UserFiles (IID NVARCHAR(50) PRIMARY KEY, UserName NVARCHAR(50), Sex NVARCHAR(10), IDCard NVARCHAR(30),
+    DepName NVARCHAR(100), PostName NVARCHAR(100), EntryDate DATETIME)
+GO
+CREATE TABLE Tb_Personnel_UserFilesRecord (Id INT PRIMARY KEY, IID NVARCHAR(50), PrintNum NVARCHAR(3), PrintName NVARCHAR(50),
+    RecordDate DATETIME, OldValue NVARCHAR(200), NewValue NVARCHAR(200), Reason NVARCHAR(500))
+GO
+CREATE PROCEDURE Proc_Personnel_Report @IID NVARCHAR(50), @UserFilesPrintNum NVARCHAR(3) AS
+SELECT u.*, r.PrintNum, r.PrintName, r.RecordDate, r.OldValue, r.NewValue, r.Reason FROM Tb_Personnel_UserFiles u
+LEFT JOIN Tb_Personnel_UserFilesRecord r ON r.IID = u.IID AND r.PrintNum = @UserFilesPrintNum WHERE u.IID = @IID
+GO
+CREATE TABLE Tb_HSPR_RefundCollectReport (Id INT PRIMARY KEY, CommID INT, UserCode NVARCHAR(50), BeginDate DATETIME, EndDate DATETIME,
+    CostName NVARCHAR(100), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Personnel_RewardPunishment (Id INT PRIMARY KEY, IID NVARCHAR(50), CommID INT, RoleName NVARCHAR(100), DictionaryName NVARCHAR(50),
+    IsReward INT, Amount DECIMAL(18,2), RPDate DATETIME)
+GO

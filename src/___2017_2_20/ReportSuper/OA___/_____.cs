@@ -123,7 +123,7 @@ namespace ReportSuper
         public override string GetReportData(Page DataPage)
         {
             DataRow drAttribute = XmlToDatatTable(Attribute).Rows[0];
-            DataTable dt = new BusinessRule.TWBusinRule(DataPage.Session["LoginSQLConnStr"].ToString()).Club_AskForReceipt_GetOaMaterial(drAttribute["PurchaseOrderNum"].ToString(), "1");
+            DataTable dt = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_AskForReceipt_GetOaMaterial(drAttribute["PurchaseOrderNum"].ToString(), "1");
             DataSet ds = new DataSet();
             ds.Tables.Add(dt);
             return ReportData.GenNodeXmlData(DataPage, ds, ToCompress);
