@@ -39,7 +39,7 @@ CREATE TABLE Tb_OAPublicWork_ReimbursementDetail (Id INT PRIMARY KEY, Tb_OAPubli
     Money DECIMAL(18,2), FileCount INT, BankName NVARCHAR(100), BankAccount NVARCHAR(50), CustName NVARCHAR(100))
 GO
 CREATE VIEW View_OAPublicWork_Reimbursement_Filter AS
-SELECT r.*, ISNULL((SELECT SUM(d.Money) FROM Tb_OAPublicWork_ReimbursementDetail d WHERE d.Tb_OAPublicWork_Reimbursement_InfoId = r.InfoId), 0) AS SumMoney
+SELECT r.*, COALESCE((SELECT SUM(d.Money) FROM Tb_OAPublicWork_ReimbursementDetail d WHERE d.Tb_OAPublicWork_Reimbursement_InfoId = r.InfoId), 0) AS SumMoney
 FROM Tb_OAPublicWork_Reimbursement r
 GO
 CREATE TABLE Tb_OAPublicWork_BuyPlanCheck (InfoId INT PRIMARY KEY, Title NVARCHAR(200), InfoContent NVARCHAR(MAX))
@@ -48,7 +48,7 @@ CREATE TABLE Tb_OAPublicWork_BuyPlanCheckDetail (InfoId INT PRIMARY KEY, Tb_OAPu
     SubjectType NVARCHAR(100), BuyPlanMoney DECIMAL(18,2), HowMany DECIMAL(18,2), IsTempDelete INT)
 GO
 CREATE VIEW View_OAPublicWork_BuyPlanCheck_Filter AS
-SELECT b.*, ISNULL((SELECT SUM(d.BuyPlanMoney * d.HowMany) FROM Tb_OAPublicWork_BuyPlanCheckDetail d
+SELECT b.*, COALESCE((SELECT SUM(d.BuyPlanMoney * d.HowMany) FROM Tb_OAPublicWork_BuyPlanCheckDetail d
     WHERE d.Tb_OAPublicWork_BuyPlanCheck_InfoId = b.InfoId AND d.IsTempDelete = 0), 0) AS SumMoney
 FROM Tb_OAPublicWork_BuyPlanCheck b
 GO
@@ -63,7 +63,7 @@ CREATE TABLE Tb_Pm_LeaveDetail (Id INT PRIMARY KEY, LeaveFlowId NVARCHAR(50), Ch
     EndDate DATETIME, Days DECIMAL(18,2))
 GO
 CREATE VIEW View_Pm_LeaveFilter AS
-SELECT l.*, ISNULL((SELECT SUM(d.Days) FROM Tb_Pm_LeaveDetail d WHERE d.LeaveFlowId = l.LeaveFlowId), 0) AS SumDays
+SELECT l.*, COALESCE((SELECT SUM(d.Days) FROM Tb_Pm_LeaveDetail d WHERE d.LeaveFlowId = l.LeaveFlowId), 0) AS SumDays
 FROM Tb_Pm_Leave l
 GO
 CREATE VIEW View_Pm_LeaveShowFilter AS
