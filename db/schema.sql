@@ -24,7 +24,7 @@ GO
 
 -- Workflow approval records (TWOAWorkFlow)
 CREATE TABLE Tb_OAWorkFlow_WorkFlowNodeRecord (RecordId INT PRIMARY KEY, InstanceId INT, InstanceTypeCode NVARCHAR(20),
-    NodeName NVARCHAR(100), RecordUserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
+    NodeName NVARCHAR(100), UserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
 GO
 
 -- matsheet: Material sheets: inbound, outbound, checkout, allocation, inventory, storage
@@ -132,8 +132,6 @@ CREATE TABLE Tb_HSPR_OffsetWaivDetail (OffsetID BIGINT PRIMARY KEY, CommID INT, 
 GO
 
 -- OA and HR: OA forms (reimbursement, purchase plan check, leave applications); personnel documents, salary data, rewards and punishments
-ALTER TABLE Tb_OAWorkFlow_WorkFlowNodeRecord ADD UserCode NVARCHAR(50)
-GO
 CREATE TABLE Tb_Sys_User (UserCode NVARCHAR(50) PRIMARY KEY, UserName NVARCHAR(50), HandSign NVARCHAR(200))
 GO
 CREATE TABLE Tb_OAPublicWork_Reimbursement (InfoId INT PRIMARY KEY, Title NVARCHAR(200), InfoContent NVARCHAR(MAX), UserName NVARCHAR(50),

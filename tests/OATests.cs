@@ -42,6 +42,9 @@ namespace ReportSuper.Tests
             xml = Data("OAReimbursement", attr, "&SubReportEvent=1&LoginCorpID=1319");
             Assert.Equal(1, Count(xml, "HandSign"));
             Assert.Contains("<HandSign>sign10002.png</HandSign>", xml);
+
+            // SubReportEvent other than 1 takes the lines from a DataTable in the Session, which a request cannot put there
+            Assert.Throws<System.Net.WebException>(() => Data("OAReimbursement", attr, "&SubReportEvent=0"));
         }
 
         [Fact]

@@ -49,7 +49,7 @@ namespace BusinessRule
                 cmd.Parameters.AddRange(Parms);
                 DataSet ds = new DataSet();
                 new SqlDataAdapter(cmd).Fill(ds);
-                return ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable();
+                return ds.Tables.Count > 0 ? ds.Tables[0].Copy() : new DataTable();
             }
         }
 

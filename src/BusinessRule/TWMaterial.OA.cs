@@ -17,7 +17,7 @@ namespace BusinessRule
                 + " SUM(d.Price * d.Quantity) AS Amount FROM Tb_Club_AskForReceiptDetail d JOIN Tb_Club_AskForReceipt a ON a.ReceiptSign = d.ReceiptSign"
                 + " WHERE (CASE WHEN @Type = '1' THEN a.PurchaseOrderNum ELSE a.ReceiptSign END) = @Sign"
                 + " GROUP BY d.MerchName, d.Standard, d.MerchUnitName, d.Price ORDER BY d.MerchName",
-                new SqlParameter("@Sign", Sign ?? ""), new SqlParameter("@Type", Type ?? "")).Tables[0];
+                new SqlParameter("@Sign", Sign ?? ""), new SqlParameter("@Type", Type ?? "")).Tables[0].Copy();
         }
     }
 }

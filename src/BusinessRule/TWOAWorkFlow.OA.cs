@@ -40,7 +40,7 @@ namespace BusinessRule
                 + " AND ReimbursementDate < @EndDate AND (@OrganName = '' OR OrganName = @OrganName) ORDER BY ReimbursementDate, InfoId",
                 new SqlParameter("@StartDate", Convert.ToDateTime(StartDate).ToString("yyyy-MM-dd")),
                 new SqlParameter("@EndDate", Convert.ToDateTime(EndDate).AddDays(1).ToString("yyyy-MM-dd")),
-                new SqlParameter("@OrganName", OrganName ?? "")).Tables[0];
+                new SqlParameter("@OrganName", OrganName ?? "")).Tables[0].Copy();
         }
     }
 }

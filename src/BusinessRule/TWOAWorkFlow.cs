@@ -22,7 +22,7 @@ namespace BusinessRule
         {
             return DbHelperSQL.Query(ConnStr, "SELECT * FROM Tb_OAWorkFlow_WorkFlowNodeRecord WHERE InstanceId = @InstanceId"
                 + " AND InstanceTypeCode = @InstanceTypeCode ORDER BY WorkDate",
-                new SqlParameter("@InstanceId", InstanceId), new SqlParameter("@InstanceTypeCode", InstanceTypeCode ?? "")).Tables[0];
+                new SqlParameter("@InstanceId", InstanceId), new SqlParameter("@InstanceTypeCode", InstanceTypeCode ?? "")).Tables[0].Copy();
         }
     }
 }

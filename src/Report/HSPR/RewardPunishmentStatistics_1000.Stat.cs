@@ -21,7 +21,7 @@ namespace ReportSuper
                 + " CROSS JOIN (SELECT" + string.Format(sum, "To") + where + ") t ORDER BY k.RoleName, k.DictionaryName",
                 new SqlParameter("@BeginDate", Convert.ToDateTime(beginDate).ToString("yyyy-MM-dd")),
                 new SqlParameter("@EndDate", Convert.ToDateTime(endDate).AddDays(1).ToString("yyyy-MM-dd")),
-                new SqlParameter("@CommID", comm ?? "")).Tables[0];
+                new SqlParameter("@CommID", comm ?? "")).Tables[0].Copy();
             return dt.Rows.Count > 0 ? RCC(dt) : dt;
         }
     }
