@@ -69,7 +69,7 @@ SELECT Id, PlanId, DepName, MaterialName, Spec, Unit, Quantity, Price, Quantity 
 GO
 CREATE VIEW View_Tb_Mt_PurchasePlan_Filter AS
 SELECT p.Id, p.PlanNum, p.PlanName, p.PlanDate, p.DepName, p.UserName, p.InstanceId, p.Memo,
-    ISNULL(s.LineCount, 0) AS LineCount, ISNULL(s.Amount, 0) AS TotalAmount
+    COALESCE(s.LineCount, 0) AS LineCount, COALESCE(s.Amount, 0) AS TotalAmount
 FROM Tb_Mt_PurchasePlan p
 LEFT JOIN (SELECT PlanId, COUNT(*) AS LineCount, SUM(Quantity * Price) AS Amount FROM Tb_Mt_PurchasePlanDetail GROUP BY PlanId) s
     ON s.PlanId = p.Id
