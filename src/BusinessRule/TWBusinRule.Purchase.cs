@@ -16,7 +16,11 @@ namespace BusinessRule
                 ? "SELECT d.MerchName, d.Standard, d.MerchUnitName, d.Price, SUM(d.Quantity) AS Quantity, SUM(d.Quantity * d.Price) AS Amount"
                     + from + " GROUP BY d.MerchName, d.Standard, d.MerchUnitName, d.Price ORDER BY d.MerchName"
                 : "SELECT d.*, d.Quantity * d.Price AS Amount" + from + " ORDER BY d.AskForDetailID";
-            return DbHelperSQL.Query(ConnStr, sql, new SqlParameter("@ReceiptSign", ReceiptSign ?? "")).Tables[0];
+            //取出的表不属于任何 DataSet，调用方把它加入自己的 DataSet
+            DataSet ds = DbHelperSQL.Query(ConnStr, sql, new SqlParameter("@ReceiptSign", ReceiptSign ?? ""));
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            return dt;
         }
     }
 }
