@@ -27,17 +27,116 @@ CREATE TABLE Tb_OAWorkFlow_WorkFlowNodeRecord (RecordId INT PRIMARY KEY, Instanc
     NodeName NVARCHAR(100), RecordUserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
 GO
 
+-- matsheet: Material sheets: inbound, outbound, checkout, allocation, inventory, storage
+-- ReceiptType: 1 入库, 2 出库
+CREATE TABLE Tb_Club_Receipt (ReceiptID BIGINT PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME, CommID INT, StoreID BIGINT,
+    OrganCode NVARCHAR(50), DepCode NVARCHAR(50), ReceiptType INT, SupplierName NVARCHAR(100), IsDelete INT)
+GO
+CREATE TABLE Tb_Club_ReceiptDetail (ReceiptDetailID BIGINT PRIMARY KEY, ReceiptID BIGINT, MerchCode NVARCHAR(50), MerchName NVARCHAR(100),
+    MerchTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Mt_Storage (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, WareHouseName NVARCHAR(100),
+    SupplierName NVARCHAR(100), StorageDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_StorageDetail (Id NVARCHAR(50) PRIMARY KEY, StorageId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Mt_CheckOut (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, WareHouseName NVARCHAR(100),
+    DepName NVARCHAR(100), CheckOutDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_CheckOutDetail (Id NVARCHAR(50) PRIMARY KEY, CheckOutId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+-- 领料成本结算：同一物资合为一行
+CREATE VIEW View_Tb_Mt_CheckOutDetail_Account AS
+SELECT CheckOutId, MaterialId, MaterialName, MaterialTypeName, SUM(Quantity) AS Quantity, SUM(Amount) AS Amount
+FROM Tb_Mt_CheckOutDetail GROUP BY CheckOutId, MaterialId, MaterialName, MaterialTypeName
+GO
+-- 1329 的领料单明细带领用部门
+CREATE VIEW View_Tb_Mt_CheckOutDetail_Filter_1329 AS
+SELECT d.*, c.DepName FROM Tb_Mt_CheckOutDetail d JOIN Tb_Mt_CheckOut c ON c.Id = d.CheckOutId
+GO
+CREATE TABLE Tb_Mt_Allocation (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, OutWareHouseName NVARCHAR(100),
+    InWareHouseName NVARCHAR(100), AllocationDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_AllocationDetail (Id NVARCHAR(50) PRIMARY KEY, AllocationId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE VIEW View_Material_AllocationDetail_Sel_File AS
+SELECT d.*, a.OutWareHouseName, a.InWareHouseName FROM Tb_Mt_AllocationDetail d JOIN Tb_Mt_Allocation a ON a.Id = d.AllocationId
+GO
+-- 调拨单抬头带数量、金额合计
+CREATE VIEW View_Mt_Sel_Allocation_File AS
+SELECT a.Id, a.Code, a.InstanceId, a.OutWareHouseName, a.InWareHouseName, a.AllocationDate,
+    SUM(d.Quantity) AS TotalQuantity, SUM(d.Amount) AS TotalAmount
+FROM Tb_Mt_Allocation a LEFT JOIN Tb_Mt_AllocationDetail d ON d.AllocationId = a.Id
+GROUP BY a.Id, a.Code, a.InstanceId, a.OutWareHouseName, a.InWareHouseName, a.AllocationDate
+GO
+CREATE TABLE Tb_Mt_Inventory (Id NVARCHAR(50) PRIMARY KEY, Code NVARCHAR(50), InstanceId INT, WareHouseName NVARCHAR(100), InventoryDate DATETIME)
+GO
+CREATE TABLE Tb_Mt_InventoryDetail (Id NVARCHAR(50) PRIMARY KEY, InventoryId NVARCHAR(50), MaterialId NVARCHAR(50), MaterialName NVARCHAR(100),
+    MaterialTypeName NVARCHAR(100), BookQuantity DECIMAL(18,2), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+-- 1862 的盘点明细带盘盈、盘亏数量
+CREATE VIEW View_Tb_Mt_InventoryDetailList_1862 AS
+SELECT d.*, CASE WHEN d.Quantity > d.BookQuantity THEN d.Quantity - d.BookQuantity ELSE 0 END AS ProfitQuantity,
+    CASE WHEN d.Quantity < d.BookQuantity THEN d.BookQuantity - d.Quantity ELSE 0 END AS LossQuantity
+FROM Tb_Mt_InventoryDetail d
+GO
+
+-- asset: asset requisition and equipment QR code sheets
+CREATE TABLE Tb_Asset_Receipt (ReceiptID NVARCHAR(50) PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME,
+    DepName NVARCHAR(100), UserName NVARCHAR(50), Memo NVARCHAR(500))
+GO
+CREATE TABLE Tb_Asset_ReceiptDetail (ReceiptDetailID INT PRIMARY KEY, ReceiptID NVARCHAR(50), AssetName NVARCHAR(100),
+    Spec NVARCHAR(100), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Amount DECIMAL(18,2))
+GO
+CREATE TABLE Tb_Eq_Equipment (EquipmentId BIGINT PRIMARY KEY, EquipmentCode NVARCHAR(50), EquipmentName NVARCHAR(100),
+    Sort INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_Eq_EquipmentFilter AS SELECT * FROM Tb_Eq_Equipment
+GO
+CREATE TABLE Tb_Eq_Space (SpaceId NVARCHAR(50) PRIMARY KEY, SpaceName NVARCHAR(100), SpaceAddress NVARCHAR(200), Sort INT, IsDelete INT)
+GO
+CREATE VIEW VIEW_Tb_EQ_Space_Filter AS SELECT * FROM Tb_Eq_Space
+GO
+CREATE TABLE Tb_Cp_Point (PointId NVARCHAR(50) PRIMARY KEY, PointName NVARCHAR(100), Sort INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_Cp_PointList AS SELECT * FROM Tb_Cp_Point
+GO
+
+-- finance: finance management, fee refunds, cost statistics, payment plans, contract charges, offsets
+CREATE TABLE Tb_HSPR_Fees (FeesID BIGINT PRIMARY KEY, CommID INT, CustID BIGINT, RoomID BIGINT, CostName NVARCHAR(50),
+    FeesDueDate DATETIME, DueAmount DECIMAL(18,2), PaidAmount DECIMAL(18,2), WaivAmount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_HSPR_TempFeesDetail (DetailID BIGINT PRIMARY KEY, CommID INT, CostName NVARCHAR(50), BillsDate DATETIME,
+    Direction INT, Amount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_CM_CostExpense (ExpenseID BIGINT PRIMARY KEY, CommId INT, CommName NVARCHAR(100), CostType NVARCHAR(50),
+    ExpenseDate DATETIME, Amount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_CM_PlanCharge (PlanID BIGINT PRIMARY KEY, CommId INT, SortDepCode NVARCHAR(50), ContractNo NVARCHAR(50),
+    ContractName NVARCHAR(100), PlanMonth NVARCHAR(7), PayMonth NVARCHAR(7), ContractMoney DECIMAL(18,2),
+    ContractPayedMoney DECIMAL(18,2), PayMoney DECIMAL(18,2), PayedMoney DECIMAL(18,2), DeclareMoney DECIMAL(18,2),
+    AgreeMoney DECIMAL(18,2), PlanIs INT, IsDelete INT)
+GO
+CREATE VIEW View_Tb_CM_PlanCharge_Statistics_Filter AS
+SELECT p.*, c.CommName FROM Tb_CM_PlanCharge p LEFT JOIN Tb_HSPR_Community c ON c.CommID = p.CommId
+GO
+CREATE TABLE Tb_CS_ContractCharge (ChargeID BIGINT PRIMARY KEY, ContractNo NVARCHAR(50), ContractName NVARCHAR(100),
+    CompanyName NVARCHAR(100), CompanyType INT, CastName NVARCHAR(50), SubjectName NVARCHAR(50), ContractBeginDate DATETIME,
+    ContractEndDate DATETIME, ChargeAmount DECIMAL(18,2), PaidAmount DECIMAL(18,2), IsDelete INT)
+GO
+CREATE TABLE Tb_HSPR_OffsetWaivDetail (OffsetID BIGINT PRIMARY KEY, CommID INT, CustID BIGINT, CustName NVARCHAR(100),
+    RoomSign NVARCHAR(50), CostName NVARCHAR(50), OffsetDate DATETIME, OffsetAmount DECIMAL(18,2), WaivAmount DECIMAL(18,2), IsDelete INT)
+GO
+
 -- matstat: Material statistics: in/out statistics by organisation, department and store
--- shared with issue 7: Tb_Club_Receipt / Tb_Club_ReceiptDetail (the lead merges the two definitions)
--- ReceiptType: 1 inbound, 2 outbound; StoreID is the warehouse (WareHouseID)
-CREATE TABLE Tb_Club_Receipt (ReceiptID BIGINT PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME, CommID INT,
-    StoreID INT, OrganCode NVARCHAR(50), DepCode NVARCHAR(50), ReceiptType INT, PurposeCode NVARCHAR(50), IsDelete INT)
+-- Tb_Club_Receipt / Tb_Club_ReceiptDetail are the material sheets' (ReceiptType 1 in, 2 out; StoreID is the warehouse)
+ALTER TABLE Tb_Club_Receipt ADD PurposeCode NVARCHAR(50)
 GO
-CREATE TABLE Tb_Club_ReceiptDetail (ReceiptDetailID BIGINT PRIMARY KEY, ReceiptID BIGINT, MerchCode NVARCHAR(50),
-    MerchName NVARCHAR(100), MerchTypeCode NVARCHAR(50), MerchTypeName NVARCHAR(100), Quantity DECIMAL(18,2),
-    UnitPrice DECIMAL(18,2), Amount DECIMAL(18,2))
+ALTER TABLE Tb_Club_ReceiptDetail ADD MerchTypeCode NVARCHAR(50)
 GO
--- end of the shared block
 CREATE TABLE Tb_System_Organ (OrganCode NVARCHAR(50) PRIMARY KEY, OrganName NVARCHAR(100))
 GO
 CREATE TABLE Tb_System_Depart (DepCode NVARCHAR(50) PRIMARY KEY, DepName NVARCHAR(100))

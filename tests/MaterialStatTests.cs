@@ -34,7 +34,7 @@ namespace ReportSuper.Tests
                 + "(9003, '2025-03-31 16:00:00', 9001, 9001, '9001', '9002', 2, 'P9', 0), (9004, '2025-04-01 00:00:00', 9001, 9001, '9001', '9001', 2, '', 0),"
                 + "(9005, '2025-03-15 00:00:00', 9002, 9002, '9002', '9003', 1, '', 0), (9006, '2025-03-20 00:00:00', 9002, 9002, '9002', '9003', 2, 'P9', 0),"
                 + "(9007, '2025-02-20 00:00:00', 9003, 9002, '900201', '9003', 1, '', 0), (9008, '2025-03-10 00:00:00', 9001, 9001, '9001', '9001', 1, '', 1);"
-                + "INSERT INTO Tb_Club_ReceiptDetail (ReceiptDetailID, ReceiptID, MerchCode, MerchName, MerchTypeCode, MerchTypeName, Quantity, UnitPrice, Amount) VALUES "
+                + "INSERT INTO Tb_Club_ReceiptDetail (ReceiptDetailID, ReceiptID, MerchCode, MerchName, MerchTypeCode, MerchTypeName, Quantity, Price, Amount) VALUES "
                 + "(9001, 9001, 'M9001', '灯泡', 'T91', '五金', 10, 2, 20), (9002, 9002, 'M9001', '灯泡', 'T91', '五金', 5, 2, 10),"
                 + "(9003, 9002, 'M9002', '螺丝', 'T91', '五金', 8, 3, 24), (9004, 9003, 'M9001', '灯泡', 'T91', '五金', 4, 2, 8),"
                 + "(9005, 9004, 'M9001', '灯泡', 'T91', '五金', 3, 2, 6), (9006, 9005, 'M9002', '螺丝', 'T91', '五金', 6, 3, 18),"
