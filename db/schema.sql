@@ -318,3 +318,33 @@ SELECT d.Id, d.OrderId, o.PurchaseNum, o.PurchaseDate, o.WareHouseName, o.Suppli
     d.MaterialName, d.Spec, d.Unit, d.Quantity, d.Price, d.Quantity * d.Price AS Amount
 FROM Tb_Mt_PurchaseOrderDetail d JOIN Tb_Mt_PurchaseOrder o ON o.Id = d.OrderId
 GO
+
+-- matstat: Material statistics: in/out statistics by organisation, department and store
+-- Tb_Club_Receipt / Tb_Club_ReceiptDetail are the material sheets' (ReceiptType 1 in, 2 out; StoreID is the warehouse)
+ALTER TABLE Tb_Club_Receipt ADD PurposeCode NVARCHAR(50)
+GO
+ALTER TABLE Tb_Club_ReceiptDetail ADD MerchTypeCode NVARCHAR(50)
+GO
+CREATE TABLE Tb_System_Organ (OrganCode NVARCHAR(50) PRIMARY KEY, OrganName NVARCHAR(100))
+GO
+CREATE TABLE Tb_System_Depart (DepCode NVARCHAR(50) PRIMARY KEY, DepName NVARCHAR(100))
+GO
+CREATE TABLE Tb_Club_WareHouse (WareHouseID INT PRIMARY KEY, WareHouseName NVARCHAR(100))
+GO
+CREATE VIEW View_Club_ReceiptStat AS
+SELECT r.ReceiptID, r.ReceiptDate, r.ReceiptType, r.CommID, c.CommName, r.OrganCode, o.OrganName, r.DepCode, p.DepName,
+    r.StoreID AS WareHouseID, w.WareHouseName, r.PurposeCode, d.MerchCode, d.MerchName, d.MerchTypeCode, d.MerchTypeName,
+    d.Quantity, d.Amount,
+    CASE r.ReceiptType WHEN 1 THEN d.Quantity WHEN 2 THEN -d.Quantity ELSE 0 END AS SignQuantity,
+    CASE r.ReceiptType WHEN 1 THEN d.Amount WHEN 2 THEN -d.Amount ELSE 0 END AS SignAmount
+FROM Tb_Club_Receipt r JOIN Tb_Club_ReceiptDetail d ON d.ReceiptID = r.ReceiptID
+    LEFT JOIN Tb_HSPR_Community c ON c.CommID = r.CommID LEFT JOIN Tb_System_Organ o ON o.OrganCode = r.OrganCode
+    LEFT JOIN Tb_System_Depart p ON p.DepCode = r.DepCode LEFT JOIN Tb_Club_WareHouse w ON w.WareHouseID = r.StoreID
+WHERE ISNULL(r.IsDelete, 0) = 0
+GO
+CREATE VIEW View_Club_StoreOrgan AS
+SELECT OrganCode, OrganName, WareHouseID, WareHouseName, MerchCode, MerchName, MerchTypeCode, MerchTypeName,
+    SUM(SignQuantity) AS StoreQuantity, SUM(SignAmount) AS StoreAmount
+FROM View_Club_ReceiptStat
+GROUP BY OrganCode, OrganName, WareHouseID, WareHouseName, MerchCode, MerchName, MerchTypeCode, MerchTypeName
+GO

@@ -64,11 +64,13 @@ namespace ReportSuper.Tests
             Assert.Contains("<Amount>50.00</Amount>", Xml);
         }
 
+        private const string Detail = "(ReceiptDetailID, ReceiptID, MerchCode, MerchName, MerchTypeName, Quantity, Price, Amount)";
+
         private static void InsertReceipt(int Id, int Type, string Amount2)
         {
-            Host.Exec("INSERT INTO Tb_Club_Receipt VALUES(" + Id + ",'SN" + Id + "','2026-03-01',1,1,'01','0101'," + Type + ",'',0);"
-                + "INSERT INTO Tb_Club_ReceiptDetail VALUES(" + (Id + 1) + "," + Id + ",'M1','螺丝','五金',10,1.5,15);"
-                + "INSERT INTO Tb_Club_ReceiptDetail VALUES(" + (Id + 2) + "," + Id + ",'M2','灯管','电料',4,12.5," + Amount2 + ");");
+            Host.Exec("INSERT INTO Tb_Club_Receipt (ReceiptID, ReceiptSign, ReceiptDate, CommID, StoreID, OrganCode, DepCode, ReceiptType, SupplierName, IsDelete) VALUES(" + Id + ",'SN" + Id + "','2026-03-01',1,1,'01','0101'," + Type + ",'',0);"
+                + "INSERT INTO Tb_Club_ReceiptDetail " + Detail + " VALUES(" + (Id + 1) + "," + Id + ",'M1','螺丝','五金',10,1.5,15);"
+                + "INSERT INTO Tb_Club_ReceiptDetail " + Detail + " VALUES(" + (Id + 2) + "," + Id + ",'M2','灯管','电料',4,12.5," + Amount2 + ");");
         }
 
         [Fact]
