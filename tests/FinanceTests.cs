@@ -102,6 +102,18 @@ namespace ReportSuper.Tests
         }
 
         [Fact]
+        public void FeesRefundCollectIsTheLoginUsersRowsUnderTheirCommunitysName()
+        {
+            Host.Exec("INSERT INTO Tb_HSPR_Community VALUES(12604,'丙项目',1000);"
+                + "INSERT INTO Tb_HSPR_RefundCollectReport VALUES(12701,12604,'fin12701','2026-06-01','2026-06-30','物业费',300);"
+                + "INSERT INTO Tb_HSPR_RefundCollectReport VALUES(12702,12604,'fin12702','2026-06-01','2026-06-30','物业费',200);");
+            string query = "ReportName=FeesRefundCollectReport&LoginCommID=12604&UserCode=fin12701" + Attr("<CommID>12604</CommID>");
+            Assert.Equal(300m, Dec(Rows(query).Single(), "Amount"));
+            var param = Rows(query, "_grparam").Single();
+            Assert.Equal(new[] { "丙项目", "2026-06-01", "2026-06-30" }, new[] { "CommName", "BeginDate", "EndDate" }.Select(c => param[c]));
+        }
+
+        [Fact]
         public void OffsetListTakesTheCallersFilter()
         {
             Host.Exec("INSERT INTO Tb_HSPR_OffsetWaivDetail VALUES(12501,12603,1,'张三','1-101','物业费','2026-05-01',120,0,0);"
