@@ -39,7 +39,6 @@ namespace ELBELIA.Model { }
 namespace ELBELIA.WF.BLL { }
 namespace ELBELIA.Web.UserControl.Gen { }
 namespace Exc { }
-namespace HM.BLL.Eq { }
 namespace HM.BLL.Mt { }
 namespace HM.BLL.PM { }
 namespace HM.DBUtility { }
@@ -53,10 +52,4 @@ namespace Model { }
 namespace Model.Charges { }
 namespace Model.ViewModel { }
 namespace TypeRule { }
-namespace DBComTables.Charges { }
-namespace DBComTables.HSPR { }
-namespace DBComTables.Club { }
-namespace DBComTables.OAPublicWork { }
 namespace DBComTables.Users { }
-namespace ELBELIA.BLL.Mt { }
-namespace ELBELIA.Model.Mt { }
