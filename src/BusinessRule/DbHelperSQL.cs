@@ -49,8 +49,30 @@ namespace BusinessRule
                 cmd.Parameters.AddRange(Parms);
                 DataSet ds = new DataSet();
                 new SqlDataAdapter(cmd).Fill(ds);
-                return ds.Tables.Count > 0 ? ds.Tables[0].Copy() : new DataTable();
+                return FirstTable(ds);
             }
+        }
+
+        /// <summary>
+        /// 查询，返回第一个结果表
+        /// </summary>
+        public static DataTable QueryTable(string ConnStr, string SQLString, params SqlParameter[] Parms)
+        {
+            return FirstTable(Query(ConnStr, SQLString, Parms));
+        }
+
+        /// <summary>
+        /// 第一个结果表，取出后不属于任何 DataSet，调用方可以把它加入自己的 DataSet
+        /// </summary>
+        private static DataTable FirstTable(DataSet ds)
+        {
+            if (ds.Tables.Count == 0)
+            {
+                return new DataTable();
+            }
+            DataTable dt = ds.Tables[0];
+            ds.Tables.Remove(dt);
+            return dt;
         }
 
         /// <summary>
@@ -58,11 +80,7 @@ namespace BusinessRule
         /// </summary>
         public static DataTable Filter(string ConnStr, string TableName, string SQLEx)
         {
-            //取出的表不属于任何 DataSet，调用方可以把它加入自己的 DataSet
-            DataSet ds = Query(ConnStr, "SELECT * FROM " + TableName + " WHERE 1 = 1 " + (SQLEx ?? ""));
-            DataTable dt = ds.Tables[0];
-            ds.Tables.Remove(dt);
-            return dt;
+            return QueryTable(ConnStr, "SELECT * FROM " + TableName + " WHERE 1 = 1 " + (SQLEx ?? ""));
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace BusinessRule
                 + " FROM View_System_UseRep WHERE CommID = @CommID AND RepType = @RepType AND IsDelete = 0"
                 + " UNION ALL SELECT RepEtCell, CommandData, CellData, ColData, '', '', '', 1"
                 + " FROM Tb_System_Report WHERE RepType = @RepType AND IsPublic = 1 ORDER BY IsPublic";
-            return DbHelperSQL.Query(ConnStr, sql, new SqlParameter("@CommID", CommID), new SqlParameter("@RepType", RepType ?? "")).Tables[0];
+            return DbHelperSQL.QueryTable(ConnStr, sql, new SqlParameter("@CommID", CommID), new SqlParameter("@RepType", RepType ?? ""));
         }
 
         public DataTable System_UseRep_Base_Filter(ref DBComTables.Sys.TbSystemUseRep Table)

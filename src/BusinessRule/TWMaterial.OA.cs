@@ -13,11 +13,11 @@ namespace BusinessRule
         /// </summary>
         public DataTable Club_AskForReceipt_GetOaMaterial(string Sign, string Type)
         {
-            return DbHelperSQL.Query(ConnStr, "SELECT d.MerchName, d.Standard, d.MerchUnitName, d.Price, SUM(d.Quantity) AS Quantity,"
+            return DbHelperSQL.QueryTable(ConnStr, "SELECT d.MerchName, d.Standard, d.MerchUnitName, d.Price, SUM(d.Quantity) AS Quantity,"
                 + " SUM(d.Price * d.Quantity) AS Amount FROM Tb_Club_AskForReceiptDetail d JOIN Tb_Club_AskForReceipt a ON a.ReceiptSign = d.ReceiptSign"
                 + " WHERE (CASE WHEN @Type = '1' THEN a.PurchaseOrderNum ELSE a.ReceiptSign END) = @Sign"
                 + " GROUP BY d.MerchName, d.Standard, d.MerchUnitName, d.Price ORDER BY d.MerchName",
-                new SqlParameter("@Sign", Sign ?? ""), new SqlParameter("@Type", Type ?? "")).Tables[0].Copy();
+                new SqlParameter("@Sign", Sign ?? ""), new SqlParameter("@Type", Type ?? ""));
         }
     }
 }

@@ -132,11 +132,8 @@ namespace BusinessRule
                 + Sum("ReceiptDate >= @StartDate AND ReceiptType = 1", "", "In") + Sum("ReceiptDate >= @StartDate AND ReceiptType = 2", "", "Out")
                 + Sum("1 = 1", "Sign", "End") + " FROM View_Club_ReceiptStat WHERE ReceiptDate < @EndDate" + SQLEx + " GROUP BY " + GroupBy
                 + (IsInOut == 1 ? " HAVING SUM(CASE WHEN ReceiptDate >= @StartDate THEN 1 ELSE 0 END) > 0" : "") + " ORDER BY " + GroupBy;
-            DataSet ds = DbHelperSQL.Query(ConnStr, sql, new SqlParameter("@StartDate", AppGlobal.StrToDate(StartDate)),
+            return DbHelperSQL.QueryTable(ConnStr, sql, new SqlParameter("@StartDate", AppGlobal.StrToDate(StartDate)),
                 new SqlParameter("@EndDate", end.Year == 1900 ? new DateTime(9999, 12, 31) : end.AddDays(1)));
-            DataTable dt = ds.Tables[0];
-            ds.Tables.Remove(dt);
-            return dt;
         }
 
         private static string Sum(string When, string Sign, string Name)

@@ -36,11 +36,11 @@ namespace BusinessRule
         /// </summary>
         public DataTable Reimbursement_Stat1(string StartDate, string EndDate, string OrganName)
         {
-            return DbHelperSQL.Query(ConnStr, "SELECT * FROM View_OAPublicWork_Reimbursement_Filter WHERE ReimbursementDate >= @StartDate"
+            return DbHelperSQL.QueryTable(ConnStr, "SELECT * FROM View_OAPublicWork_Reimbursement_Filter WHERE ReimbursementDate >= @StartDate"
                 + " AND ReimbursementDate < @EndDate AND (@OrganName = '' OR OrganName = @OrganName) ORDER BY ReimbursementDate, InfoId",
                 new SqlParameter("@StartDate", Convert.ToDateTime(StartDate).ToString("yyyy-MM-dd")),
                 new SqlParameter("@EndDate", Convert.ToDateTime(EndDate).AddDays(1).ToString("yyyy-MM-dd")),
-                new SqlParameter("@OrganName", OrganName ?? "")).Tables[0].Copy();
+                new SqlParameter("@OrganName", OrganName ?? ""));
         }
     }
 }

@@ -20,9 +20,9 @@ namespace BusinessRule
         /// </summary>
         public DataTable OAWorkFlow_GetWorkFlowNodeRecord_Filter(int InstanceId, string InstanceTypeCode)
         {
-            return DbHelperSQL.Query(ConnStr, "SELECT * FROM Tb_OAWorkFlow_WorkFlowNodeRecord WHERE InstanceId = @InstanceId"
+            return DbHelperSQL.QueryTable(ConnStr, "SELECT * FROM Tb_OAWorkFlow_WorkFlowNodeRecord WHERE InstanceId = @InstanceId"
                 + " AND InstanceTypeCode = @InstanceTypeCode ORDER BY WorkDate",
-                new SqlParameter("@InstanceId", InstanceId), new SqlParameter("@InstanceTypeCode", InstanceTypeCode ?? "")).Tables[0].Copy();
+                new SqlParameter("@InstanceId", InstanceId), new SqlParameter("@InstanceTypeCode", InstanceTypeCode ?? ""));
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Libraries
                 sql.Append(" AND PurchaseDate < @EndDate");
                 parms.Add(new SqlParameter("@EndDate", global::Common.AppGlobal.StrToDate(dr["PurchaseEndDate"].ToString()).AddDays(1).ToString("yyyy-MM-dd")));
             }
-            return DbHelperSQL.Query(DbHelperSQL.ConnectionString, sql + Tail, parms.ToArray()).Tables[0];
+            return DbHelperSQL.QueryTable(DbHelperSQL.ConnectionString, sql + Tail, parms.ToArray());
         }
     }
 }
