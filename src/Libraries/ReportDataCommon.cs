@@ -27,6 +27,14 @@ namespace Libraries
             return null;
         }
 
+        /// <summary>
+        /// 查看报表类：ReportName_登录企业，否则 ReportName_1000
+        /// </summary>
+        public GridReport FindGridReport()
+        {
+            return FindReport<GridReport>(Request["ReportName"] + "_" + Session["LoginCorpID"], Request["ReportName"] + "_1000");
+        }
+
         public void NotFound()
         {
             Response.StatusCode = 404;
@@ -53,25 +61,22 @@ namespace Libraries
             Response.ContentEncoding = Encoding.UTF8;
             DataTable dtPara = new DataTable();
             DataRow dr = dtPara.NewRow();
-            foreach (string key in Request.QueryString.AllKeys)
+            foreach (System.Collections.Specialized.NameValueCollection values in new[] { Request.QueryString, Request.Form })
             {
-                Session[key] = Request.QueryString[key];
-                dtPara.Columns.Add(key);
-                dr[key] = Request.QueryString[key];
-            }
-            foreach (string key in Request.Form.AllKeys)
-            {
-                Session[key] = Request.Form[key];
-                if (!dtPara.Columns.Contains(key))
+                foreach (string key in values.AllKeys)
                 {
-                    dtPara.Columns.Add(key);
+                    Session[key] = values[key];
+                    if (!dtPara.Columns.Contains(key))
+                    {
+                        dtPara.Columns.Add(key);
+                    }
+                    dr[key] = values[key];
                 }
-                dr[key] = Request.Form[key];
             }
             dtPara.Rows.Add(dr);
             string name = Request["ReportName"];
             string corpId = Convert.ToString(Session["LoginCorpID"]);
-            GridReport grid = FindReport<GridReport>(name + "_" + corpId, name + "_1000");
+            GridReport grid = FindGridReport();
             if (grid != null)
             {
                 SetReport(grid);

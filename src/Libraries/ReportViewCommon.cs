@@ -12,8 +12,7 @@ namespace Libraries
         protected override void OnLoad(EventArgs e)
         {
             Response.ContentEncoding = Encoding.UTF8;
-            string name = Request["ReportName"];
-            GridReport grid = FindReport<GridReport>(name + "_" + Session["LoginCorpID"], name + "_1000");
+            GridReport grid = FindGridReport();
             if (grid == null)
             {
                 NotFound();
