@@ -76,19 +76,10 @@ namespace Common
         /// <summary>
         /// 去掉小数末尾的0
         /// </summary>
-        public static string StrTrimZero(string str)
-        {
-            str = (str ?? "").Trim();
-            if (str.IndexOf('.') >= 0)
-            {
-                str = str.TrimEnd('0').TrimEnd('.');
-            }
-            return str;
-        }
-
         public static string StrTrimZero(decimal value)
         {
-            return StrTrimZero(value.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            string str = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return str.IndexOf('.') >= 0 ? str.TrimEnd('0').TrimEnd('.') : str;
         }
 
         /// <summary>
