@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.IO;
 using System.Net;
 using System.Text;
 
@@ -16,13 +17,16 @@ namespace ReportSuper.Tests
 
         public static string ConnStr { get { return Environment.GetEnvironmentVariable("REPORTSUPER_CONNSTR"); } }
 
-        /// <summary>GET a page of the program (path and query after the root), the body as text.</summary>
-        public static string Get(string PathAndQuery)
+        /// <summary>GET a page of the program (path and query after the root), the body as text; with Session's cookies,
+        /// as a browser and its report viewer share them.</summary>
+        public static string Get(string PathAndQuery, CookieContainer Session = null)
         {
-            using (WebClient client = new WebClient())
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url + PathAndQuery);
+            request.CookieContainer = Session;
+            using (WebResponse response = request.GetResponse())
+            using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
             {
-                client.Encoding = Encoding.UTF8;
-                return client.DownloadString(Url + PathAndQuery);
+                return reader.ReadToEnd();
             }
         }
 

@@ -48,6 +48,17 @@ namespace ReportSuper.Tests
         }
 
         [Fact]
+        public void ReimbursementViewerLoadsTheWorkflowStepsAsItsSubreport()
+        {
+            Host.Exec("INSERT INTO Tb_OAPublicWork_Reimbursement VALUES(10051,'会议报销','','张三','工程部','甲公司','2026-03-05');"
+                + Step(10051, 10051, "0001", "u10051", "李四", "同意报销"));
+            string attr = "<Attribute><InfoId>10051</InfoId><InstanceId>10051</InstanceId><InstanceTypeCode>0001</InstanceTypeCode></Attribute>";
+            string view = Host.Get("ReportViewCommon.aspx?ReportName=OAReimbursement&Attribute=" + HttpUtility.UrlEncode(attr));
+            string steps = Regex.Match(view, "SubReportOne.LoadDataFromURL\\(\"/([^\"]+)\"\\)").Groups[1].Value;
+            Assert.Contains("<RecordContent>同意报销</RecordContent>", Host.Get(Regex.Unescape(steps)));
+        }
+
+        [Fact]
         public void BuyPlanCheckGivesStepsOrStoredLinesAndTheApplicant()
         {
             Host.Exec("INSERT INTO Tb_OAPublicWork_BuyPlanCheck VALUES(10101,'购置打印机','办公用');"

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -32,6 +33,21 @@ namespace ReportSuper.Tests
             Assert.Equal("演示小区 暂收费用收退汇总表", (string)xml.Element("_grparam").Element("ReportTitle"));
             // 没有 1329 的报表类时用 _1000 的
             Assert.Equal(xml.ToString(), XElement.Parse(Host.Get(data + "&LoginCorpID=1329")).ToString());
+        }
+
+        [Fact]
+        public void ViewPageTakesTheCorporationsClassAndHandsTheSessionsValuesToTheDataAddress()
+        {
+            CookieContainer session = new CookieContainer();
+            Assert.Contains("var ReportGrf = \"/grf/Mt_Purchase_1329.grf\";", Host.Get("ReportViewCommon.aspx?ReportName=Purchase&LoginCorpID=1329", session));
+
+            Host.Exec("INSERT INTO Tb_HSPR_Community VALUES(4101, '四千一项目', 1000);"
+                + "INSERT INTO Tb_CM_PlanCharge VALUES(4101, 4101, '01', 'HT-4101', '保洁合同', '2026-01', '2026-02', 100, 40, 30, 20, 10, 5, 0, 0)");
+            string view = Host.Get("ReportViewCommon.aspx?ReportName=PaymentPlanStatistics&PaymentPlanStatistics_Attribute="
+                + Uri.EscapeDataString("<A><CommId>4101</CommId><ContractNo1>1</ContractNo1></A>"), session);
+            string data = Regex.Match(view, "var ReportDataPage = \"/(ReportDataCommon.aspx[^\"]*)\"").Groups[1].Value;
+            Assert.Equal(new[] { "四千一项目", "四千一项目_小计", "总计" },
+                XElement.Parse(Host.Get(data, session)).Elements("row").Select(r => (string)r.Element("CommName")));
         }
 
         [Fact]

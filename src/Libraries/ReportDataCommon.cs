@@ -50,15 +50,18 @@ namespace Libraries
             Report.ReportName = Request["ReportName"];
             Report.Attribute = Request["Attribute"] ?? "";
             Report.SubReportEvent = Request["SubReportEvent"] ?? "";
-            Report.Data = Report.ReportDataUrl + Report.ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(Report.ReportName)
-                + "&Attribute=" + HttpUtility.UrlEncode(Report.Attribute);
+            string query = "ReportName=" + HttpUtility.UrlEncode(Report.ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Report.Attribute);
+            Report.Data = Report.ReportDataUrl + Report.ReportDataPage + "?" + query;
             Report.Data_1 = Report.Data;
+            //子报表(审批步骤)：数据页 SubReportEvent=1
+            Report.Data_2 = Report.ReportDataUrl + Report.ReportDataPage + "?SubReportEvent=1&" + query;
         }
 
-        protected override void OnLoad(EventArgs e)
+        /// <summary>
+        /// 请求的查询与表单参数各以其名存入 Session，并作为一行参数表返回
+        /// </summary>
+        public DataTable StoreRequest()
         {
-            base.OnLoad(e);
-            Response.ContentEncoding = Encoding.UTF8;
             DataTable dtPara = new DataTable();
             DataRow dr = dtPara.NewRow();
             foreach (System.Collections.Specialized.NameValueCollection values in new[] { Request.QueryString, Request.Form })
@@ -74,6 +77,14 @@ namespace Libraries
                 }
             }
             dtPara.Rows.Add(dr);
+            return dtPara;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Response.ContentEncoding = Encoding.UTF8;
+            DataTable dtPara = StoreRequest();
             string name = Request["ReportName"];
             string corpId = Convert.ToString(Session["LoginCorpID"]);
             GridReport grid = FindGridReport();

@@ -12,6 +12,7 @@ namespace Libraries
         protected override void OnLoad(EventArgs e)
         {
             Response.ContentEncoding = Encoding.UTF8;
+            StoreRequest();
             GridReport grid = FindGridReport();
             if (grid == null)
             {
