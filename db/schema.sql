@@ -213,7 +213,7 @@ CREATE TABLE Tb_HSPR_IncidentAccept (IncidentID BIGINT PRIMARY KEY, CommID INT, 
     DealMan NVARCHAR(50), DepName NVARCHAR(50), MainEndDate DATETIME, PrintTime DATETIME)
 GO
 CREATE VIEW View_HSPR_IncidentAccept_Filter AS
-SELECT a.*, t.TypeName, t.BigTypeName, r.RegionalName, r.RegionalPlace
+SELECT a.*, t.TypeName, t.BigTypeName, r.RegionalName, r.RegionalPlace, '' AS Rowdata, '' AS CommandData
 FROM Tb_HSPR_IncidentAccept a LEFT JOIN Tb_HSPR_IncidentType t ON t.TypeID = a.TypeID
     LEFT JOIN Tb_HSPR_IncidentRegional r ON r.RegionalID = a.RegionalID
 GO

@@ -104,6 +104,12 @@ namespace ReportSuper.Tests
             Assert.Equal(records, Coordination(b));
             Assert.Equal("MergeCells 18,2,25,2", b.SelectSingleNode("/EtCell/COMMANDS[2]/COMMAND").InnerText);
 
+            // the classes that hand PrintRow the incident table itself print sheet B with the head cells they set
+            foreach (string corp in new[] { "1472", "1757", "1818", "1829", "1862", "100001", "100008" })
+            {
+                Cells(Sheet(Print(corp, 5001)), "4,2=五千花园", "4,11=XT-5001", "6,4=A-5001", "6,7=王五千", "8,3=厨房漏水", "11,9=李受理");
+            }
+
             // no records: sheet A with the incident as data row, its dates formatted
             string a = Print("1329", 5002);
             Assert.Contains("et=XieTiaoA.et", a);

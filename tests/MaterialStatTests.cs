@@ -30,15 +30,15 @@ namespace ReportSuper.Tests
                 + "INSERT INTO Tb_System_Depart (DepCode, DepName) VALUES ('9001', '工程部'), ('9002', '保洁部'), ('9003', '客服部');"
                 + "INSERT INTO Tb_Club_WareHouse (WareHouseID, WareHouseName) VALUES (9001, '仓库A'), (9002, '仓库B');"
                 + "INSERT INTO Tb_Club_Receipt (ReceiptID, ReceiptDate, CommID, StoreID, OrganCode, DepCode, ReceiptType, PurposeCode, IsDelete) VALUES "
-                + "(9001, '2025-02-10 00:00:00', 9001, 9001, '9001', '9001', 1, '', 0), (9002, '2025-03-01 00:00:00', 9001, 9001, '9001', '9001', 1, '', 0),"
+                + "(9001, '2025-02-10 00:00:00', 9001, 9001, '9001', '9001', 1, '', 0), (9002, '2025-03-01', 9001, 9001, '9001', '9001', 1, '', 0),"
                 + "(9003, '2025-03-31 16:00:00', 9001, 9001, '9001', '9002', 2, 'P9', 0), (9004, '2025-04-01 00:00:00', 9001, 9001, '9001', '9001', 2, '', 0),"
                 + "(9005, '2025-03-15 00:00:00', 9002, 9002, '9002', '9003', 1, '', 0), (9006, '2025-03-20 00:00:00', 9002, 9002, '9002', '9003', 2, 'P9', 0),"
                 + "(9007, '2025-02-20 00:00:00', 9003, 9002, '900201', '9003', 1, '', 0), (9008, '2025-03-10 00:00:00', 9001, 9001, '9001', '9001', 1, '', 1);"
                 + "INSERT INTO Tb_Club_ReceiptDetail (ReceiptDetailID, ReceiptID, MerchCode, MerchName, MerchTypeCode, MerchTypeName, Quantity, Price, Amount) VALUES "
                 + "(9001, 9001, 'M9001', '灯泡', 'T91', '五金', 10, 2, 20), (9002, 9002, 'M9001', '灯泡', 'T91', '五金', 5, 2, 10),"
                 + "(9003, 9002, 'M9002', '螺丝', 'T91', '五金', 8, 3, 24), (9004, 9003, 'M9001', '灯泡', 'T91', '五金', 4, 2, 8),"
-                + "(9005, 9004, 'M9001', '灯泡', 'T91', '五金', 3, 2, 6), (9006, 9005, 'M9002', '螺丝', 'T91', '五金', 6, 3, 18),"
-                + "(9007, 9006, 'M9002', '螺丝', 'T91', '五金', 2, 3, 6), (9008, 9007, 'M9003', '拖把', 'T92', '清洁', 7, 1, 7),"
+                + "(9005, 9004, 'M9001', '灯泡', 'T91', '五金', 3, 2, 6), (9006, 9005, 'M9002', '螺丝', 'T91', '五金', 6, 6.4, 38.40),"
+                + "(9007, 9006, 'M9002', '螺丝', 'T91', '五金', 2, 6.4, 12.80), (9008, 9007, 'M9003', '拖把', 'T92', '清洁', 7, 1, 7),"
                 + "(9009, 9008, 'M9001', '灯泡', 'T91', '五金', 100, 2, 200)");
         }
 
@@ -63,7 +63,8 @@ namespace ReportSuper.Tests
         private static string Stat(System.Collections.Generic.IEnumerable<Func<string, string>> Rows, string Keys)
         {
             Func<string, string> row = Rows.FirstOrDefault(r => Keys.Split(';').All(k => r(k.Split('=')[0]) == k.Split('=')[1]));
-            Func<string, string> num = c => decimal.Parse(string.IsNullOrEmpty(row(c)) ? "0" : row(c), CultureInfo.InvariantCulture).ToString("0.##");
+            // every digit that the amount has: 38.40 - 12.80 must show 25.6, not a float's 25.599999999999998
+            Func<string, string> num = c => decimal.Parse(string.IsNullOrEmpty(row(c)) ? "0" : row(c), CultureInfo.InvariantCulture).ToString("0.###############");
             return row == null ? null : string.Join(" ", new[] { "Begin", "In", "Out", "End" }.Select(n => num(n + "Quantity") + "/" + num(n + "Amount")));
         }
 
@@ -74,7 +75,7 @@ namespace ReportSuper.Tests
             Assert.Equal(4, rows.Length);
             Assert.Equal("10/20 5/10 4/8 11/22", Stat(rows, "OrganCode=9001;MerchCode=M9001;OrganName=机构A"));
             Assert.Equal("0/0 8/24 0/0 8/24", Stat(rows, "OrganCode=9001;MerchCode=M9002"));
-            Assert.Equal("0/0 6/18 2/6 4/12", Stat(rows, "OrganCode=9002;MerchCode=M9002"));
+            Assert.Equal("0/0 6/38.4 2/12.8 4/25.6", Stat(rows, "OrganCode=9002;MerchCode=M9002"));
             Assert.Equal("7/7 0/0 0/0 7/7", Stat(rows, "OrganCode=900201;MerchCode=M9003"));
         }
 
@@ -112,7 +113,7 @@ namespace ReportSuper.Tests
             {
                 XElement[] rows = Get("StoreStatisticsCommIDs", "<OrganCodes>9002</OrganCodes><CommIDs></CommIDs>" + Fees + "<nIsInOut>0</nIsInOut>", "&LoginCorpID=" + corp);
                 Assert.Equal(2, rows.Length);
-                Assert.Equal("0/0 6/18 2/6 4/12", Stat(rows, "OrganCode=9002;WareHouseName=仓库B;MerchCode=M9002"));
+                Assert.Equal("0/0 6/38.4 2/12.8 4/25.6", Stat(rows, "OrganCode=9002;WareHouseName=仓库B;MerchCode=M9002"));
             }
         }
 
@@ -146,7 +147,7 @@ namespace ReportSuper.Tests
             Assert.Equal("0/0 0/0 4/8 -4/-8", Stat(rows, "DepCode=9002;MerchCode=M9001"));
             rows = Get("物资入出库明细统计表", attr + "<Type>Organ</Type><LoginCommID></LoginCommID><LoginOrganCorp>9002</LoginOrganCorp>");
             Assert.Equal(2, rows.Length);
-            Assert.Equal("0/0 6/18 2/6 4/12", Stat(rows, "DepName=客服部;MerchCode=M9002"));
+            Assert.Equal("0/0 6/38.4 2/12.8 4/25.6", Stat(rows, "DepName=客服部;MerchCode=M9002"));
         }
 
         [Fact]
@@ -170,7 +171,7 @@ namespace ReportSuper.Tests
         {
             TWMaterial rule = new TWMaterial(Host.ConnStr);
             Assert.Equal("15/30 0/0 0/0 15/30", Stat(rule.Club_StoreStat2("", "", "2025-03-02", "2025-03-30", "9001"), "MerchCode=M9001"));
-            Assert.Equal("10/20 5/10 4/8 11/22", Stat(rule.Club_StoreStat2("", "", "2025-03-01", "2025-03-31 00:00", "9001"), "MerchCode=M9001"));
+            Assert.Equal("10/20 5/10 4/8 11/22", Stat(rule.Club_StoreStat2("", "", "2025-03-01", "2025-03-31 23:59:59", "9001"), "MerchCode=M9001"));
             Assert.Equal("10/20 5/10 7/14 8/16", Stat(rule.Club_StoreStat2("", "", "2025-03-01", "", "9001"), "MerchCode=M9001"));
         }
 

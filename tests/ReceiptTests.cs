@@ -99,13 +99,14 @@ namespace ReportSuper.Tests
         }
 
         [Fact]
-        public void PrepaymentRefundVoucherTakesTheAudit()
+        public void PrepaymentRefundVoucherTakesTheAuditAndEachLinesRoom()
         {
-            Host.Exec("DELETE FROM Tb_HSPR_PreCostsDetail WHERE PrecID = 6004; DELETE FROM Tb_HSPR_PrecRefundAudit WHERE PrecID = 6004;"
+            Host.Exec("DELETE FROM Tb_HSPR_PreCostsDetail WHERE PrecID IN (6004, 6005); DELETE FROM Tb_HSPR_PrecRefundAudit WHERE PrecID = 6004;"
                 + "DELETE FROM Tb_Report_PreReceipt WHERE CommID = 6004;"
                 + "INSERT INTO Tb_HSPR_PreCostsDetail (PrecID, CommID, ReceID, CustName, RoomSign, BillsSign, PrecDate, AccountWay, SourceType,"
                 + " IsDelete, PrecAmount, RefundPrecAmount, RepCostNames, PrecMemo, UserName, PrintTimes, DrawIdentityCard) VALUES"
-                + " (6004, 6004, 6004, '赵六', 'D-604', 'YT6004', '2026-05-01', 8, 0, 0, -150, 150, '', '退余额', '经办人', 1, '6004X');"
+                + " (6004, 6004, 6004, '赵六', 'D-604', 'YT6004', '2026-05-01', 8, 0, 0, -150, 150, '', '退余额', '经办人', 1, '6004X'),"
+                + " (6005, 6004, 6004, '赵六', 'D-605', 'YT6004', '2026-05-01', 8, 0, 0, -50, 50, '', '', '经办人', 1, '6004X');"
                 + "INSERT INTO Tb_HSPR_PrecRefundAudit (PrecID, IsAudit, IsDelete, SubAmount, SubMemo, AuditUserName) VALUES"
                 + " (6004, 1, 0, 150, '客户搬离', '审核员')");
 
@@ -113,7 +114,8 @@ namespace ReportSuper.Tests
             string row = Rowdata("Tb_Report_PreReceipt", 6004);
             Assert.Contains("<dybh1>D-604</dybh1><fymc1>全部费用</fymc1>", row);
             Assert.Contains("<skje1>150.00</skje1><skph1></skph1><tkje1>150.00</tkje1><tkbz1>客户搬离</tkbz1>", row);
-            Assert.Contains("<ytdx>150.00</ytdx><ytxx>150.00</ytxx>", row);
+            Assert.Contains("<dybh2>D-605</dybh2>", row);
+            Assert.Contains("<ytdx>200.00</ytdx><ytxx>200.00</ytxx>", row);
             Assert.Contains("<zjhm>6004X</zjhm><bz>退余额</bz><jbr>经办人</jbr><shr>审核员</shr>", row);
             Assert.Contains("<cs>退款时间:", row);
         }

@@ -133,7 +133,7 @@ namespace BusinessRule
                 + Sum("1 = 1", "Sign", "End") + " FROM View_Club_ReceiptStat WHERE ReceiptDate < @EndDate" + SQLEx + " GROUP BY " + GroupBy
                 + (IsInOut == 1 ? " HAVING SUM(CASE WHEN ReceiptDate >= @StartDate THEN 1 ELSE 0 END) > 0" : "") + " ORDER BY " + GroupBy;
             return DbHelperSQL.QueryTable(ConnStr, sql, new SqlParameter("@StartDate", AppGlobal.StrToDate(StartDate)),
-                new SqlParameter("@EndDate", end.Year == 1900 ? new DateTime(9999, 12, 31) : end.AddDays(1)));
+                new SqlParameter("@EndDate", end.Year == 1900 ? new DateTime(9999, 12, 31) : end.Date.AddDays(1)));
         }
 
         private static string Sum(string When, string Sign, string Name)

@@ -280,6 +280,20 @@ namespace SqlServerStandIn
             ResultSet result = RunCommand(sql, parameters);
             if (result.Columns == null && !counts) result.RowsAffected = -1;
             scope.Results.Add(result);
+            if (t[0].Is("CREATE") && t.Count > 2 && t[1].Is("TABLE"))
+                KeepDatesInOneForm(Parser.LastNamePart(t, t[2].Is("IF") ? 5 : 2, out _));
+        }
+
+        // SQL Server stores the date that a DATETIME column's text names, in whatever form it came (literal or string
+        // parameter): triggers keep such a table's date columns in the one form 'yyyy-MM-dd HH:mm:ss', so that they compare.
+        void KeepDatesInOneForm(string table)
+        {
+            var dates = RunCommand("SELECT name, type FROM pragma_table_info(@table)", new Dictionary<string, object> { ["@table"] = table }).Rows
+                .Where(row => Values.KindOf(row[1] as string)?.Kind == ColumnKind.DateTime).Select(row => "\"" + row[0] + "\"").ToList();
+            if (dates.Count == 0) return;
+            string set = string.Join(", ", dates.Select(c => c + " = SQLSERVER_DATETIME(" + c + ")"));
+            foreach (string change in new[] { "INSERT", "UPDATE" })
+                RunCommand($"CREATE TRIGGER \"{table}_dates_{change}\" AFTER {change} ON \"{table}\" BEGIN UPDATE \"{table}\" SET {set} WHERE rowid = NEW.rowid; END", null);
         }
 
         void Assign(Scope scope, string variable, List<Token> expression)
@@ -721,6 +735,8 @@ namespace SqlServerStandIn
             var fromDeclared = KindOf(declared);
             if (fromDeclared != null) candidates.Add(fromDeclared.Value);
             object first = rows.Select(row => row[i]).FirstOrDefault(v => v != null);
+            if (fromDeclared == null && rows.Any(row => row[i] is double))
+                candidates.Add((ColumnKind.Decimal, 38, DecimalScale(rows, i))); // SQL Server computes on DECIMAL columns exactly: no float noise
             switch (first)
             {
                 case long _:
@@ -747,6 +763,10 @@ namespace SqlServerStandIn
                 return;
             }
         }
+
+        // The scale of a computed column's values as decimals (a double converts to 15 significant digits).
+        static byte DecimalScale(List<object[]> rows, int i) =>
+            (byte)rows.Select(row => row[i] is double d && Math.Abs(d) < 7.9e28 ? (decimal.GetBits((decimal)d)[3] >> 16) & 0xFF : 0).Max();
 
         static bool TryConvert(object value, ColumnKind kind, byte scale, out object result)
         {
@@ -838,6 +858,7 @@ namespace SqlServerStandIn
             c.CreateFunction("RIGHT", (string s, long n) => s?.Substring(s.Length - (int)Math.Clamp(n, 0, s.Length)));
             c.CreateFunction("REPLICATE", (string s, long n) => s == null ? null : string.Concat(Enumerable.Repeat(s, (int)Math.Max(n, 0))));
             c.CreateFunction("NEWID", () => Guid.NewGuid().ToString());
+            c.CreateFunction("SQLSERVER_DATETIME", (object v) => Values.TryParseDate(v, out DateTime d) ? Values.FormatDate(d) : v);
             c.CreateFunction("YEAR", (object d) => Part("year", d));
             c.CreateFunction("MONTH", (object d) => Part("month", d));
             c.CreateFunction("DAY", (object d) => Part("day", d));

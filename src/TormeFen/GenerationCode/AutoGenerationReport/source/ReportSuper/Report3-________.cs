@@ -120,7 +120,7 @@ namespace ReportSuper
                     string strFeesEndDate = "";
 
                     strTag = "dybh" + num.ToString();
-                    sbRowData.Append("<" + strTag + ">" + dt.Rows[0]["RoomSign"].ToString() + "</" + strTag + ">");
+                    sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["RoomSign"].ToString() + "</" + strTag + ">");
 
                     strTag = "fymc" + num.ToString();
 
