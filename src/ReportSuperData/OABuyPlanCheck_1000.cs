@@ -182,8 +182,8 @@ namespace ReportSuper
 
         public override void PrintReport(Page DataPage)
         {
-            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?SubReportEvent=1&ReportName=" + this.ReportName
-                                      + "&Attribute=" + this.Attribute;
+            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?SubReportEvent=1&ReportName=" + HttpUtility.UrlEncode(this.ReportName)
+                                      + "&Attribute=" + HttpUtility.UrlEncode(this.Attribute);
             string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", strScript);
         }

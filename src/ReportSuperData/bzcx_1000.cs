@@ -204,11 +204,11 @@ namespace ReportSuper
 
         public override void PrintReport(Page DataPage)
         {
-            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + this.ReportName
-                                      + "&Attribute=" + this.Attribute;
+            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(this.ReportName)
+                                      + "&Attribute=" + HttpUtility.UrlEncode(this.Attribute);
 
-            string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(this.ReportViewUrl + "?ReportName=" + this.ReportName.ToString()
-                                + "&ReportGrf=" + this.ReportGrf + "&ReportDataPage=" + this.ReportDataPage)
+            string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(this.ReportViewUrl + "?ReportName=" + HttpUtility.UrlEncode(this.ReportName.ToString())
+                                + "&ReportGrf=" + HttpUtility.UrlEncode(this.ReportGrf) + "&ReportDataPage=" + HttpUtility.UrlEncode(this.ReportDataPage))
                              + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "RegisterStartupScript", strScript);
         }

@@ -161,7 +161,7 @@ namespace ReportSuper
 
         public override void PrintScript(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
 
             StringBuilder ReportScript = new StringBuilder();
             ReportScript.Append("<script language=\"javascript\">\r\n");
@@ -190,8 +190,8 @@ namespace ReportSuper
 
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
-            string ReportScript = "<script language=\"javascript\" >" + "window.open('" + this.ReportDataPage + "');" + "</script>";
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
+            string ReportScript = "<script language=\"javascript\" >" + "window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');" + "</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", ReportScript);
         }
 

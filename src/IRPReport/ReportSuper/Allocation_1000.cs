@@ -217,8 +217,8 @@ namespace ReportSuper
         public override void PrintReport(Page DataPage)
         {
             //最终传到数据页面的URL地址
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
-            string script = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
+            string script = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", script);
         }
 

@@ -209,9 +209,9 @@ namespace ReportSuper
         /// </summary>
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + this.ReportName 
-                + "&Attribute=" + this.Attribute;
-            string strScript = "<script language=\"javascript\" >window.open('" + this.ReportDataPage + "');</script>";
+            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(this.ReportName) 
+                + "&Attribute=" + HttpUtility.UrlEncode(this.Attribute);
+            string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(),"PrintGridReport", strScript);
         }
         public string GetToZHString(decimal value)

@@ -203,9 +203,9 @@ namespace ReportSuper
         /// </summary>
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + this.ReportName 
-                + "&Attribute=" + this.Attribute;
-            string strScript = "<script language=\"javascript\" >window.open('" + this.ReportViewUrl + "?ReportName="+this.ReportName.ToString()+"&ReportGrf="+this.ReportGrf+"&ReportDataPage="+this.ReportDataPage+"');</script>";
+            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(this.ReportName) 
+                + "&Attribute=" + HttpUtility.UrlEncode(this.Attribute);
+            string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(this.ReportViewUrl + "?ReportName="+HttpUtility.UrlEncode(this.ReportName.ToString())+"&ReportGrf="+HttpUtility.UrlEncode(this.ReportGrf)+"&ReportDataPage="+HttpUtility.UrlEncode(this.ReportDataPage))+"');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(),"PrintGridReport", strScript);
         }
         public string GetToZHString(decimal value)

@@ -167,7 +167,7 @@ namespace ReportSuper
         /// </summary>
         public override void PrintScript(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
             string str = ReportDataPage.ToString();
             System.Text.StringBuilder sber = new System.Text.StringBuilder();
             sber.Append("<script language=\"javascript\">\r\n");
@@ -200,10 +200,10 @@ namespace ReportSuper
         /// </summary>
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
             string strScript = "";
 
-            strScript = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            strScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
 
 
             //在打印页上添加打印脚本

@@ -89,9 +89,9 @@ namespace ReportSuper
         /// </summary>
         public override void PrintReport(Page DataPage)
         {
-            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + this.ReportName + "&Attribute=" + this.Attribute;
+            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
 
-            string strScript = "<script language=\"javascript\" >window.open('" + this.ReportDataPage + "');</script>";
+            string strScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", strScript);
         }
 

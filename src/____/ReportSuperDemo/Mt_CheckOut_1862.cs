@@ -122,10 +122,10 @@ namespace ReportSuper
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
             //参数传递
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
 
             //脚本
-            string PrintScript = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            string PrintScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
 
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", PrintScript);
         }

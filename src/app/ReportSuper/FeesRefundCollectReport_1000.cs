@@ -194,8 +194,8 @@ namespace ReportSuper
 
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
-            string scriptStr = "<script language=\"javascript\" >window.open('" + ReportViewUrl + "?ReportName=" + ReportName.ToString() + "&ReportGrf=" + ReportGrf + "&ReportDataPage=" + ReportDataPage + "');</script>";
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
+            string scriptStr = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportViewUrl + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName.ToString()) + "&ReportGrf=" + System.Web.HttpUtility.UrlEncode(ReportGrf) + "&ReportDataPage=" + System.Web.HttpUtility.UrlEncode(ReportDataPage)) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", scriptStr);
         }
 

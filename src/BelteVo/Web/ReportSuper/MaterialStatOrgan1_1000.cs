@@ -248,10 +248,10 @@ namespace ReportSuper
         {
             //临时数据
             this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage
-                + "?ReportName=" + this.ReportName + "&Attribute=" + this.Attribute;
+                + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
             //打开预览
-            string Script = "<script language=\"javascript\" >window.open('" + this.ReportViewUrl + "?ReportName=" + this.ReportName.ToString() + "&ReportGrf=" + this.ReportGrf
-                + "&ReportDataPage=" + this.ReportDataPage + "');</script>";
+            string Script = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportViewUrl + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName.ToString()) + "&ReportGrf=" + System.Web.HttpUtility.UrlEncode(this.ReportGrf)
+                + "&ReportDataPage=" + System.Web.HttpUtility.UrlEncode(this.ReportDataPage)) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", Script);
         }
         /// <summary>

@@ -245,9 +245,9 @@ namespace ReportSuper
         {
             //临时数据
             this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage
-                + "?ReportName=" + this.ReportName + "&Attribute=" + this.Attribute;
+                + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
             //打开预览
-            string Script = "<script language=\"javascript\" >window.open('" + this.ReportDataPage + "');</script>";
+            string Script = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", Script);
         }
         /// <summary>

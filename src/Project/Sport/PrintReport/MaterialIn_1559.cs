@@ -177,8 +177,8 @@ namespace ReportSuper
         /// <param name="DataPage"></param>
         public override void PrintReport(Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
-            string strScript = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
+            string strScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", strScript);
         }
 

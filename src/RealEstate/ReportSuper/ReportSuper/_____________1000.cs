@@ -209,8 +209,8 @@ namespace ReportSuper
 
         public override void PrintReport(Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
-            string PrintScript = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
+            string PrintScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", PrintScript);
         }
 

@@ -265,8 +265,8 @@ namespace ReportSuper
         /// </summary>
         public override void PrintReport(Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
-            string strpackageScript = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
+            string strpackageScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", strpackageScript);
         }
 

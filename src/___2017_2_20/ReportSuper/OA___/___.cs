@@ -85,7 +85,7 @@ namespace ReportSuper
         /// <param name="DataPage"></param>
         public override void PrintScript(Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + Uri.EscapeDataString(ReportName ?? "") + "&Attribute=" + Uri.EscapeDataString(Attribute ?? "");
 			StringBuilder StrScript = new StringBuilder();
 			StrScript.Append("<script language=\"javascript\">\r\n");
 			StrScript.Append("CreatePrintViewer(\"\", \"\");\r\n");

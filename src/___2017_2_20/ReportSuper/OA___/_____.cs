@@ -83,7 +83,7 @@ namespace ReportSuper
         /// <param name="DataPage"></param>
         public override void PrintScript(Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;//报表数据
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + Uri.EscapeDataString(ReportName ?? "") + "&Attribute=" + Uri.EscapeDataString(Attribute ?? "");//报表数据
             StringBuilder StrScript = new StringBuilder();
             StrScript.Append("<script language=\"javascript\">\r\n");
             StrScript.Append("CreatePrintViewer(\"\", \"\");\r\n");//生成
@@ -116,7 +116,7 @@ namespace ReportSuper
         public override void PrintReport(Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + Uri.EscapeDataString(ReportName ?? "") + "&Attribute=" + Uri.EscapeDataString(Attribute ?? "");
-            string url = "<script language=\"javascript\" >window.open('" + ReportViewUrl + "?ReportName=" + Uri.EscapeDataString(ReportName.ToString()) + "&ReportGrf=" + ReportGrf + "&ReportDataPage=" + ReportDataPage + "');</script>";
+            string url = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportViewUrl + "?ReportName=" + Uri.EscapeDataString(ReportName.ToString()) + "&ReportGrf=" + Uri.EscapeDataString(ReportGrf) + "&ReportDataPage=" + Uri.EscapeDataString(ReportDataPage)) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", url);
         }
 

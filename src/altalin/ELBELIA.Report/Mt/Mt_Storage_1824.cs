@@ -200,8 +200,8 @@ namespace ReportSuper
         {
             //生成报表检视Url
             this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage
-                    + "?" + "ReportName=" + this.ReportName
-                    + "&" + "Attribute=" + this.Attribute;
+                    + "?" + "ReportName=" + HttpUtility.UrlEncode(this.ReportName)
+                    + "&" + "Attribute=" + HttpUtility.UrlEncode(this.Attribute);
 
             //执行打开报表检视网页操作
             string PageScript = "<script language=\"javascript\" >"

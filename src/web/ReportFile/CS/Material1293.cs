@@ -236,7 +236,7 @@ namespace ReportSuper
         /// <param name="DataPage">ASPX页面对象</param>
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + this.ReportName + "&Attribute=" + this.Attribute;
+            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
 
             //批量打印
             string str = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";

@@ -194,7 +194,7 @@ namespace ReportSuper
         /// <param name="DataPage">ASPX页面对象</param>
         public override void PrintScript(System.Web.UI.Page DataPage)
         {
-            this.ReportDataPage = ReportDataUrl + this.ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            this.ReportDataPage = ReportDataUrl + this.ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
             StringBuilder sb = new StringBuilder();
             sb.Append("<script language=\"javascript\">\r\n");
             sb.Append("CreatePrintViewer(\"\", \"\");\r\n");
@@ -237,7 +237,7 @@ namespace ReportSuper
         /// <param name="DataPage">ASPX页面对象</param>
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + this.ReportName + "&Attribute=" + this.Attribute;
+            this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
 
             //批量打印
             string str = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";

@@ -220,7 +220,7 @@ namespace ReportSuper
         /// </summary>
         public override void PrintScript(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;//查询数据
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);//查询数据
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
             sb.Append("<script language=\"javascript\">\r\n");
             sb.Append("CreatePrintViewer(\"\", \"\");\r\n");
@@ -252,8 +252,8 @@ namespace ReportSuper
         /// </summary>
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;//查询数据
-            string response = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);//查询数据
+            string response = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", response);
         }
         /// <summary>

@@ -202,9 +202,9 @@ namespace ReportSuper
         //替换报表的打印（prints）
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
             string Script;
-            Script = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            Script = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", Script);
         }
 

@@ -294,9 +294,9 @@ namespace ReportSuper
         public override void PrintReport(Page DataPage)
         {
             //Report报表使用
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + ReportName + "&Attribute=" + Attribute;
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
             //打印表格报表
-            string getvalue = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            string getvalue = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", getvalue);
         }
 
