@@ -57,6 +57,8 @@ namespace ReportSuper.Tests
             Assert.Contains("<PurchaseNum>CG-8001</PurchaseNum>", xml);
             Assert.Matches("<CheckHistoryData>李四 [^<]+ 同意采购\\s*</CheckHistoryData>", xml);
             Assert.Contains("增购物品申请单", Data("Purchase", "<Id>8001</Id><InstanceId>8001</InstanceId>", "&LoginCorpID=1862"));
+            Assert.Contains("<SupplierName>顺达建材</SupplierName>",
+                Data("Purchase", "<Id>8001</Id><InstanceId>8001</InstanceId><SupplierName>顺达建材</SupplierName>", "&LoginCorpID=1862"));
             Assert.DoesNotContain("<row>", Data("Purchase", "<Id>8999</Id><InstanceId>0</InstanceId>"));
         }
 

@@ -225,7 +225,7 @@ namespace ReportSuper
                 dtColumn = new DataColumn();
                 dtColumn.ColumnName = "SupplierName";
                 dtColumn.DataType = System.Type.GetType("System.String");
-                dataTable.Columns.Add(dtColumn);
+                if (!dataTable.Columns.Contains(dtColumn.ColumnName)) dataTable.Columns.Add(dtColumn);
 
 
                 dtColumn = new DataColumn();
@@ -235,7 +235,7 @@ namespace ReportSuper
 
 
                 dataTable.Rows[0]["ReportTitle"] = dataTable.Rows[0]["PurchaseWareHouseName"]?.ToString() + "增购物品申请单";
-                dataTable.Rows[0]["SupplierName"] = dataTable.Rows[0]["SupplierName"];
+                if (dtRe.Columns.Contains("SupplierName")) dataTable.Rows[0]["SupplierName"] = dr["SupplierName"];
 
                 BusinessRule.TWOAWorkFlow tWOAWorkFlow = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString());
                 DataTable dtHis = tWOAWorkFlow.OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(dr["InstanceId"].ToString()), "0015");
