@@ -156,6 +156,11 @@ namespace ReportSuper.Tests
             XElement[] rows = Get("OrganStoreStat", "<TypeCode>T91</TypeCode><MerchName></MerchName><WarehouseID>9001</WarehouseID><MaxCount>8</MaxCount><MinCount></MinCount>");
             Assert.Equal(new[] { "M9001 8.00 16.00", "M9002 8.00 24.00" }, rows.Select(r => r.Element("MerchCode").Value + " "
                 + decimal.Parse(r.Element("StoreQuantity").Value).ToString("0.00") + " " + decimal.Parse(r.Element("StoreAmount").Value).ToString("0.00")));
+            //仓库B: M9002 存 4, M9003 存 7; 最大数量是上限, 最小数量是下限
+            Func<string, string> codes = (count) => string.Join(" ", Get("OrganStoreStat", "<TypeCode></TypeCode><MerchName></MerchName><WarehouseID>9002</WarehouseID>"
+                + count).Select(r => r.Element("MerchCode").Value));
+            Assert.Equal("M9002", codes("<MaxCount>5</MaxCount><MinCount></MinCount>"));
+            Assert.Equal("M9003", codes("<MaxCount></MaxCount><MinCount>5</MinCount>"));
         }
 
         [Fact]

@@ -314,11 +314,11 @@ namespace ReportSuper
 
             if (Param["MaxCount"].ToString() != "")
             {
-                strWhere = strWhere + " And StoreQuantity>= " + AppGlobal.StrToDec(Param["MaxCount"].ToString()).ToString();
+                strWhere = strWhere + " And StoreQuantity<= " + AppGlobal.StrToDec(Param["MaxCount"].ToString()).ToString();
             }
             if (Param["MinCount"].ToString() != "")
             {
-                strWhere = strWhere + " And StoreQuantity<= " + AppGlobal.StrToDec(Param["MinCount"].ToString()).ToString();
+                strWhere = strWhere + " And StoreQuantity>= " + AppGlobal.StrToDec(Param["MinCount"].ToString()).ToString();
             }
             int counts, pageCount;
             dtM = (new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString())).Club_StoreOrgan_CutPage(out counts, out pageCount, strWhere,1,9999);
