@@ -254,6 +254,7 @@ namespace ReportSuper
                         strIdList = strIdList.Substring(1, strIdList.Length - 1);
                         pWhere = pWhere + " AND EquipmentId IN (" + strIdList + ")";
                     }
+                    else pWhere = pWhere + " AND 1 = 0";
 
                     if (strIdList1.Length > 0)
                     {

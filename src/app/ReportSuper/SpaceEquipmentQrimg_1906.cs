@@ -253,6 +253,7 @@ namespace ReportSuper
                         strIdList = strIdList.Substring(1, strIdList.Length - 1);
                         pWhere = pWhere + " AND SpaceId IN (" + strIdList + ")";
                     }
+                    else pWhere = pWhere + " AND 1 = 0";
 
                     if (strIdList1.Length > 0)
                     {

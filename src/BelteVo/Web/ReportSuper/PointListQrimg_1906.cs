@@ -292,6 +292,7 @@ namespace ReportSuper
                         IdList = IdList.Substring(1, IdList.Length - 1);
                         strWherePriceLow = strWherePriceLow + " AND PointId IN (" + IdList + ")";
                     }
+                    else strWherePriceLow = strWherePriceLow + " AND 1 = 0";
                     if (IdListHeight.Length > 0)
                     {
                         IdListHeight = IdListHeight.Substring(1, IdListHeight.Length - 1);
