@@ -217,7 +217,7 @@ namespace ReportSuper
                 Directory.CreateDirectory(@"D:\log");
             }
             string currText = "";
-            string TheFileName = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString() + System.DateTime.Now.Day.ToString();
+            string TheFileName = System.DateTime.Now.Year.ToString() + System.DateTime.Now.Month.ToString("00") + System.DateTime.Now.Day.ToString("00");
             string Path = @"D:\log\" + "ReportSuper_" + TheFileName + ".txt";
             currText = System.DateTime.Now.ToString() + ",是否成功:" + msgs;
             if (!File.Exists(Path))
