@@ -278,7 +278,7 @@ GO
 
 -- purchase: Purchase reports: purchase sheets, purchase plans, purchase orders
 CREATE TABLE Tb_Mt_Purchase (Id NVARCHAR(50) PRIMARY KEY, PurchaseNum NVARCHAR(50), PurchaseDate DATETIME,
-    PurchaseWareHouseName NVARCHAR(100), DepName NVARCHAR(100), UserName NVARCHAR(50), InstanceId INT, Memo NVARCHAR(500))
+    PurchaseWareHouseName NVARCHAR(100), DepName NVARCHAR(100), UserName NVARCHAR(50), InstanceId INT, Memo NVARCHAR(500), SupplierName NVARCHAR(100))
 GO
 CREATE TABLE Tb_Mt_PurchaseDetail (Id NVARCHAR(50) PRIMARY KEY, PurchaseId NVARCHAR(50), MaterialName NVARCHAR(100),
     Spec NVARCHAR(100), Unit NVARCHAR(20), Quantity DECIMAL(18,2), Price DECIMAL(18,2), Memo NVARCHAR(500))

@@ -11,7 +11,7 @@ namespace ReportSuper.Tests
         //采购申请单、采购计划(三行，两行同物资同价)、两家供方的采购订单(8303 在日期段外)、申购单
         static PurchaseTests()
         {
-            Host.Exec("INSERT INTO Tb_Mt_Purchase VALUES('8001','CG-8001','2026-03-02','一号仓','工程部','张三',8001,'');"
+            Host.Exec("INSERT INTO Tb_Mt_Purchase VALUES('8001','CG-8001','2026-03-02','一号仓','工程部','张三',8001,'','顺达建材');"
                 + "INSERT INTO Tb_Mt_PurchaseDetail VALUES('8001','8001','水泥','P.O42.5','袋',2,12.5,'');"
                 + "INSERT INTO Tb_Mt_PurchaseDetail VALUES('8002','8001','沙子','中砂','方',3,4,'');"
                 + "INSERT INTO Tb_OAWorkFlow_WorkFlowNodeRecord VALUES(8001,8001,'0015','部门审核','u8001','李四','2026-03-03','同意采购');"
@@ -56,9 +56,9 @@ namespace ReportSuper.Tests
             Assert.Equal(new[] { 12m, 25m }, Nums(xml, "Amount"));
             Assert.Contains("<PurchaseNum>CG-8001</PurchaseNum>", xml);
             Assert.Matches("<CheckHistoryData>李四 [^<]+ 同意采购\\s*</CheckHistoryData>", xml);
-            Assert.Contains("增购物品申请单", Data("Purchase", "<Id>8001</Id><InstanceId>8001</InstanceId>", "&LoginCorpID=1862"));
-            Assert.Contains("<SupplierName>顺达建材</SupplierName>",
-                Data("Purchase", "<Id>8001</Id><InstanceId>8001</InstanceId><SupplierName>顺达建材</SupplierName>", "&LoginCorpID=1862"));
+            xml = Data("Purchase", "<Id>8001</Id><InstanceId>8001</InstanceId>", "&LoginCorpID=1862");
+            Assert.Contains("增购物品申请单", xml);
+            Assert.Contains("<SupplierName>顺达建材</SupplierName>", xml);
             Assert.DoesNotContain("<row>", Data("Purchase", "<Id>8999</Id><InstanceId>0</InstanceId>"));
         }
 

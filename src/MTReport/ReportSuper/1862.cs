@@ -235,7 +235,7 @@ namespace ReportSuper
 
 
                 dataTable.Rows[0]["ReportTitle"] = dataTable.Rows[0]["PurchaseWareHouseName"]?.ToString() + "增购物品申请单";
-                if (dtRe.Columns.Contains("SupplierName")) dataTable.Rows[0]["SupplierName"] = dr["SupplierName"];
+                dataTable.Rows[0]["SupplierName"] = dataTable.Rows[0]["SupplierName"];
 
                 BusinessRule.TWOAWorkFlow tWOAWorkFlow = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString());
                 DataTable dtHis = tWOAWorkFlow.OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(dr["InstanceId"].ToString()), "0015");
