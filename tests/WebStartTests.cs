@@ -51,6 +51,18 @@ namespace ReportSuper.Tests
         }
 
         [Fact]
+        public void ARequestsConnectionStringLeavesTheQueriesOnTheConfiguredDatabase()
+        {
+            Host.Exec("INSERT INTO Tb_HSPR_RefundCollectReport VALUES(4201,4200,'u4201','2026-03-01','2026-03-31','基本工资',4200)");
+            var idle = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            idle.Start();
+            idle.Stop();
+            string elsewhere = "Data Source=127.0.0.1," + ((IPEndPoint)idle.LocalEndpoint).Port + ";Initial Catalog=ReportSuper;User ID=sa;Password=sa;Connect Timeout=3";
+            Assert.Matches("<Amount>4200(.00)?</Amount>", Host.Get("ReportDataCommon.aspx?ReportName=SalaryDataReport&LoginCommID=4200&UserCode=u4201&Attribute="
+                + Uri.EscapeDataString("<Attribute><CommName>四千二</CommName></Attribute>") + "&LoginSQLConnStr=" + Uri.EscapeDataString(elsewhere)));
+        }
+
+        [Fact]
         public void EveryDefaultGridReportLeadsBackToItsOwnData()
         {
             foreach (Type type in typeof(GridReport).Assembly.GetTypes())

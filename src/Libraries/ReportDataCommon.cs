@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using System.Text;
 using System.Web;
 using ReportSuper;
@@ -58,7 +59,7 @@ namespace Libraries
         }
 
         /// <summary>
-        /// 请求的查询与表单参数各以其名存入 Session，并作为一行参数表返回
+        /// 请求的查询与表单参数各以其名存入 Session(连接串除外)，并作为一行参数表返回
         /// </summary>
         public DataTable StoreRequest()
         {
@@ -68,7 +69,11 @@ namespace Libraries
             {
                 foreach (string key in values.AllKeys)
                 {
-                    Session[key] = values[key];
+                    //数据库连接串只取自 web.config(会话开始时设定)，请求中的同名参数不改它
+                    if (!new[] { "LoginSQLConnStr", "LoginSQLBsConnStr" }.Contains(key, StringComparer.InvariantCultureIgnoreCase))
+                    {
+                        Session[key] = values[key];
+                    }
                     if (!dtPara.Columns.Contains(key))
                     {
                         dtPara.Columns.Add(key);
