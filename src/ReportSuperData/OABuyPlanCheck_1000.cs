@@ -212,7 +212,7 @@ namespace ReportSuper
                 {
                     DataTable dtMaterial = new BusinessRule.TWMaterial((string)DataPage.Session["LoginSQLConnStr"])
                       .Club_AskForReceipt_GetOaMaterial(Dr_One["ReceiptSign"].ToString(), "2");
-                    dt_Active = (DataTable)DataPage.Session["Tb_OAPublicWork_TbOAPublicWork_BuyPlanCheckDetailAmount"];
+                    dt_Active = ((DataTable)DataPage.Session["Tb_OAPublicWork_TbOAPublicWork_BuyPlanCheckDetailAmount"]).Copy();
 
                     int num = 1;
                     foreach (DataRow dr in dtMaterial.Rows)

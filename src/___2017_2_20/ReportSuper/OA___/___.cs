@@ -150,7 +150,7 @@ namespace ReportSuper
 			}
 			else
 			{
-				ClubCode = (DataTable)DataPage.Session["Tb_OAPublicWork_TbOAPublicWorkReimbursementDetail"];
+				ClubCode = ((DataTable)DataPage.Session["Tb_OAPublicWork_TbOAPublicWorkReimbursementDetail"]).Copy();
 			}
             //============================数据
 			TbOAPublicWorkReimbursement TablesAssetEntity = new TbOAPublicWorkReimbursement();
