@@ -50,7 +50,7 @@ namespace ReportSuper.Tests
         }
 
         [Fact]
-        public void RewardsAndPunishmentsArePivotedByDepartmentAndKindWithTotals()
+        public void RewardsAndPunishmentsOfTheChosenCommunityAndPeriodArePivotedByDepartmentAndKindWithTotals()
         {
             Host.Exec("INSERT INTO Tb_Personnel_RewardPunishment VALUES(11201,'P11001',11200,'工程部','嘉奖',1,100,'2026-03-02');"
                 + "INSERT INTO Tb_Personnel_RewardPunishment VALUES(11202,'P11002',11200,'工程部','嘉奖',1,50,'2026-03-03');"
@@ -62,6 +62,14 @@ namespace ReportSuper.Tests
             Assert.Matches("<row><部门名称>财务部</部门名称><奖惩类别1>0</奖惩类别1><奖惩人次1>0</奖惩人次1>", xml);
             Assert.Matches("<row><部门名称>合计</部门名称>.*<奖惩人次2>2</奖惩人次2><奖惩金额2>50(.00)?</奖惩金额2><奖励人次小计>2</奖励人次小计>"
                 + "<奖励金额小计>150(.00)?</奖励金额小计><处罚人次小计>2</处罚人次小计>", xml);
+
+            // 选了管理处与期间：只统计其中的，表头是所选期间
+            Host.Exec("INSERT INTO Tb_Personnel_RewardPunishment VALUES(11205,'P11004',11209,'工程部','嘉奖',1,70,'2026-03-03');");
+            xml = Data("RewardPunishmentStatistics", "<Attribute><CommName>一号小区</CommName><CommID>11200</CommID><BeginDate>2026-03-03</BeginDate><EndDate>2026-03-04</EndDate></Attribute>");
+            Assert.Matches("<row><部门名称>工程部</部门名称><奖惩类别1>嘉奖</奖惩类别1><奖惩人次1>1</奖惩人次1><奖惩金额1>50(.00)?</奖惩金额1>"
+                + "<奖惩类别2>警告</奖惩类别2><奖惩人次2>1</奖惩人次2>", xml);
+            Assert.DoesNotContain("财务部", xml);
+            Assert.Contains("<_grparam><CommName>一号小区</CommName><BeginDate>2026-03-03</BeginDate><EndDate>2026-03-04</EndDate></_grparam>", xml);
         }
     }
 }

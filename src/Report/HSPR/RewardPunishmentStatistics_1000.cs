@@ -238,16 +238,16 @@ namespace ReportSuper
             DataSet dsReport = new DataSet();
             DataTable dtCond = new DataTable();
 
-            string strComm = "";
-            string beginDate = "1900/01/01";
-            string endDate = "2100/01/01";
-            //查询区条件
-            dtCond = RewardPunishmentStatistics(strComm,beginDate,endDate, DataPage.Session["LoginSQLConnStr"].ToString());
+            string strComm = tblAttribute.Columns.Contains("CommID") ? drAttribute["CommID"].ToString() : "";
+            string beginDate = tblAttribute.Columns.Contains("BeginDate") ? drAttribute["BeginDate"].ToString() : "";
+            string endDate = tblAttribute.Columns.Contains("EndDate") ? drAttribute["EndDate"].ToString() : "";
+            //查询区条件(未选管理处取全部，未选期间不限)
+            dtCond = RewardPunishmentStatistics(strComm, beginDate == "" ? "1900/01/01" : beginDate, endDate == "" ? "2100/01/01" : endDate, DataPage.Session["LoginSQLConnStr"].ToString());
 
             string comm = DataPage.Session["LoginCommID"].ToString();
             string user = DataPage.Session["UserCode"].ToString();
-            string beginDatetime = "";
-            string endDatetime = "";
+            string beginDatetime = beginDate;
+            string endDatetime = endDate;
 
             if (dtCond.Rows.Count > 0)
             { 
