@@ -225,8 +225,8 @@ namespace ReportSuper
                 {
                     ReturnStr = ReturnStr + k1["RecordUserName"].ToString() +" "+ k1["WorkDate"].ToString() + " " + k1["RecordContent"].ToString() + "\n";
                 }
-                if (ReturnStr == "") { ReturnStr = "尚没有审批信息"; }
-                TotolTable.Rows[0]["TechnologicalProcessMsg"] = ReturnStr;
+                if (ReturnStr == "") { ReturnStr = "尚没有审批信息\n"; }
+                TotolTable.Rows[0]["TechnologicalProcessMsg"] += ReturnStr;
             }
             TechnologicalProcessMsgTable.Tables.Add(TotolTable.Copy());
 
