@@ -70,6 +70,11 @@ namespace ReportSuper.Tests
                 + "<奖惩类别2>警告</奖惩类别2><奖惩人次2>1</奖惩人次2>", xml);
             Assert.DoesNotContain("财务部", xml);
             Assert.Contains("<_grparam><CommName>一号小区</CommName><BeginDate>2026-03-03</BeginDate><EndDate>2026-03-04</EndDate></_grparam>", xml);
+
+            // 部门名带撇号
+            Host.Exec("INSERT INTO Tb_Personnel_RewardPunishment VALUES(11206,'P11005',11210,'Tom''s 组','嘉奖',1,60,'2026-03-03');");
+            xml = Data("RewardPunishmentStatistics", "<Attribute><CommName>二号小区</CommName><CommID>11210</CommID></Attribute>");
+            Assert.Matches("<row><部门名称>Tom's 组</部门名称><奖惩类别1>嘉奖</奖惩类别1><奖惩人次1>1</奖惩人次1><奖惩金额1>60(.00)?</奖惩金额1>", xml);
         }
     }
 }

@@ -352,7 +352,7 @@ namespace ReportSuper
                 foreach (DataRow drKind2 in dtKind.Rows)
                 { 
                     i++;
-                    DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"]?.ToString() + "' and DictionaryName='" + drKind2["DictionaryName"]?.ToString() + "'");
+                    DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"]?.ToString().Replace("'", "''") + "' and DictionaryName='" + drKind2["DictionaryName"]?.ToString().Replace("'", "''") + "'");
                     if (DRs.Length > 0)
                     {                        
                         drRptNew["奖惩类别" + i.ToString()] = drKind2["DictionaryName"];
@@ -360,7 +360,7 @@ namespace ReportSuper
                         drRptNew["奖惩金额" + i.ToString()] = DRs[0]["ToBaseValue"];
                     }
                 }
-                DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"].ToString() + "'");
+                DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"].ToString().Replace("'", "''") + "'");
                 if (DRs.Length > 0)
                 {
                     drRptNew["奖励人次小计"] = DRs[0]["AddMan"];
@@ -380,9 +380,9 @@ namespace ReportSuper
             foreach (DataRow row in dtKind.Rows)
             {
                 j++;
-                DataRow[] DRs = _outDataSource.Select("DictionaryName='" + row["DictionaryName"]?.ToString() + "'");  
-                toalMan = System.Convert.ToInt32(dtReport.Compute("sum(奖惩人次"+ j.ToString()+")", "奖惩类别" + j.ToString()+"='" + row["DictionaryName"]?.ToString() + "'"));    //求出具体某个单位的合计数
-                totalMoney = System.Convert.ToDecimal(dtReport.Compute("sum(奖惩金额" + j.ToString() + ")", "奖惩类别" + j.ToString() + "='" + row["DictionaryName"]?.ToString() + "'"));
+                DataRow[] DRs = _outDataSource.Select("DictionaryName='" + row["DictionaryName"]?.ToString().Replace("'", "''") + "'");  
+                toalMan = System.Convert.ToInt32(dtReport.Compute("sum(奖惩人次"+ j.ToString()+")", "奖惩类别" + j.ToString()+"='" + row["DictionaryName"]?.ToString().Replace("'", "''") + "'"));    //求出具体某个单位的合计数
+                totalMoney = System.Convert.ToDecimal(dtReport.Compute("sum(奖惩金额" + j.ToString() + ")", "奖惩类别" + j.ToString() + "='" + row["DictionaryName"]?.ToString().Replace("'", "''") + "'"));
                 
                 if (DRs.Length > 0)
                 {
