@@ -238,16 +238,16 @@ namespace ReportSuper
             DataSet dsReport = new DataSet();
             DataTable dtCond = new DataTable();
 
-            string strComm = "";
-            string beginDate = "1900/01/01";
-            string endDate = "2100/01/01";
-            //查询区条件
-            dtCond = RewardPunishmentStatistics(strComm,beginDate,endDate, DataPage.Session["LoginSQLConnStr"].ToString());
+            string strComm = tblAttribute.Columns.Contains("CommID") ? drAttribute["CommID"].ToString() : "";
+            string beginDate = tblAttribute.Columns.Contains("BeginDate") ? drAttribute["BeginDate"].ToString() : "";
+            string endDate = tblAttribute.Columns.Contains("EndDate") ? drAttribute["EndDate"].ToString() : "";
+            //查询区条件(未选管理处取全部，未选期间不限)
+            dtCond = RewardPunishmentStatistics(strComm, beginDate == "" ? "1900/01/01" : beginDate, endDate == "" ? "2100/01/01" : endDate, DataPage.Session["LoginSQLConnStr"].ToString());
 
             string comm = DataPage.Session["LoginCommID"].ToString();
             string user = DataPage.Session["UserCode"].ToString();
-            string beginDatetime = "";
-            string endDatetime = "";
+            string beginDatetime = beginDate;
+            string endDatetime = endDate;
 
             if (dtCond.Rows.Count > 0)
             { 
@@ -352,7 +352,7 @@ namespace ReportSuper
                 foreach (DataRow drKind2 in dtKind.Rows)
                 { 
                     i++;
-                    DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"]?.ToString() + "' and DictionaryName='" + drKind2["DictionaryName"]?.ToString() + "'");
+                    DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"]?.ToString().Replace("'", "''") + "' and DictionaryName='" + drKind2["DictionaryName"]?.ToString().Replace("'", "''") + "'");
                     if (DRs.Length > 0)
                     {                        
                         drRptNew["奖惩类别" + i.ToString()] = drKind2["DictionaryName"];
@@ -360,7 +360,7 @@ namespace ReportSuper
                         drRptNew["奖惩金额" + i.ToString()] = DRs[0]["ToBaseValue"];
                     }
                 }
-                DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"].ToString() + "'");
+                DRs = _outDataSource.Select("RoleName='" + drDep["RoleName"].ToString().Replace("'", "''") + "'");
                 if (DRs.Length > 0)
                 {
                     drRptNew["奖励人次小计"] = DRs[0]["AddMan"];
@@ -380,9 +380,9 @@ namespace ReportSuper
             foreach (DataRow row in dtKind.Rows)
             {
                 j++;
-                DataRow[] DRs = _outDataSource.Select("DictionaryName='" + row["DictionaryName"]?.ToString() + "'");  
-                toalMan = System.Convert.ToInt32(dtReport.Compute("sum(奖惩人次"+ j.ToString()+")", "奖惩类别" + j.ToString()+"='" + row["DictionaryName"]?.ToString() + "'"));    //求出具体某个单位的合计数
-                totalMoney = System.Convert.ToDecimal(dtReport.Compute("sum(奖惩金额" + j.ToString() + ")", "奖惩类别" + j.ToString() + "='" + row["DictionaryName"]?.ToString() + "'"));
+                DataRow[] DRs = _outDataSource.Select("DictionaryName='" + row["DictionaryName"]?.ToString().Replace("'", "''") + "'");  
+                toalMan = System.Convert.ToInt32(dtReport.Compute("sum(奖惩人次"+ j.ToString()+")", "奖惩类别" + j.ToString()+"='" + row["DictionaryName"]?.ToString().Replace("'", "''") + "'"));    //求出具体某个单位的合计数
+                totalMoney = System.Convert.ToDecimal(dtReport.Compute("sum(奖惩金额" + j.ToString() + ")", "奖惩类别" + j.ToString() + "='" + row["DictionaryName"]?.ToString().Replace("'", "''") + "'"));
                 
                 if (DRs.Length > 0)
                 {
