@@ -37,7 +37,7 @@ namespace ReportSuper.Tests
                     + inc + string.Format(row, 5002, 2, "阳台", "钱五二", "门禁失灵") + ";"
                     + inc + string.Format(row, 5003, 1, "公区", "孙五三", "路灯不亮") + ";"
                     + "INSERT INTO Tb_HSPR_IncidentCoordinate (CoordinateID, CommID, IncidentID, CoordinateMan, CoordinateDate, CoordinateContent, IsDelete) VALUES"
-                    + " (5001, 5001, 5001, '吴协调', '2026-01-18 08:00:00', '已修复', 0), (5002, 5001, 5001, '周协调', '2026-01-17 08:00:00', '约定上门', 0),"
+                    + " (5001, 5001, 5001, '吴协调', '2026-01-18 08:00:00', '水管<漏> & 修', 0), (5002, 5001, 5001, '周&吴', '2026-01-17 08:00:00', '约定上门', 0),"
                     + " (5003, 5001, 5001, '郑作废', '2026-01-16 08:00:00', '作废', 1), (5004, 5002, 5001, '他处', '2026-01-16 08:00:00', '别的管理处', 0);"
                     + "INSERT INTO Tb_System_Report (RepID, RepType, RepEtCell, CommandData, CellData, ColData, IsPublic) VALUES"
                     + " (5001, '报事派工单', 'PaiGong', '', '1|签|1|2|3|$UserName$', '', 1), (5002, '报事协调单A', 'XieTiaoA', '', '', '', 1),"
@@ -94,7 +94,7 @@ namespace ReportSuper.Tests
         [Fact]
         public void OwnAndCommonClassPrintIncidentSheetsWithTheirCoordination()
         {
-            string[] records = { "周协调:约定上门", "吴协调:已修复" };
+            string[] records = { "周&吴:约定上门", "吴协调:水管<漏> & 修" };
 
             // 1329's own class: coordination sheet B with the records of this office as data rows
             XmlDocument b = Sheet(Print("1329", 5001));
@@ -103,6 +103,13 @@ namespace ReportSuper.Tests
             Assert.Equal(new DateTime(2026, 1, 16, 14, 0, 0), Date(b, 7, 3));
             Assert.Equal(records, Coordination(b));
             Assert.Equal("MergeCells 18,2,25,2", b.SelectSingleNode("/EtCell/COMMANDS[2]/COMMAND").InnerText);
+
+            // every class that builds the record rows itself prints them, "&" and "<" included
+            foreach (string corp in new[] { "1196", "1216", "1226", "1241", "1240", "1242", "1267", "1293", "1331", "1410", "1427", "1451", "1458",
+                "1493", "1509", "1589", "1710", "1853", "1906", "133154" })
+            {
+                Assert.Equal(records, Coordination(Sheet(Print(corp, 5001))));
+            }
 
             // the classes that hand PrintRow the incident table itself print sheet B with the head cells they set
             foreach (string corp in new[] { "1472", "1757", "1818", "1829", "1862", "100001", "100008" })

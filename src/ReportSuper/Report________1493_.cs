@@ -81,11 +81,11 @@ namespace ReportSuper
                         {
                             builder.Append("<Row>");
                             //协调人
-                            builder.Append("<xtr>" + dt1.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            builder.Append("<xtr>" + System.Security.SecurityElement.Escape(dt1.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             //协调时间
                             builder.Append("<xtsj>" + dt1.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
                             //协调内容
-                            builder.Append("<xtnr>" + dt1.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            builder.Append("<xtnr>" + System.Security.SecurityElement.Escape(dt1.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             builder.Append("</Row>");
                         }
                         row1["Rowdata"] = builder.ToString();

@@ -82,9 +82,9 @@ namespace ReportSuper
                         for (int i = 0; i < TempIncidentCoordinateData.Rows.Count; i++)
                         {
                             tempData.Append("<Row>");
-                            tempData.Append("<xtr>" + TempIncidentCoordinateData.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            tempData.Append("<xtr>" + System.Security.SecurityElement.Escape(TempIncidentCoordinateData.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             tempData.Append("<xtsj>" + TempIncidentCoordinateData.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            tempData.Append("<xtnr>" + TempIncidentCoordinateData.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            tempData.Append("<xtnr>" + System.Security.SecurityElement.Escape(TempIncidentCoordinateData.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             tempData.Append("</Row>");
                         }
 

@@ -96,9 +96,9 @@ namespace ReportSuper
                         {
                             //处理时间
                             stb.Append("<Row>");
-                            stb.Append("<xtr>" + IncidentCoordinateTable.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            stb.Append("<xtr>" + System.Security.SecurityElement.Escape(IncidentCoordinateTable.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             stb.Append("<xtsj>" + IncidentCoordinateTable.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            stb.Append("<xtnr>" + IncidentCoordinateTable.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            stb.Append("<xtnr>" + System.Security.SecurityElement.Escape(IncidentCoordinateTable.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             stb.Append("</Row>");
 
                         }

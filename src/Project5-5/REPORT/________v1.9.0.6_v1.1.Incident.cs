@@ -82,9 +82,9 @@ namespace ReportSuper
                         for (int i = 0; i < IncidentCoordinateTable.Rows.Count; i++)
                         {
                             stb.Append("<Row>");
-                            stb.Append("<xtr>" + IncidentCoordinateTable.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            stb.Append("<xtr>" + System.Security.SecurityElement.Escape(IncidentCoordinateTable.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             stb.Append("<xtsj>" + IncidentCoordinateTable.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            stb.Append("<xtnr>" + IncidentCoordinateTable.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            stb.Append("<xtnr>" + System.Security.SecurityElement.Escape(IncidentCoordinateTable.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             stb.Append("</Row>");
                         }
                         NewDataRow["Rowdata"] = stb.ToString();

@@ -65,9 +65,9 @@ namespace ReportSuper
                         for (int i = 0; i < DataTable1.Rows.Count; i++)
                         {
                             SB.Append("<Row>");
-                            SB.Append("<xtr>" + DataTable1.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            SB.Append("<xtr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             SB.Append("<xtsj>" + DataTable1.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            SB.Append("<xtnr>" + DataTable1.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            SB.Append("<xtnr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             SB.Append("</Row>");
                         }
                         NewDataRow["Rowdata"] = SB.ToString();

@@ -58,9 +58,9 @@ namespace ReportSuper
                         for (int i = 0; i < dtCoordinate.Rows.Count; i++)
                         {
                             sb.Append("<Row>");
-                            sb.Append("<xtr>" + dtCoordinate.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            sb.Append("<xtr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             sb.Append("<xtsj>" + dtCoordinate.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            sb.Append("<xtnr>" + dtCoordinate.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            sb.Append("<xtnr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             sb.Append("</Row>");
                         }
                         newdr["Rowdata"] = sb.ToString();

@@ -55,9 +55,9 @@ namespace ReportSuper
                         for (int i = 0; i < table2.Rows.Count; i++)
                         {
                             builder.Append("<Row>");
-                            builder.Append("<xtr>" + table2.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            builder.Append("<xtr>" + System.Security.SecurityElement.Escape(table2.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             builder.Append("<xtsj>" + table2.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            builder.Append("<xtnr>" + table2.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            builder.Append("<xtnr>" + System.Security.SecurityElement.Escape(table2.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             builder.Append("</Row>");
                         }
                         row2["Rowdata"] = builder.ToString();

@@ -76,9 +76,9 @@ namespace ReportSuper
                         {
                             sb.Append("<Row>"); /* ROW 标志 */
                             //添加数据
-                            sb.Append("<xtr>" + Temp_bj.Rows[i]["CoordinateMan"].ToString() + "</xtr>");
+                            sb.Append("<xtr>" + System.Security.SecurityElement.Escape(Temp_bj.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             sb.Append("<xtsj>" + Temp_bj.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            sb.Append("<xtnr>" + Temp_bj.Rows[i]["CoordinateContent"].ToString() + "</xtnr>");
+                            sb.Append("<xtnr>" + System.Security.SecurityElement.Escape(Temp_bj.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             sb.Append("</Row>");
 
                         }
