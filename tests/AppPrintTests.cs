@@ -34,6 +34,18 @@ namespace ReportSuper.Tests
             Assert.Equal("2", rows[1]["Report_RowCount"].InnerText);
             Assert.False(rows[2].HasChildNodes);
             IncidentTests.Cells(doc, "1,1=表头", "6,2=合计");
+
+            // more data rows than FillRow: the foot cell follows the last data row
+            AppPrint over = new AppPrint { FillRow = 1 };
+            over.SetCell(1, 2, "合计", true);
+            DataTable two = new DataTable();
+            two.Columns.Add("A", typeof(string));
+            two.Rows.Add("1");
+            two.Rows.Add("2");
+            Assert.Throws<InvalidOperationException>(() => over.GetPint_Xml(ref two, file));
+            doc.Load(file);
+            File.Delete(file);
+            IncidentTests.Cells(doc, "3,2=合计", "2,2=(none)");
         }
     }
 }

@@ -312,7 +312,7 @@ namespace ReportSuper
                 int _currow = aCell.row;
                 if (aCell.IsFoot)
                 {
-                    if (_FillRow > 0)
+                    if (_FillRow > _DataRow)
                     {
                         _currow = _FillRow + aCell.row;
                     }
@@ -414,7 +414,7 @@ namespace ReportSuper
                 int _currow = aCell.row;
                 if (aCell.IsFoot)
                 {
-                    if (_FillRow > 0)
+                    if (_FillRow > _DataRow)
                     {
                         _currow = _FillRow + aCell.row;
                     }
