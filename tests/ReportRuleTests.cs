@@ -27,6 +27,11 @@ namespace ReportSuper.Tests
             Assert.Equal("1.50", row["Stand"]);
             Assert.Equal("2026年1月", row["YearMonth"]);
             Assert.Equal("120-150", row["Summary"]);
+
+            // offline parking communities (1200xx) print the fee period instead of the degrees
+            report.AddNewRow(ref rows, "P-1", "停车费", "M2", stanMemo, "", "2026-01-01", "2026-01-31", 45m, 0m,
+                "120001", 0, "", "", 1200, "");
+            Assert.Equal("2026-01-01|2026-01-31", rows.Rows[1]["BeginNum"] + "|" + rows.Rows[1]["EndNum"]);
         }
 
         [Fact]
@@ -82,6 +87,13 @@ namespace ReportSuper.Tests
             Assert.Equal("160|170|10|15", rows.Rows[1]["BeginNum"] + "|" + rows.Rows[1]["EndNum"] + "|" + rows.Rows[1]["Amount"] + "|" + rows.Rows[1]["TotalAmount"]);
             Assert.Equal("2026-01-01|2026-02-28|200", rows.Rows[2]["BeginNum"] + "|" + rows.Rows[2]["EndNum"] + "|" + rows.Rows[2]["TotalAmount"]);
             Assert.Equal(290, due);
+
+            // continuous shared-usage lines: one line from the first start degree to the last end degree
+            DataTable shares = report.CreDataTableTemp();
+            report.CombRows(Lines("3;;;;StartDegree:10|EndDegree:20|ShareDosage:10|Price:0.8;8", "3;;;;StartDegree:20|EndDegree:35|ShareDosage:15|Price:0.8;12"),
+                "1", "100101", "", "", ref shares, ref due, ref charge, ref late, ref waiv, "");
+            Assert.Equal(1, shares.Rows.Count);
+            Assert.Equal("10|35|25|20", shares.Rows[0]["BeginNum"] + "|" + shares.Rows[0]["EndNum"] + "|" + shares.Rows[0]["Amount"] + "|" + shares.Rows[0]["TotalAmount"]);
 
             DataTable single = report.CreDataTableTemp();
             report.CombRows(detail, "0", "100101", "", "", ref single, ref due, ref charge, ref late, ref waiv, "");

@@ -246,7 +246,7 @@ namespace ReportSuper
                         {
                             strBeginNum = strStartDegree;
                             strEndNum = strEndDegree;
-                            if (strCommID.Substring(4) == "1200")//脱机停车场
+                            if (strCommID.Substring(0, 4) == "1200")//脱机停车场
                             {
                                 strBeginNum = strFeesStateDate;
                                 strEndNum = strFeesEndDate;
@@ -604,7 +604,7 @@ namespace ReportSuper
             decimal OldPrice = 0;
             decimal OldModulus = 0;
 
-            decimal OldshareStartDegree = 0;
+            decimal OldshareStartDegree = -9999;
             decimal OldshareEndDegree = 0;
             decimal OldshareDosage = 0;
             decimal OldsharePrice = 0;
@@ -779,7 +779,7 @@ namespace ReportSuper
 
 
 
-                                        OldshareStartDegree = shareStartDegree;
+                                        OldshareStartDegree = OldshareStartDegree == -9999 ? shareStartDegree : OldshareStartDegree;
                                         OldshareEndDegree = shareEndDegree;
                                         OldshareDosage += shareDosage;
                                         OldsharePrice = sharePrice;
@@ -869,7 +869,7 @@ namespace ReportSuper
                     OldPrice = Price;
                     OldModulus = Modulus;
 
-                    OldshareStartDegree = shareStartDegree;
+                    OldshareStartDegree = OldshareStartDegree == -9999 ? shareStartDegree : OldshareStartDegree;
                     OldshareEndDegree = shareEndDegree;
                     OldshareDosage += shareDosage;
                     OldsharePrice = sharePrice;
@@ -926,7 +926,7 @@ namespace ReportSuper
                     OldPrice = 0;
                     OldModulus = 0;
 
-                    OldshareStartDegree = 0;
+                    OldshareStartDegree = -9999;
                     OldshareEndDegree = 0;
                     OldshareDosage = 0;
                     OldsharePrice = 0;
@@ -1037,12 +1037,12 @@ namespace ReportSuper
             int Year = AppGlobal.StrToDate(strBillsDate).Year;
             int Month = AppGlobal.StrToDate(strBillsDate).Month;
             int Day = AppGlobal.StrToDate(strBillsDate).Day;
-            templatehead = templatehead.Replace("$RepHead$", strRepHead);
-            templatehead = templatehead.Replace("$CommName$", strCommName);
-            templatehead = templatehead.Replace("$CustName$", strCustName);
-            templatehead = templatehead.Replace("$RoomSign$", strRoomSign);
+            templatehead = templatehead.Replace("$RepHead$", System.Security.SecurityElement.Escape(strRepHead));
+            templatehead = templatehead.Replace("$CommName$", System.Security.SecurityElement.Escape(strCommName));
+            templatehead = templatehead.Replace("$CustName$", System.Security.SecurityElement.Escape(strCustName));
+            templatehead = templatehead.Replace("$RoomSign$", System.Security.SecurityElement.Escape(strRoomSign));
             templatehead = templatehead.Replace("$F_BillsDate$", F_BillsDate);
-            templatehead = templatehead.Replace("$BillsSign$", strBillsSign);
+            templatehead = templatehead.Replace("$BillsSign$", System.Security.SecurityElement.Escape(strBillsSign));
             templatehead = templatehead.Replace("$Page$", newPage.ToString());
             templatehead = templatehead.Replace("$Multiples$", Multiples.ToString());
             templatehead = templatehead.Replace("$Year$", Year.ToString());
@@ -1071,7 +1071,7 @@ namespace ReportSuper
                     F_Name = Col + i.ToString();
                     F_Value = ColVals[j];
 
-                    tRowData.Append("<" + F_Name + ">" + dr[F_Value].ToString() + "</" + F_Name + ">");
+                    tRowData.Append("<" + F_Name + ">" + System.Security.SecurityElement.Escape(dr[F_Value].ToString()) + "</" + F_Name + ">");
                     j++;
                 }
             }
@@ -1096,9 +1096,9 @@ namespace ReportSuper
             templatefoot = templatefoot.Replace("$LastPerSurplus$", LastPerSurplus.ToString());
             templatefoot = templatefoot.Replace("$ThisPerSurplus$", ThisPerSurplus.ToString());
             templatefoot = templatefoot.Replace("$SurplusAmount$", SurplusAmount.ToString());
-            templatefoot = templatefoot.Replace("$ChargeMode$", strChargeMode);
-            templatefoot = templatefoot.Replace("$BankName$", strBankName);
-            templatefoot = templatefoot.Replace("$BankAccount$", strBankAccount);
+            templatefoot = templatefoot.Replace("$ChargeMode$", System.Security.SecurityElement.Escape(strChargeMode));
+            templatefoot = templatefoot.Replace("$BankName$", System.Security.SecurityElement.Escape(strBankName));
+            templatefoot = templatefoot.Replace("$BankAccount$", System.Security.SecurityElement.Escape(strBankAccount));
 
 
 
@@ -1134,10 +1134,10 @@ namespace ReportSuper
 
             //templatebottom
             string templatebottom = strTemplateBottom;
-            templatebottom = templatebottom.Replace("$ReceMemo$", strReceMemo);
-            templatebottom = templatebottom.Replace("$UserName$", strUserName);
+            templatebottom = templatebottom.Replace("$ReceMemo$", System.Security.SecurityElement.Escape(strReceMemo));
+            templatebottom = templatebottom.Replace("$UserName$", System.Security.SecurityElement.Escape(strUserName));
             templatebottom = templatebottom.Replace("$BillsDate$", strBillsDate);
-            templatebottom = templatebottom.Replace("$RenderCustName$", strRenderCustName);
+            templatebottom = templatebottom.Replace("$RenderCustName$", System.Security.SecurityElement.Escape(strRenderCustName));
 
             tRowData.Append(templatebottom);
 
@@ -1150,10 +1150,10 @@ namespace ReportSuper
                 if (IsDelete == 1)
                 {
                     tempstr += " （作废）（作废原因：" + strReferReason + "）";
-                    tRowData.Append("<jkr1>审核人：</jkr1><jkr2>" + strAuditUserName + "</jkr2>");
+                    tRowData.Append("<jkr1>审核人：</jkr1><jkr2>" + System.Security.SecurityElement.Escape(strAuditUserName) + "</jkr2>");
                 }
                 tempstr += strPrintHis;
-                tRowData.Append("<dycs>" + tempstr + "</dycs>");
+                tRowData.Append("<dycs>" + System.Security.SecurityElement.Escape(tempstr) + "</dycs>");
             }
 
 
