@@ -64,12 +64,12 @@ namespace ReportSuper.Tests
             Host.Exec("DELETE FROM Tb_HSPR_PreCostsDetail WHERE PrecID IN (6002, 6003); DELETE FROM Tb_Report_PreReceipt WHERE CommID = 6002;"
                 + "INSERT INTO Tb_HSPR_PreCostsDetail (PrecID, CommID, ReceID, CustName, RoomSign, BillsSign, PrecDate, AccountWay, SourceType,"
                 + " IsDelete, PrecAmount, RepCostNames, PrecMemo, ChargeMode, UserName, PrintTimes) VALUES"
-                + " (6002, 6002, 6002, '李四', 'B-602', 'YJ6002', '2026-03-01', 1, 0, 0, 300, '物业费', '', '现金', '收款员', 1),"
-                + " (6003, 6002, 6002, '李四', 'B-602', 'YJ6002', '2026-03-01', 1, 0, 0, 200, '', '春节', '现金', '收款员', 1)");
+                + " (6002, 6002, 6002, '李&四', 'B-602', 'YJ6002', '2026-03-01', 1, 0, 0, 300, '物业费', '', '现金', '收款员', 1),"
+                + " (6003, 6002, 6002, '李&四', 'B-602', 'YJ6002', '2026-03-01', 1, 0, 0, 200, '', '春节', '现金', '收款员', 1)");
 
             Print("预交收款收据", 6002, "6002", "");
             string row = Rowdata("Tb_Report_PreReceipt", 6002);
-            Assert.Contains("<yqr>李四(B-602)</yqr><nyr>2026年03月01日</nyr><fph>YJ6002</fph>", row);
+            Assert.Contains("<yqr>李&amp;四(B-602)</yqr><nyr>2026年03月01日</nyr><fph>YJ6002</fph>", row);
             Assert.Contains("<fymc1>物业费</fymc1><zy1>预交收款</zy1><je1>300.00</je1><fymc2>全部费用</fymc2><zy2>预交收款春节</zy2><je2>200.00</je2><fymc3></fymc3>", row);
             Assert.Contains("<dxje>500.00</dxje><xxje>500.00</xxje><bz>付款方式：现金；", row);
             Assert.Contains("<cs>收款时间:", row);
@@ -82,17 +82,18 @@ namespace ReportSuper.Tests
                 + "DELETE FROM Tb_Report_Receipt WHERE CommID = 6003;"
                 + "INSERT INTO Tb_HSPR_RefundFeesReceipts (ReceID, CommID, CustID, RoomID, CustName, RefundBillSnum, RefundDate, RefundAmount,"
                 + " ReFundMode, PaperCode, Memo, AuditUserName, UserName, PrintTime) VALUES"
-                + " (6003, 6003, 6003, 6003, '王五', 'TK6003', '2026-04-02', 120, '现金', '6003X', '', '审核员', '经办人', 1);"
+                + " (6003, 6003, 6003, 6003, '王&五', 'TK6003', '2026-04-02', 120, '现金', '6003X', '', '审核员', '经办人', 1);"
                 + "INSERT INTO Tb_HSPR_RefundFeesDetail (RefundID, ReceID, RoomSign, CostName, FeesStateDate, FeesEndDate, ChargeDate,"
                 + " ChargeAllAmount, BillsSign, RefundAllAmount, RefundMemo) VALUES"
-                + " (6003, 6003, 'C-603', '物业费', '2026-01-01', '2026-01-31', '2026-01-05', 100, 'SK6103', 80, '多收'),"
-                + " (6004, 6003, 'C-603', '水费', '2026-02-01', '2026-02-28', '2026-02-05', 60, 'SK6104', 40, '')");
+                + " (6003, 6003, 'C-603', '物业费', '2026-01-01', '2026-01-31', '2026-01-05', 100, 'SK6103', 80, '多收<1月>'),"
+                + " (6004, 6003, 'C-603', '水费', NULL, NULL, '2026-02-05', 60, 'SK6104', 40, '')");
 
             Print("退款凭据", 6003, "6003", "");
             string row = Rowdata("Tb_Report_Receipt", 6003);
-            Assert.Contains("<yqr>王五</yqr><nyr>2026-04-02</nyr><fph>TK6003</fph>", row);
+            Assert.Contains("<yqr>王&amp;五</yqr><nyr>2026-04-02</nyr><fph>TK6003</fph>", row);
             Assert.Contains("<dybh1>C-603</dybh1><fymc1>物业费</fymc1><fyqj1>2026-01-01\n2026-01-31</fyqj1><sksj1>2026-01-05</sksj1>"
-                + "<skje1>100.00</skje1><skph1>SK6103</skph1><tkje1>80.00</tkje1><tkbz1>多收</tkbz1>", row);
+                + "<skje1>100.00</skje1><skph1>SK6103</skph1><tkje1>80.00</tkje1><tkbz1>多收&lt;1月&gt;</tkbz1>", row);
+            Assert.Contains("<fymc2>水费</fymc2><fyqj2>\n</fyqj2>", row);
             Assert.Contains("<tkje2>40.00</tkje2><tkbz2></tkbz2><dybh3></dybh3>", row);
             Assert.Contains("<ytdx>120.00</ytdx><ytxx>120.00</ytxx><stdx>120.00</stdx><stxx>120.00</stxx><zjmc>身份证</zjmc><zjhm>6003X</zjhm>", row);
             Assert.Contains("<tkfs>现金</tkfs><shr>审核员</shr><jbr>经办人</jbr>", row);
@@ -105,7 +106,7 @@ namespace ReportSuper.Tests
                 + "DELETE FROM Tb_Report_PreReceipt WHERE CommID = 6004;"
                 + "INSERT INTO Tb_HSPR_PreCostsDetail (PrecID, CommID, ReceID, CustName, RoomSign, BillsSign, PrecDate, AccountWay, SourceType,"
                 + " IsDelete, PrecAmount, RefundPrecAmount, RepCostNames, PrecMemo, UserName, PrintTimes, DrawIdentityCard) VALUES"
-                + " (6004, 6004, 6004, '赵六', 'D-604', 'YT6004', '2026-05-01', 8, 0, 0, -150, 150, '', '退余额', '经办人', 1, '6004X'),"
+                + " (6004, 6004, 6004, '赵六', 'D-604', 'YT6004', '2026-05-01', 8, 0, 0, -150, 150, '', '退余额&销户', '经办人', 1, '6004X'),"
                 + " (6005, 6004, 6004, '赵六', 'D-605', 'YT6004', '2026-05-01', 8, 0, 0, -50, 50, '', '', '经办人', 1, '6004X');"
                 + "INSERT INTO Tb_HSPR_PrecRefundAudit (PrecID, IsAudit, IsDelete, SubAmount, SubMemo, AuditUserName) VALUES"
                 + " (6004, 1, 0, 150, '客户搬离', '审核员')");
@@ -116,7 +117,7 @@ namespace ReportSuper.Tests
             Assert.Contains("<skje1>150.00</skje1><skph1></skph1><tkje1>150.00</tkje1><tkbz1>客户搬离</tkbz1>", row);
             Assert.Contains("<dybh2>D-605</dybh2>", row);
             Assert.Contains("<ytdx>200.00</ytdx><ytxx>200.00</ytxx>", row);
-            Assert.Contains("<zjhm>6004X</zjhm><bz>退余额</bz><jbr>经办人</jbr><shr>审核员</shr>", row);
+            Assert.Contains("<zjhm>6004X</zjhm><bz>退余额&amp;销户</bz><jbr>经办人</jbr><shr>审核员</shr>", row);
             Assert.Contains("<cs>退款时间:", row);
         }
     }

@@ -274,7 +274,7 @@ namespace ReportSuper
                 lstFixedReplaceFour.Append("<zh>$BankAccount$</zh>");
                 if (LoginCommID.Substring(0, 4) == "1300")
                 {
-                    lstFixedReplaceFour.Append("<lk>收款单位:" + CorpName + "（盖章）</lk>");
+                    lstFixedReplaceFour.Append("<lk>收款单位:" + System.Security.SecurityElement.Escape(CorpName) + "（盖章）</lk>");
                 }
 
                 StringBuilder lstFixedReplaceFive = new StringBuilder("");

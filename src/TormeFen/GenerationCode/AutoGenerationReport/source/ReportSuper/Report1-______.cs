@@ -71,18 +71,18 @@ namespace ReportSuper
                 }
 				else
 				{
-                    sbRowData.Append("<gsmc>" + strCorpName + "</gsmc>");
+                    sbRowData.Append("<gsmc>" + System.Security.SecurityElement.Escape(strCorpName) + "</gsmc>");
 				}
 
-				sbRowData.Append("<xqmc>" + strCommName + "</xqmc>");
+				sbRowData.Append("<xqmc>" + System.Security.SecurityElement.Escape(strCommName) + "</xqmc>");
 
                 if (LoginCommID == "130602")
                 {
-                    sbRowData.Append("<yqr>(" + strCommName + ")" + dt.Rows[0]["CustName"].ToString() + "</yqr>");
+                    sbRowData.Append("<yqr>(" + System.Security.SecurityElement.Escape(strCommName) + ")" + System.Security.SecurityElement.Escape(dt.Rows[0]["CustName"].ToString()) + "</yqr>");
                 }
                 else
                 {
-                    sbRowData.Append("<yqr>" + dt.Rows[0]["CustName"].ToString() + "</yqr>");
+                    sbRowData.Append("<yqr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["CustName"].ToString()) + "</yqr>");
                 }
                 sbRowData.Append("<nyr>" + AppGlobal.StrToDate(dt.Rows[0]["RefundDate"].ToString()).ToString("yyyy-MM-dd") + "</nyr>");
 
@@ -92,7 +92,7 @@ namespace ReportSuper
                 }
                 else
                 {
-                    sbRowData.Append("<fph>" + dt.Rows[0]["RefundBillSnum"].ToString() + "</fph>");
+                    sbRowData.Append("<fph>" + System.Security.SecurityElement.Escape(dt.Rows[0]["RefundBillSnum"].ToString()) + "</fph>");
                 }
 
 				int num = 0;
@@ -103,12 +103,14 @@ namespace ReportSuper
 				for (int i = 0; i < dt.Rows.Count; i++)
 				{
 					num += 1;
+					strFeesStateDate = "";
+					strFeesEndDate = "";
 
 					strTag = "dybh" + num.ToString();
-					sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["RoomSign"].ToString() + "</" + strTag + ">");
+					sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(dt.Rows[i]["RoomSign"].ToString()) + "</" + strTag + ">");
 
 					strTag = "fymc" + num.ToString();
-					sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["CostName"].ToString() + "</" + strTag + ">");
+					sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(dt.Rows[i]["CostName"].ToString()) + "</" + strTag + ">");
 
 					strTag = "fyqj" + num.ToString();
                     if (dt.Rows[i]["FeesStateDate"].ToString() != "")
@@ -129,13 +131,13 @@ namespace ReportSuper
 					sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["ChargeAllAmount"].ToString() + "</" + strTag + ">");
 
 					strTag = "skph" + num.ToString();
-					sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["BillsSign"].ToString() + "</" + strTag + ">");
+					sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(dt.Rows[i]["BillsSign"].ToString()) + "</" + strTag + ">");
 
 					strTag = "tkje" + num.ToString();
 					sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["RefundAllAmount"].ToString() + "</" + strTag + ">");
 
 					strTag = "tkbz" + num.ToString();
-					sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["RefundMemo"].ToString() + "</" + strTag + ">");
+					sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(dt.Rows[i]["RefundMemo"].ToString()) + "</" + strTag + ">");
 
 				}
 
@@ -175,11 +177,11 @@ namespace ReportSuper
 				sbRowData.Append("<stdx>" + dt.Rows[0]["RefundAmount"].ToString() + "</stdx>");
 				sbRowData.Append("<stxx>" + dt.Rows[0]["RefundAmount"].ToString() + "</stxx>");
 				sbRowData.Append("<zjmc>身份证</zjmc>");
-				sbRowData.Append("<zjhm>" + dt.Rows[0]["PaperCode"].ToString() + "</zjhm>");
-				sbRowData.Append("<bz>" + dt.Rows[0]["Memo"].ToString().Trim().Replace("&nbsp;", "") + "</bz>");
-				sbRowData.Append("<tkfs>" + dt.Rows[0]["ReFundMode"].ToString().Trim().Replace("&nbsp;", "") + "</tkfs>");
-				sbRowData.Append("<shr>" + dt.Rows[0]["AuditUserName"].ToString().Trim().Replace("&nbsp;", "") + "</shr>");
-				sbRowData.Append("<jbr>" + dt.Rows[0]["UserName"].ToString().Trim().Replace("&nbsp;", "") + "</jbr>");
+				sbRowData.Append("<zjhm>" + System.Security.SecurityElement.Escape(dt.Rows[0]["PaperCode"].ToString()) + "</zjhm>");
+				sbRowData.Append("<bz>" + System.Security.SecurityElement.Escape(dt.Rows[0]["Memo"].ToString().Trim().Replace("&nbsp;", "")) + "</bz>");
+				sbRowData.Append("<tkfs>" + System.Security.SecurityElement.Escape(dt.Rows[0]["ReFundMode"].ToString().Trim().Replace("&nbsp;", "")) + "</tkfs>");
+				sbRowData.Append("<shr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["AuditUserName"].ToString().Trim().Replace("&nbsp;", "")) + "</shr>");
+				sbRowData.Append("<jbr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["UserName"].ToString().Trim().Replace("&nbsp;", "")) + "</jbr>");
 
 
 				//软件提示

@@ -58,11 +58,11 @@ namespace ReportSuper
 
 				if (LoginCommID == "124105" || LoginCommID == "124106" || LoginCommID == "124107")
 				{
-                    sbRowData.Append("<dw>样例丙号公司" + strCommName + "专用收据</dw>");
+                    sbRowData.Append("<dw>样例丙号公司" + System.Security.SecurityElement.Escape(strCommName) + "专用收据</dw>");
 				}
 				else if (LoginCommID == "121902" || LoginCommID == "121903")
 				{
-                    sbRowData.Append("<dw>样例乙号公司" + strCommName + "专用收据</dw>");
+                    sbRowData.Append("<dw>样例乙号公司" + System.Security.SecurityElement.Escape(strCommName) + "专用收据</dw>");
 				}
 				else if (LoginCommID == "128602")
 				{
@@ -70,32 +70,32 @@ namespace ReportSuper
 				}
 				else if (LoginCommID.Substring(0, 4) == "1329")
 				{
-					sbRowData.Append("<dw>" + strCorpName + "专用收据</dw>");
-					sbRowData.Append("<xqmc>小区名称:" + strCommName + "</xqmc>");
+					sbRowData.Append("<dw>" + System.Security.SecurityElement.Escape(strCorpName) + "专用收据</dw>");
+					sbRowData.Append("<xqmc>小区名称:" + System.Security.SecurityElement.Escape(strCommName) + "</xqmc>");
 				}
                 else if (LoginCommID.Substring(0, 4) == "1295" )
                 {
-                    sbRowData.Append("<dw>" + strCommName + "项目专用收据</dw>");
+                    sbRowData.Append("<dw>" + System.Security.SecurityElement.Escape(strCommName) + "项目专用收据</dw>");
                 }
                 else
                 {
-                    sbRowData.Append("<dw>" + strCorpName + strCommName + "项目专用收据</dw>");
+                    sbRowData.Append("<dw>" + System.Security.SecurityElement.Escape(strCorpName) + System.Security.SecurityElement.Escape(strCommName) + "项目专用收据</dw>");
                 }
 
 				if (LoginCommID.Substring(0, 4) == "1227")
 				{
-				sbRowData.Append("<yqr>" + strCommName + " " + dt.Rows[0]["CustName"].ToString() + "(" + dt.Rows[0]["RoomSign"].ToString() + ")" + "</yqr>");
+				sbRowData.Append("<yqr>" + System.Security.SecurityElement.Escape(strCommName) + " " + System.Security.SecurityElement.Escape(dt.Rows[0]["CustName"].ToString()) + "(" + System.Security.SecurityElement.Escape(dt.Rows[0]["RoomSign"].ToString()) + ")" + "</yqr>");
 
                     
 				}
 
-                if (LoginCommID == "130602")
+                else if (LoginCommID == "130602")
                 {
-                    sbRowData.Append("<yqr>(" + strCommName + ")" + dt.Rows[0]["CustName"].ToString() + "</yqr>");
+                    sbRowData.Append("<yqr>(" + System.Security.SecurityElement.Escape(strCommName) + ")" + System.Security.SecurityElement.Escape(dt.Rows[0]["CustName"].ToString()) + "</yqr>");
                 }
                 else
                 {
-                    sbRowData.Append("<yqr>" + dt.Rows[0]["CustName"].ToString() + "(" + dt.Rows[0]["RoomSign"].ToString() + ")" + "</yqr>");
+                    sbRowData.Append("<yqr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["CustName"].ToString()) + "(" + System.Security.SecurityElement.Escape(dt.Rows[0]["RoomSign"].ToString()) + ")" + "</yqr>");
                 }
 
 				sbRowData.Append("<nyr>" + AppGlobal.StrToDate(dt.Rows[0]["PrecDate"].ToString()).ToString("yyyy年MM月dd日") + "</nyr>");
@@ -106,7 +106,7 @@ namespace ReportSuper
                 }
                 else
                 {
-                    sbRowData.Append("<fph>" + dt.Rows[0]["BillsSign"].ToString() + "</fph>");
+                    sbRowData.Append("<fph>" + System.Security.SecurityElement.Escape(dt.Rows[0]["BillsSign"].ToString()) + "</fph>");
                 }
 
 
@@ -123,7 +123,7 @@ namespace ReportSuper
 
 					if (dt.Rows[i]["RepCostNames"].ToString() != "")
 					{
-						sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["RepCostNames"].ToString() + "</" + strTag + ">");
+						sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(dt.Rows[i]["RepCostNames"].ToString()) + "</" + strTag + ">");
 					}
 					else
 					{
@@ -139,7 +139,7 @@ namespace ReportSuper
 					{
 						strMemo += dt.Rows[i]["PrecMemo"].ToString().Replace("\t", "");
 					}
-					sbRowData.Append("<" + strTag + ">" + strMemo + "</" + strTag + ">");
+					sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(strMemo) + "</" + strTag + ">");
 
 					strTag = "je" + num.ToString();
 					decimal dcAmount = AppGlobal.StrToDec(dt.Rows[i]["PrecAmount"].ToString());
@@ -179,9 +179,9 @@ namespace ReportSuper
 				}
 				string strBank;
 				strBank = "付款方式：" + strChargeMode + "；付款银行：" + dt.Rows[0]["BankName"].ToString() + "；帐号：" + dt.Rows[0]["BankAccount"].ToString();
-				sbRowData.Append("<bz>" + strBank + "</bz>");
-				sbRowData.Append("<bz1>" + dt.Rows[0]["ReceMemo"].ToString() + "</bz1>");
-				sbRowData.Append("<skr>" + dt.Rows[0]["UserName"].ToString() + "</skr>");
+				sbRowData.Append("<bz>" + System.Security.SecurityElement.Escape(strBank) + "</bz>");
+				sbRowData.Append("<bz1>" + System.Security.SecurityElement.Escape(dt.Rows[0]["ReceMemo"].ToString()) + "</bz1>");
+				sbRowData.Append("<skr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["UserName"].ToString()) + "</skr>");
 
 
 				//软件提示

@@ -80,25 +80,25 @@ namespace ReportSuper
                 }
                 else
                 {
-                    sbRowData.Append("<gsmc>" + strCorpName + "</gsmc>");
+                    sbRowData.Append("<gsmc>" + System.Security.SecurityElement.Escape(strCorpName) + "</gsmc>");
                 }
 
 
-                sbRowData.Append("<xqmc>" + strCommName + "</xqmc>");
+                if (LoginCommID.Substring(0, 4) != "1329") { sbRowData.Append("<xqmc>" + System.Security.SecurityElement.Escape(strCommName) + "</xqmc>"); }
 
                 if (LoginCommID == "130602")
                 {
-                    sbRowData.Append("<yqr>(" + strCommName + ")" + dt.Rows[0]["CustName"].ToString() + "</yqr>");
+                    sbRowData.Append("<yqr>(" + System.Security.SecurityElement.Escape(strCommName) + ")" + System.Security.SecurityElement.Escape(dt.Rows[0]["CustName"].ToString()) + "</yqr>");
                 }
                 else
                 {
-                    sbRowData.Append("<yqr>" + dt.Rows[0]["CustName"].ToString() + "</yqr>");
+                    sbRowData.Append("<yqr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["CustName"].ToString()) + "</yqr>");
                 }
 
                 if (LoginCommID.Substring(0, 4) == "1329")
                 {
-                    sbRowData.Append("<dw>" + strCorpName + "专用票据</dw>");
-                    sbRowData.Append("<xqmc>小区名称:" + strCommName + "</xqmc>");
+                    sbRowData.Append("<dw>" + System.Security.SecurityElement.Escape(strCorpName) + "专用票据</dw>");
+                    sbRowData.Append("<xqmc>小区名称:" + System.Security.SecurityElement.Escape(strCommName) + "</xqmc>");
                 }
 
                 sbRowData.Append("<nyr>" + AppGlobal.StrToDate(dt.Rows[0]["PrecDate"].ToString()).ToString("yyyy-MM-dd") + "</nyr>");
@@ -109,7 +109,7 @@ namespace ReportSuper
                 }
                 else
                 {
-                    sbRowData.Append("<fph>" + dt.Rows[0]["BillsSign"].ToString() + "</fph>");
+                    sbRowData.Append("<fph>" + System.Security.SecurityElement.Escape(dt.Rows[0]["BillsSign"].ToString()) + "</fph>");
                 }
 
                 Amount = 0;
@@ -120,13 +120,13 @@ namespace ReportSuper
                     string strFeesEndDate = "";
 
                     strTag = "dybh" + num.ToString();
-                    sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["RoomSign"].ToString() + "</" + strTag + ">");
+                    sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(dt.Rows[i]["RoomSign"].ToString()) + "</" + strTag + ">");
 
                     strTag = "fymc" + num.ToString();
 
                     if (dt.Rows[i]["RepCostNames"].ToString() != "")
                     {
-                        sbRowData.Append("<" + strTag + ">" + dt.Rows[i]["RepCostNames"].ToString() + "</" + strTag + ">");
+                        sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(dt.Rows[i]["RepCostNames"].ToString()) + "</" + strTag + ">");
                     }
                     else
                     {
@@ -165,7 +165,7 @@ namespace ReportSuper
 
 
                     strTag = "tkbz" + num.ToString();
-                    sbRowData.Append("<" + strTag + ">" + strAuditMemo + "</" + strTag + ">");
+                    sbRowData.Append("<" + strTag + ">" + System.Security.SecurityElement.Escape(strAuditMemo) + "</" + strTag + ">");
 
 
                 }
@@ -175,15 +175,15 @@ namespace ReportSuper
                 sbRowData.Append("<stdx>" + Amount + "</stdx>");
                 sbRowData.Append("<stxx>" + Amount + "</stxx>");
                 sbRowData.Append("<zjmc>身份证</zjmc>");
-                sbRowData.Append("<zjhm>" + dt.Rows[0]["DrawIdentityCard"].ToString() + "</zjhm>");
-                sbRowData.Append("<bz>" + dt.Rows[0]["PrecMemo"].ToString().Trim().Replace("&nbsp;", "") + "</bz>");
-                sbRowData.Append("<jbr>" + dt.Rows[0]["UserName"].ToString() + "</jbr>");
-                sbRowData.Append("<shr>" + strUserName + "</shr>");
+                sbRowData.Append("<zjhm>" + System.Security.SecurityElement.Escape(dt.Rows[0]["DrawIdentityCard"].ToString()) + "</zjhm>");
+                sbRowData.Append("<bz>" + System.Security.SecurityElement.Escape(dt.Rows[0]["PrecMemo"].ToString().Trim().Replace("&nbsp;", "")) + "</bz>");
+                sbRowData.Append("<jbr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["UserName"].ToString()) + "</jbr>");
+                sbRowData.Append("<shr>" + System.Security.SecurityElement.Escape(strUserName) + "</shr>");
 
                 string strPrint = "";
 
 
-                sbRowData.Append("<skr>" + dt.Rows[0]["UserName"].ToString() + "</skr>");
+                sbRowData.Append("<skr>" + System.Security.SecurityElement.Escape(dt.Rows[0]["UserName"].ToString()) + "</skr>");
                 if (intPrintTimes > 1)
                 {
                     strPrint = strPrint + " 第" + intPrintTimes.ToString() + "次打印，请避免重复做帐。补打人：" + LoginUserName + "　" + System.DateTime.Now.ToString();
