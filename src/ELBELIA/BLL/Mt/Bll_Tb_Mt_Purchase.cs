@@ -14,7 +14,7 @@ namespace ELBELIA.BLL.Mt
         /// </summary>
         public DataSet GetList(string strWhere)
         {
-            return DBUtility.DbHelperSQL.Query("SELECT * FROM Tb_Mt_Purchase" + " WHERE " + strWhere);
+            return DBUtility.DbHelperSQL.Query("SELECT * FROM Tb_Mt_Purchase WHERE " + strWhere);
         }
 
         /// <summary>

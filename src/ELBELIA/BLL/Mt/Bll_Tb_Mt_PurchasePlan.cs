@@ -12,7 +12,7 @@ namespace ELBELIA.BLL.Mt
         /// </summary>
         public DataSet GetList(string strWhere)
         {
-            return DBUtility.DbHelperSQL.Query("SELECT * FROM Tb_Mt_PurchasePlan" + " WHERE " + strWhere);
+            return DBUtility.DbHelperSQL.Query("SELECT * FROM Tb_Mt_PurchasePlan WHERE " + strWhere);
         }
     }
 }
