@@ -27,7 +27,7 @@ CREATE TABLE Tb_OAWorkFlow_WorkFlowNodeRecord (RecordId INT PRIMARY KEY, Instanc
     NodeName NVARCHAR(100), UserCode NVARCHAR(50), RecordUserName NVARCHAR(50), WorkDate DATETIME, RecordContent NVARCHAR(500))
 GO
 
--- matsheet: Material sheets: inbound, outbound, checkout, allocation, inventory, storage
+-- Material sheets: inbound, outbound, checkout, allocation, inventory, storage
 -- ReceiptType: 1 入库, 2 出库
 CREATE TABLE Tb_Club_Receipt (ReceiptID BIGINT PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME, CommID INT, StoreID BIGINT,
     OrganCode NVARCHAR(50), DepCode NVARCHAR(50), ReceiptType INT, SupplierName NVARCHAR(100), IsDelete INT)
@@ -84,7 +84,7 @@ SELECT d.*, CASE WHEN d.Quantity > d.BookQuantity THEN d.Quantity - d.BookQuanti
 FROM Tb_Mt_InventoryDetail d
 GO
 
--- asset: asset requisition and equipment QR code sheets
+-- Asset requisition and equipment QR code sheets
 CREATE TABLE Tb_Asset_Receipt (ReceiptID NVARCHAR(50) PRIMARY KEY, ReceiptSign NVARCHAR(50), ReceiptDate DATETIME,
     DepName NVARCHAR(100), UserName NVARCHAR(50), Memo NVARCHAR(500))
 GO
@@ -105,7 +105,7 @@ GO
 CREATE VIEW View_Tb_Cp_PointList AS SELECT * FROM Tb_Cp_Point
 GO
 
--- finance: finance management, fee refunds, cost statistics, payment plans, contract charges, offsets
+-- Finance management, fee refunds, cost statistics, payment plans, contract charges, offsets
 CREATE TABLE Tb_HSPR_Fees (FeesID BIGINT PRIMARY KEY, CommID INT, CustID BIGINT, RoomID BIGINT, CostName NVARCHAR(50),
     FeesDueDate DATETIME, DueAmount DECIMAL(18,2), PaidAmount DECIMAL(18,2), WaivAmount DECIMAL(18,2), IsDelete INT)
 GO
@@ -130,7 +130,7 @@ GO
 CREATE TABLE Tb_HSPR_OffsetWaivDetail (OffsetID BIGINT PRIMARY KEY, CommID INT, CustID BIGINT, CustName NVARCHAR(100),
     RoomSign NVARCHAR(50), CostName NVARCHAR(50), OffsetDate DATETIME, OffsetAmount DECIMAL(18,2), WaivAmount DECIMAL(18,2), IsDelete INT)
 
--- receipt: Receipts and refund vouchers (收款收据, 预交收款收据, 退款凭据, 预交退款凭据) batch print
+-- Receipts and refund vouchers (收款收据, 预交收款收据, 退款凭据, 预交退款凭据) batch print
 CREATE TABLE Tb_HSPR_FeesReceipts (ReceID BIGINT PRIMARY KEY, CommID INT, CustID BIGINT, RoomID BIGINT, CustName NVARCHAR(100),
     RenderCustName NVARCHAR(100), RoomSign NVARCHAR(50), BillsSign NVARCHAR(50), BillsDate DATETIME, ChargeMode NVARCHAR(50),
     UserCode NVARCHAR(50), UserName NVARCHAR(50), AuditUserName NVARCHAR(50), PrintTimes INT, PerSurplus DECIMAL(18,2),
@@ -201,7 +201,7 @@ CREATE TABLE Tb_Report_Payment (CommID INT, PrintDate DATETIME, FeesStateDate DA
     CreateMode INT, UseRepID BIGINT)
 GO
 
--- incident: Incident dispatch sheets (报事派工协调单) print through AppPrint
+-- Incident dispatch sheets (报事派工协调单) print through AppPrint
 CREATE TABLE Tb_HSPR_IncidentType (TypeID BIGINT PRIMARY KEY, TypeName NVARCHAR(50), BigTypeName NVARCHAR(50))
 GO
 CREATE TABLE Tb_HSPR_IncidentRegional (RegionalID BIGINT PRIMARY KEY, RegionalName NVARCHAR(50), RegionalPlace NVARCHAR(100))
@@ -276,7 +276,7 @@ CREATE TABLE Tb_Personnel_RewardPunishment (Id INT PRIMARY KEY, IID NVARCHAR(50)
     IsReward INT, Amount DECIMAL(18,2), RPDate DATETIME)
 GO
 
--- purchase: Purchase reports: purchase sheets, purchase plans, purchase orders
+-- Purchase reports: purchase sheets, purchase plans, purchase orders
 CREATE TABLE Tb_Mt_Purchase (Id NVARCHAR(50) PRIMARY KEY, PurchaseNum NVARCHAR(50), PurchaseDate DATETIME,
     PurchaseWareHouseName NVARCHAR(100), DepName NVARCHAR(100), UserName NVARCHAR(50), InstanceId INT, Memo NVARCHAR(500), SupplierName NVARCHAR(100))
 GO
@@ -319,7 +319,7 @@ SELECT d.Id, d.OrderId, o.PurchaseNum, o.PurchaseDate, o.WareHouseName, o.Suppli
 FROM Tb_Mt_PurchaseOrderDetail d JOIN Tb_Mt_PurchaseOrder o ON o.Id = d.OrderId
 GO
 
--- matstat: Material statistics: in/out statistics by organisation, department and store
+-- Material statistics: in/out statistics by organisation, department and store
 -- Tb_Club_Receipt / Tb_Club_ReceiptDetail are the material sheets' (ReceiptType 1 in, 2 out; StoreID is the warehouse)
 ALTER TABLE Tb_Club_Receipt ADD PurposeCode NVARCHAR(50)
 GO
