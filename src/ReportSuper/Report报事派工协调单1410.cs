@@ -12,7 +12,7 @@ namespace ReportSuper
     {
         public string GetIncidentReport(string LoginSQLConnStr, string LoginCommID, string LoginCorpID, string LoginCorpRegionCode, string LoginUserCode, string LoginUserName, string ApplicationPath, string IncidentID, string LoginImgLogo1)
         {
-            string str = "";
+            string pResult = "";
             TbHSPRIncidentAccept accept = new TbHSPRIncidentAccept {
                 IncidentID = AppGlobal.StrToLong(IncidentID)
             };
@@ -33,8 +33,8 @@ namespace ReportSuper
                     TbHSPRIncidentCoordinate coordinate = new TbHSPRIncidentCoordinate {
                         SQLEx = SQLex
                     };
-                    DataTable table2 = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref coordinate);
-                    if (table2.Rows.Count > 0)
+                    DataTable dtCoordinate = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref coordinate);
+                    if (dtCoordinate.Rows.Count > 0)
                     {
                         print.SetCell(4, 3, row["CustName"].ToString());
                         print.SetCell(4, 8, row["CoordinateNum"].ToString());
@@ -47,28 +47,28 @@ namespace ReportSuper
                         print.SetCell(7, 3, row["ReserveDate"].ToString());
                         print.SetCell(7, 6, row["Phone"].ToString());
                         print.SetCell(8, 3, row["IncidentContent"].ToString());
-                        DataTable table4 = new DataTable();
-                        table4.Columns.Add("Rowdata", typeof(string));
-                        table4.Columns.Add("CommandData", typeof(string));
-                        DataRow row2 = table4.NewRow();
+                        DataTable dtData = new DataTable();
+                        dtData.Columns.Add("Rowdata", typeof(string));
+                        dtData.Columns.Add("CommandData", typeof(string));
+                        DataRow newdr = dtData.NewRow();
                         StringBuilder builder = new StringBuilder();
-                        for (int i = 0; i < table2.Rows.Count; i++)
+                        for (int i = 0; i < dtCoordinate.Rows.Count; i++)
                         {
                             builder.Append("<Row>");
-                            builder.Append("<xtr>" + System.Security.SecurityElement.Escape(table2.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
-                            builder.Append("<xtsj>" + table2.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            builder.Append("<xtnr>" + System.Security.SecurityElement.Escape(table2.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
+                            builder.Append("<xtr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
+                            builder.Append("<xtsj>" + dtCoordinate.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
+                            builder.Append("<xtnr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             builder.Append("</Row>");
                         }
-                        row2["Rowdata"] = builder.ToString();
-                        row2["CommandData"] = "";
-                        table4.Rows.Add(row2);
-                        table4.AcceptChanges();
-                        int num2 = 0x15 + ((table2.Rows.Count - 1) * 4);
-                        print.SetCommand("MergeCells 18,2," + num2.ToString() + ",2", true);
+                        newdr["Rowdata"] = builder.ToString();
+                        newdr["CommandData"] = "";
+                        dtData.Rows.Add(newdr);
+                        dtData.AcceptChanges();
+                        int RowSpan = 21 + ((dtCoordinate.Rows.Count - 1) * 4);
+                        print.SetCommand("MergeCells 18,2," + RowSpan.ToString() + ",2", true);
                         print.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
-                        str = print.PrintRow(ref table4, AppGlobal.StrToInt(LoginCommID), "报事协调单B");
-                        return str;
+                        pResult = print.PrintRow(ref dtData, AppGlobal.StrToInt(LoginCommID), "报事协调单B");
+                        return pResult;
                     }
                     print.SetCell(2, 4, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "协调单");
                     print.SetCell(4, 8, row["CoordinateNum"].ToString());
@@ -93,8 +93,8 @@ namespace ReportSuper
                         print.SetCell(6, 6, row["RoomSign"].ToString());
                     }
                     print.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
-                    str = print.Print(ref dt, AppGlobal.StrToInt(LoginCommID), "报事协调单A");
-                    return str;
+                    pResult = print.Print(ref dt, AppGlobal.StrToInt(LoginCommID), "报事协调单A");
+                    return pResult;
                 }
                 print.SetCell(2, 4, "             " + AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "派工单");
                 print.SetCell(4, 3, row["CustName"].ToString());
@@ -117,22 +117,22 @@ namespace ReportSuper
                     print.SetCell(6, 6, row["RoomSign"].ToString());
                 }
                 print.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
-                str = print.Print(ref dt, AppGlobal.StrToInt(LoginCommID), "报事派工单");
+                pResult = print.Print(ref dt, AppGlobal.StrToInt(LoginCommID), "报事派工单");
             }
-            return str;
+            return pResult;
         }
 
         public override string GetReportData(DataSet Ds, string Attribute)
         {
             string incidentReport = "";
-            DataTable table = Ds.Tables[0].Copy();
-            DataTable table2 = base.XmlToDatatTable(Attribute);
-            if (table2.Rows.Count > 0)
+            DataTable dtReport = Ds.Tables[0].Copy();
+            DataTable dtAttribute = base.XmlToDatatTable(Attribute);
+            if (dtAttribute.Rows.Count > 0)
             {
-                DataRow row = table2.Rows[0];
+                DataRow row = dtAttribute.Rows[0];
                 incidentReport = this.GetIncidentReport(row["LoginSQLConnStr"].ToString(), row["LoginCommID"].ToString(), row["LoginCorpID"].ToString(), row["LoginCorpRegionCode"].ToString(), row["LoginUserCode"].ToString(), row["LoginUserName"].ToString(), row["ApplicationPath"].ToString(), row["IncidentID"].ToString(), row["LoginImgLogo1"].ToString());
             }
-            table.Dispose();
+            dtReport.Dispose();
             return incidentReport;
         }
     }
