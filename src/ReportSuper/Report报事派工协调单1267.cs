@@ -42,8 +42,8 @@ namespace ReportSuper
                     string cmdWhere = " and CommID = " + AppGlobal.StrToInt(LoginCommID) + " and IncidentID = " + AppGlobal.StrToLong(IncidentID) + " and IsDelete = 0  order by CoordinateDate asc ";
                     TbHSPRIncidentCoordinate TbHSPRIncidentCoordinate = new TbHSPRIncidentCoordinate();
                     TbHSPRIncidentCoordinate.SQLEx = cmdWhere;
-                    DataTable DataTable1 = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref TbHSPRIncidentCoordinate);
-                    if (DataTable1.Rows.Count > 0)
+                    DataTable dtCoordinate = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref TbHSPRIncidentCoordinate);
+                    if (dtCoordinate.Rows.Count > 0)
                     {
                         AppPrint.SetCell(4, 3, DataRow["CustName"].ToString());
                         AppPrint.SetCell(4, 8, DataRow["CoordinateNum"].ToString());
@@ -62,20 +62,20 @@ namespace ReportSuper
                         NewDataTable.Columns.Add("CommandData", Type.GetType("System.String"));
                         DataRow NewDataRow = NewDataTable.NewRow();
                         StringBuilder SB = new StringBuilder();
-                        for (int i = 0; i < DataTable1.Rows.Count; i++)
+                        for (int i = 0; i < dtCoordinate.Rows.Count; i++)
                         {
                             SB.Append("<Row>");
-                            SB.Append("<xtr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
-                            SB.Append("<xtsj>" + DataTable1.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            SB.Append("<xtnr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
+                            SB.Append("<xtr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
+                            SB.Append("<xtsj>" + dtCoordinate.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
+                            SB.Append("<xtnr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             SB.Append("</Row>");
                         }
                         NewDataRow["Rowdata"] = SB.ToString();
                         NewDataRow["CommandData"] = "";
                         NewDataTable.Rows.Add(NewDataRow);
                         NewDataTable.AcceptChanges();
-                        int No1 = 21 + (DataTable1.Rows.Count - 1) * 4;
-                        AppPrint.SetCommand("MergeCells 18,2," + No1 + ",2", true);
+                        int RowSpan = 21 + (dtCoordinate.Rows.Count - 1) * 4;
+                        AppPrint.SetCommand("MergeCells 18,2," + RowSpan + ",2", true);
                         AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
                         result = AppPrint.PrintRow(ref NewDataTable, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单B");
                     }
@@ -142,19 +142,19 @@ namespace ReportSuper
 
         public override string GetReportData(DataSet Ds, string Attribute)
         {
-            string Report = "";
-            DataTable EDT = Ds.Tables[0].Copy();
-            DataTable ADT = XmlToDatatTable(Attribute);
-            if (ADT.Rows.Count > 0)
+            string result = "";
+            DataTable dtReport = Ds.Tables[0].Copy();
+            DataTable dtAttribute = XmlToDatatTable(Attribute);
+            if (dtAttribute.Rows.Count > 0)
             {
-                DataRow AAR = ADT.Rows[0];
-                Report = GetIncidentReport(AAR["LoginSQLConnStr"].ToString(), AAR["LoginCommID"].ToString(),
-                                     AAR["LoginCorpID"].ToString(), AAR["LoginCorpRegionCode"].ToString(),
-                                     AAR["LoginUserCode"].ToString(), AAR["LoginUserName"].ToString(),
-                                     AAR["ApplicationPath"].ToString(), AAR["IncidentID"].ToString(), AAR["LoginImgLogo1"].ToString());
+                DataRow drAttribute = dtAttribute.Rows[0];
+                result = GetIncidentReport(drAttribute["LoginSQLConnStr"].ToString(), drAttribute["LoginCommID"].ToString(),
+                                     drAttribute["LoginCorpID"].ToString(), drAttribute["LoginCorpRegionCode"].ToString(),
+                                     drAttribute["LoginUserCode"].ToString(), drAttribute["LoginUserName"].ToString(),
+                                     drAttribute["ApplicationPath"].ToString(), drAttribute["IncidentID"].ToString(), drAttribute["LoginImgLogo1"].ToString());
             }
-            EDT.Dispose();
-            return Report;
+            dtReport.Dispose();
+            return result;
         }
     }
 }
