@@ -45,8 +45,8 @@ namespace ReportSuper
                                     + " order by CoordinateDate asc ";
                     TbHSPRIncidentCoordinate tb_model1 = new TbHSPRIncidentCoordinate();
                     tb_model1.SQLEx = sqlEx;
-                    DataTable dt1 = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref tb_model1);
-                    if (dt1.Rows.Count > 0)
+                    DataTable dtCoordinate = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref tb_model1);
+                    if (dtCoordinate.Rows.Count > 0)
                     {
                         string incidentDate = Common.AppGlobal.StrDateToDate(row["IncidentDate"].ToString());
                         app.SetCell(4, 2, Common.AppGlobal.GetCommName(Common.AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr));
@@ -105,16 +105,16 @@ namespace ReportSuper
              * 转换成DataTable 其列名等于$ 符号中间的单词； 对应的值是等于 =符号后面的值； 表名可以随便取；
              */
             string result = "";
-            DataTable ds1 = Ds.Tables[0].Copy();
-            DataTable p = XmlToDatatTable(Attribute);
-            if (p.Rows.Count > 0)
+            DataTable dtReport = Ds.Tables[0].Copy();
+            DataTable dtAttribute = XmlToDatatTable(Attribute);
+            if (dtAttribute.Rows.Count > 0)
             {
-                DataRow row = p.Rows[0];
+                DataRow row = dtAttribute.Rows[0];
                 result = GetIncidentReport(row["LoginSQLConnStr"].ToString(), row["LoginCommID"].ToString(), row["LoginCorpID"].ToString()
                     , row["LoginCorpRegionCode"].ToString(), row["LoginUserCode"].ToString(), row["LoginUserName"].ToString(), row["ApplicationPath"].ToString()
                     , row["IncidentID"].ToString(), row["LoginImgLogo1"].ToString());
             }
-            ds1.Dispose();
+            dtReport.Dispose();
             return result;
         }
 

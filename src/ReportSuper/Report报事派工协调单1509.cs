@@ -47,8 +47,8 @@ namespace ReportSuper
                                     + " order by CoordinateDate asc ";
                     TbHSPRIncidentCoordinate tb_model1 = new TbHSPRIncidentCoordinate();
                     tb_model1.SQLEx = sqlEx;
-                    DataTable dt1 = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref tb_model1);
-                    if (dt1.Rows.Count > 0)
+                    DataTable dtCoordinate = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref tb_model1);
+                    if (dtCoordinate.Rows.Count > 0)
                     {
                         //发出地点
                         app.SetCell(4, 3, row["CustName"].ToString());
@@ -77,23 +77,23 @@ namespace ReportSuper
                         data.Columns.Add("CommandData", Type.GetType("System.String"));
                         DataRow row1 = data.NewRow();
                         StringBuilder builder = new StringBuilder();
-                        for (int i = 0; i < dt1.Rows.Count; i++)
+                        for (int i = 0; i < dtCoordinate.Rows.Count; i++)
                         {
                             builder.Append("<Row>");
                             //协调人
-                            builder.Append("<xtr>" + System.Security.SecurityElement.Escape(dt1.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
+                            builder.Append("<xtr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
                             //协调时间
-                            builder.Append("<xtsj>" + dt1.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
+                            builder.Append("<xtsj>" + dtCoordinate.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
                             //协调内容
-                            builder.Append("<xtnr>" + System.Security.SecurityElement.Escape(dt1.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
+                            builder.Append("<xtnr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             builder.Append("</Row>");
                         }
                         row1["Rowdata"] = builder.ToString();
                         row1["CommandData"] = "";
                         data.Rows.Add(row1);
                         data.AcceptChanges();
-                        int count = 21 + ((dt1.Rows.Count - 1) * 4);
-                        app.SetCommand("MergeCells 18,2," + count.ToString() + ",2", true);
+                        int RowSpan = 21 + ((dtCoordinate.Rows.Count - 1) * 4);
+                        app.SetCommand("MergeCells 18,2," + RowSpan.ToString() + ",2", true);
                         app.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
                         result = app.PrintRow(ref data, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单B");
                     }
@@ -176,16 +176,16 @@ namespace ReportSuper
              * 转换成DataTable 其列名等于$ 符号中间的单词； 对应的值是等于 =符号后面的值； 表名可以随便取；
              */
             string result = "";
-            DataTable ds1 = Ds.Tables[0].Copy();
-            DataTable p = XmlToDatatTable(Attribute);
-            if (p.Rows.Count > 0)
+            DataTable dtReport = Ds.Tables[0].Copy();
+            DataTable dtAttribute = XmlToDatatTable(Attribute);
+            if (dtAttribute.Rows.Count > 0)
             {
-                DataRow row = p.Rows[0];
+                DataRow row = dtAttribute.Rows[0];
                 result = GetIncidentReport(row["LoginSQLConnStr"].ToString(), row["LoginCommID"].ToString(), row["LoginCorpID"].ToString()
                     , row["LoginCorpRegionCode"].ToString(), row["LoginUserCode"].ToString(), row["LoginUserName"].ToString(), row["ApplicationPath"].ToString()
                     , row["IncidentID"].ToString(), row["LoginImgLogo1"].ToString());
             }
-            ds1.Dispose();
+            dtReport.Dispose();
             return result;
         }
 
