@@ -94,8 +94,8 @@ namespace ReportSuper
                         dt.Rows.Add(row);
                         dt.AcceptChanges();
 
-                        int num=21+(TempIncidentCoordinateData.Rows.Count-1)*4;
-                        AP.SetCommand("MergeCells 18,2," + num+ ",2", true);
+                        int RowSpan=21+(TempIncidentCoordinateData.Rows.Count-1)*4;
+                        AP.SetCommand("MergeCells 18,2," + RowSpan+ ",2", true);
 
                                                
                         AP.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);

@@ -50,9 +50,9 @@ namespace ReportSuper
                     if (TempIncidentCoordinateData.Rows.Count > 0)
                     {
                         //整理报表数据
-                        string strTemp1 = AppGlobal.StrDateToDate(TempRow["IncidentDate"].ToString());
+                        string incidentDate = AppGlobal.StrDateToDate(TempRow["IncidentDate"].ToString());
                         AP.SetCell(4, 2, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID),  LoginSQLConnStr));
-                        AP.SetCell(4, 7, strTemp1);
+                        AP.SetCell(4, 7, incidentDate);
                         AP.SetCell(4, 11, TempRow["CoordinateNum"].ToString());
 
                         AP.SetCell(6, 4, TempRow["RoomSign"].ToString());
@@ -73,12 +73,12 @@ namespace ReportSuper
                     }
                     else
                     {
-                        string strTemp1 = AppGlobal.StrDateToDate(TempRow["IncidentDate"].ToString());
-                        string strTemp2 = AppGlobal.StrDateToDate(TempRow["StayTime"].ToString());
+                        string incidentDate = AppGlobal.StrDateToDate(TempRow["IncidentDate"].ToString());
+                        string staytime = AppGlobal.StrDateToDate(TempRow["StayTime"].ToString());
 
-                        if (!string.IsNullOrEmpty(strTemp2))
+                        if (!string.IsNullOrEmpty(staytime))
                         {
-                            AP.SetCell(6, 11, strTemp2);
+                            AP.SetCell(6, 11, staytime);
                         }
                         else {
                             AP.SetCell(6, 11, "未录入数据");
@@ -86,7 +86,7 @@ namespace ReportSuper
 
                         //整理报表数据
                         AP.SetCell(4, 2,  AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID),  LoginSQLConnStr));
-                        AP.SetCell(4, 7, strTemp1);
+                        AP.SetCell(4, 7, incidentDate);
                         AP.SetCell(4, 11, TempRow["CoordinateNum"].ToString());
 
                         AP.SetCell(6, 4, TempRow["RoomSign"].ToString());
@@ -109,12 +109,12 @@ namespace ReportSuper
                 }
                 else//维修派工单
                 {
-                            string strTemp1 = AppGlobal.StrDateToDate(TempRow["IncidentDate"].ToString());
-                            string strTemp2 = AppGlobal.StrDateToDate(TempRow["StayTime"].ToString());
+                            string incidentDate = AppGlobal.StrDateToDate(TempRow["IncidentDate"].ToString());
+                            string staytime = AppGlobal.StrDateToDate(TempRow["StayTime"].ToString());
 
-                            if (!string.IsNullOrEmpty(strTemp2))
+                            if (!string.IsNullOrEmpty(staytime))
                             {
-                                AP.SetCell(6, 11, strTemp2);
+                                AP.SetCell(6, 11, staytime);
                             }
                             else
                             {
@@ -123,7 +123,7 @@ namespace ReportSuper
 
                             //整理报表数据
                             AP.SetCell(4, 2, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID),  LoginSQLConnStr));
-                            AP.SetCell(4, 7, strTemp1);
+                            AP.SetCell(4, 7, incidentDate);
                             AP.SetCell(4, 11, TempRow["CoordinateNum"].ToString());
 
                             AP.SetCell(6, 4, TempRow["RoomSign"].ToString());
