@@ -21,12 +21,12 @@ namespace ReportSuper
         /// <posr Des>报事派工协调单</posr>
         public string GetIncidentReport(string LoginSQLConnStr, string LoginCommID, string LoginCorpID, string LoginCorpRegionCode, string LoginUserCode, string LoginUserName, string ApplicationPath, string IncidentID, string LoginImgLogo1)
         {
-            string ReportNum = "";
+            string pResult = "";
 
-            TbHSPRIncidentAccept Obj = new TbHSPRIncidentAccept();
-            Obj.IncidentID = AppGlobal.StrToLong(IncidentID);
+            TbHSPRIncidentAccept TbIncident = new TbHSPRIncidentAccept();
+            TbIncident.IncidentID = AppGlobal.StrToLong(IncidentID);
 
-            DataTable vTable = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentAccept_Filter(ref Obj);
+            DataTable vTable = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentAccept_Filter(ref TbIncident);
 
             AppPrint vPrint = new AppPrint();
             vPrint.ApplicationPath = ApplicationPath;
@@ -36,49 +36,49 @@ namespace ReportSuper
             vPrint.Rnd = AppGlobal.ReportRnd();
             if (vTable.Rows.Count > 0)
             {
-                DataRow NewRow = vTable.Rows[0];
+                DataRow dr = vTable.Rows[0];
 
-                if (NewRow["DispType"].ToString() == "2")
+                if (dr["DispType"].ToString() == "2")
                 {
                     //派工
 
                     #region 报事协调单B
                     string Sql = " and CommID = " + AppGlobal.StrToInt(LoginCommID).ToString() + " and IncidentID = " + AppGlobal.StrToLong(IncidentID).ToString() + " and IsDelete = 0  order by CoordinateDate asc ";
-                    TbHSPRIncidentCoordinate bj = new TbHSPRIncidentCoordinate();
-                    bj.SQLEx = Sql;
-                    DataTable Temp_bj = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref bj); //按照时间顺序显示全部
+                    TbHSPRIncidentCoordinate TbCoordinate = new TbHSPRIncidentCoordinate();
+                    TbCoordinate.SQLEx = Sql;
+                    DataTable dtCoordinate = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref TbCoordinate); //按照时间顺序显示全部
 
-                    if (Temp_bj.Rows.Count > 0)
+                    if (dtCoordinate.Rows.Count > 0)
                     {
                         //协调件证明
-                        vPrint.SetCell(4, 3, NewRow["CustName"].ToString());
-                        vPrint.SetCell(4, 8, NewRow["CoordinateNum"].ToString());
+                        vPrint.SetCell(4, 3, dr["CustName"].ToString());
+                        vPrint.SetCell(4, 8, dr["CoordinateNum"].ToString());
 
-                        vPrint.SetCell(5, 3, NewRow["IncidentNum"].ToString());
-                        vPrint.SetCell(5, 6, NewRow["IncidentPlace"].ToString());
-                        vPrint.SetCell(5, 8, NewRow["TypeName"].ToString());
+                        vPrint.SetCell(5, 3, dr["IncidentNum"].ToString());
+                        vPrint.SetCell(5, 6, dr["IncidentPlace"].ToString());
+                        vPrint.SetCell(5, 8, dr["TypeName"].ToString());
 
-                        vPrint.SetCell(6, 3, NewRow["IncidentDate"].ToString());
-                        vPrint.SetCell(6, 6, NewRow["RoomSign"].ToString());
-                        vPrint.SetCell(6, 8, NewRow["IncidentMan"].ToString());
+                        vPrint.SetCell(6, 3, dr["IncidentDate"].ToString());
+                        vPrint.SetCell(6, 6, dr["RoomSign"].ToString());
+                        vPrint.SetCell(6, 8, dr["IncidentMan"].ToString());
 
-                        vPrint.SetCell(7, 3, NewRow["ReserveDate"].ToString());
-                        vPrint.SetCell(7, 6, NewRow["Phone"].ToString());
+                        vPrint.SetCell(7, 3, dr["ReserveDate"].ToString());
+                        vPrint.SetCell(7, 6, dr["Phone"].ToString());
 
-                        vPrint.SetCell(8, 3, NewRow["IncidentContent"].ToString());
+                        vPrint.SetCell(8, 3, dr["IncidentContent"].ToString());
 
                         DataTable RowData = new System.Data.DataTable();
                         RowData.Columns.Add("Rowdata", typeof(string));
                         RowData.Columns.Add("CommandData", typeof(string));
                         DataRow NewRows = RowData.NewRow();
                         System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                        for (int i = 0; i < Temp_bj.Rows.Count; i++)
+                        for (int i = 0; i < dtCoordinate.Rows.Count; i++)
                         {
                             sb.Append("<Row>"); /* ROW 标志 */
                             //添加数据
-                            sb.Append("<xtr>" + System.Security.SecurityElement.Escape(Temp_bj.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
-                            sb.Append("<xtsj>" + Temp_bj.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            sb.Append("<xtnr>" + System.Security.SecurityElement.Escape(Temp_bj.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
+                            sb.Append("<xtr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
+                            sb.Append("<xtsj>" + dtCoordinate.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
+                            sb.Append("<xtnr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             sb.Append("</Row>");
 
                         }
@@ -88,47 +88,47 @@ namespace ReportSuper
                         RowData.AcceptChanges();
 
                         //设置某段报事内容的行数
-                        int MergerRow = 20 + 1 + (Temp_bj.Rows.Count - 1) * 4;
+                        int MergerRow = 20 + 1 + (dtCoordinate.Rows.Count - 1) * 4;
 
                         vPrint.SetCommand("MergeCells 18,2," + MergerRow.ToString() + ",2", true);//合并单元格
 
                         vPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
 
-                        ReportNum = vPrint.PrintRow(ref RowData, AppGlobal.StrToInt(LoginCommID), "报事协调单B");
+                        pResult = vPrint.PrintRow(ref RowData, AppGlobal.StrToInt(LoginCommID), "报事协调单B");
                     }
                     else
                     {
                         #region 报事协调单A
                         vPrint.SetCell(2, 4, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "协调单");
-                        vPrint.SetCell(4, 3, NewRow["CustName"].ToString());
-                        vPrint.SetCell(4, 8, NewRow["CoordinateNum"].ToString());
+                        vPrint.SetCell(4, 3, dr["CustName"].ToString());
+                        vPrint.SetCell(4, 8, dr["CoordinateNum"].ToString());
 
-                        vPrint.SetCell(5, 3, NewRow["IncidentNum"].ToString());
-                        vPrint.SetCell(5, 6, NewRow["IncidentPlace"].ToString());
-                        vPrint.SetCell(5, 8, NewRow["TypeName"].ToString());
+                        vPrint.SetCell(5, 3, dr["IncidentNum"].ToString());
+                        vPrint.SetCell(5, 6, dr["IncidentPlace"].ToString());
+                        vPrint.SetCell(5, 8, dr["TypeName"].ToString());
 
-                        vPrint.SetCell(6, 3, NewRow["IncidentDate"].ToString());
-                        vPrint.SetCell(6, 8, NewRow["IncidentMan"].ToString());
+                        vPrint.SetCell(6, 3, dr["IncidentDate"].ToString());
+                        vPrint.SetCell(6, 8, dr["IncidentMan"].ToString());
 
-                        vPrint.SetCell(7, 3, NewRow["ReserveDate"].ToString());
-                        vPrint.SetCell(7, 6, NewRow["Phone"].ToString());
+                        vPrint.SetCell(7, 3, dr["ReserveDate"].ToString());
+                        vPrint.SetCell(7, 6, dr["Phone"].ToString());
 
-                        vPrint.SetCell(8, 3, NewRow["IncidentContent"].ToString());
-                        vPrint.SetCell(34, 3, NewRow["DealMan"].ToString());
-                        vPrint.SetCell(34, 5, "时间:" + AppGlobal.StrToDate(NewRow["DispDate"].ToString()).ToShortDateString());
+                        vPrint.SetCell(8, 3, dr["IncidentContent"].ToString());
+                        vPrint.SetCell(34, 3, dr["DealMan"].ToString());
+                        vPrint.SetCell(34, 5, "时间:" + AppGlobal.StrToDate(dr["DispDate"].ToString()).ToShortDateString());
 
-                        if (NewRow["RoomSign"].ToString() == "")
+                        if (dr["RoomSign"].ToString() == "")
                         {
-                            vPrint.SetCell(6, 6, NewRow["RegionalName"].ToString());
+                            vPrint.SetCell(6, 6, dr["RegionalName"].ToString());
                         }
                         else
                         {
-                            vPrint.SetCell(6, 6, NewRow["RoomSign"].ToString());
+                            vPrint.SetCell(6, 6, dr["RoomSign"].ToString());
                         }
 
                         vPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
 
-                        ReportNum = vPrint.Print(ref vTable, AppGlobal.StrToInt(LoginCommID), "报事协调单A");
+                        pResult = vPrint.Print(ref vTable, AppGlobal.StrToInt(LoginCommID), "报事协调单A");
                         #endregion
                     }
                     #endregion
@@ -138,39 +138,39 @@ namespace ReportSuper
                     //派工单
                     vPrint.SetCell(2, 2, AppGlobal.GetCorpRegionCode(LoginCorpRegionCode, LoginSQLConnStr) + AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "派工单");
 
-                    vPrint.SetCell(4, 8, NewRow["CoordinateNum"].ToString());
+                    vPrint.SetCell(4, 8, dr["CoordinateNum"].ToString());
 
-                    vPrint.SetCell(5, 3, NewRow["IncidentNum"].ToString());
-                    vPrint.SetCell(5, 6, NewRow["IncidentPlace"].ToString());
-                    vPrint.SetCell(5, 8, NewRow["TypeName"].ToString());
+                    vPrint.SetCell(5, 3, dr["IncidentNum"].ToString());
+                    vPrint.SetCell(5, 6, dr["IncidentPlace"].ToString());
+                    vPrint.SetCell(5, 8, dr["TypeName"].ToString());
 
-                    vPrint.SetCell(6, 3, NewRow["IncidentDate"].ToString());
-                    vPrint.SetCell(6, 8, NewRow["IncidentMan"].ToString());
+                    vPrint.SetCell(6, 3, dr["IncidentDate"].ToString());
+                    vPrint.SetCell(6, 8, dr["IncidentMan"].ToString());
 
-                    vPrint.SetCell(7, 3, NewRow["ReserveDate"].ToString());
-                    vPrint.SetCell(7, 6, NewRow["Phone"].ToString());
+                    vPrint.SetCell(7, 3, dr["ReserveDate"].ToString());
+                    vPrint.SetCell(7, 6, dr["Phone"].ToString());
 
-                    vPrint.SetCell(8, 3, NewRow["IncidentContent"].ToString());
+                    vPrint.SetCell(8, 3, dr["IncidentContent"].ToString());
 
-                    vPrint.SetCell(17, 3, NewRow["DealMan"].ToString());
+                    vPrint.SetCell(17, 3, dr["DealMan"].ToString());
 
-                    if (NewRow["RoomSign"].ToString() == "")
+                    if (dr["RoomSign"].ToString() == "")
                     {
-                        vPrint.SetCell(4, 3, NewRow["RegionalName"].ToString());
-                        vPrint.SetCell(6, 6, NewRow["RegionalName"].ToString());
+                        vPrint.SetCell(4, 3, dr["RegionalName"].ToString());
+                        vPrint.SetCell(6, 6, dr["RegionalName"].ToString());
                     }
                     else
                     {
-                        vPrint.SetCell(4, 3, NewRow["CustName"].ToString());
-                        vPrint.SetCell(6, 6, NewRow["RoomSign"].ToString());
+                        vPrint.SetCell(4, 3, dr["CustName"].ToString());
+                        vPrint.SetCell(6, 6, dr["RoomSign"].ToString());
                     }
 
                     vPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
 
-                    ReportNum = vPrint.Print(ref vTable, AppGlobal.StrToInt(LoginCommID), "报事派工单");
+                    pResult = vPrint.Print(ref vTable, AppGlobal.StrToInt(LoginCommID), "报事派工单");
                 }
             }
-            return ReportNum;
+            return pResult;
         }
         /// <Des>
         /// 重载实现
