@@ -484,18 +484,18 @@ namespace ReportSuper
         private void DealCommandData()
         {
             _CommandData = _CommandData.Replace("\n", "");
-            string[] arrCommandDataAll = _CommandData.Split((char)'\r');
+            string[] arrCommandDataAll = _CommandData.Split('\r');
             string tmpstr = "";
             foreach (string arrCommandData in arrCommandDataAll)
             {
-                string[] arrCommandData_before = arrCommandData.Split((char)'|');
+                string[] arrCommandData_before = arrCommandData.Split('|');
                 if (arrCommandData_before.Length >= 4)
                 {
                     string command = arrCommandData_before[2];
                     string uplinecol = arrCommandData_before[3];
 
                     uplinecol = uplinecol.Replace(",,,", "|");
-                    string[] arrUpLineCol = uplinecol.Split((char)'|');
+                    string[] arrUpLineCol = uplinecol.Split('|');
                     int colnum = 0;
                     tmpstr = command;
                     foreach (string acol in arrUpLineCol)
@@ -515,11 +515,11 @@ namespace ReportSuper
         private void DealCellData()
         {
             _CellData = _CellData.Replace("\n", "");
-            string[] arrCellDataAll = _CellData.Split((char)'\r');
+            string[] arrCellDataAll = _CellData.Split('\r');
             string tmpstr = "";
             foreach (string arrCellData in arrCellDataAll)
             {
-                string[] arrCellData_before = arrCellData.Split((char)'|');
+                string[] arrCellData_before = arrCellData.Split('|');
                 if (arrCellData_before.Length >= 6)
                 {
                     bool IsFoot = false;
@@ -539,10 +539,10 @@ namespace ReportSuper
         private void DealColData()
         {
             _ColData = _ColData.Replace("\n", "");
-            string[] arrColDataAll = _ColData.Split((char)'\r');
+            string[] arrColDataAll = _ColData.Split('\r');
             foreach (string arrColData in arrColDataAll)
             {
-                string[] arrColData_before = arrColData.Split((char)'|');
+                string[] arrColData_before = arrColData.Split('|');
                 if (arrColData_before.Length >= 5)
                 {
                     string colsign = arrColData_before[2];
