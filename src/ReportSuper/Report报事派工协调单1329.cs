@@ -12,21 +12,21 @@ using Common;
 
 namespace ReportSuper
 {
-    class Report报事派工协调单1293 : Report
+    class Report报事派工协调单1329 : Report
     {
-        public Report报事派工协调单1293()
+        public Report报事派工协调单1329()
             : base()
         {
 
         }
-
         public string GetIncidentReport(string LoginSQLConnStr, string LoginCommID, string LoginCorpID, string LoginCorpRegionCode,
                                    string LoginUserCode, string LoginUserName, string ApplicationPath, string IncidentID, string LoginImgLogo1)
         {
             string result = "";
             TbHSPRIncidentAccept TbHSPRIncidentAccept = new TbHSPRIncidentAccept();
             TbHSPRIncidentAccept.IncidentID = AppGlobal.StrToLong(IncidentID);
-            TWBusinRule TWBusinRule = new TWBusinRule(LoginSQLConnStr);
+            BasePage BasePage = new BasePage();
+            TWBusinRule TWBusinRule = new TWBusinRule(BasePage.LoginSQLConnStr);
             DataTable DataTable = TWBusinRule.HSPR_IncidentAccept_Filter(ref TbHSPRIncidentAccept);
             AppPrint AppPrint = new AppPrint();
             AppPrint.ApplicationPath = ApplicationPath;
@@ -42,8 +42,8 @@ namespace ReportSuper
                     string cmdWhere = " and CommID = " + AppGlobal.StrToInt(LoginCommID) + " and IncidentID = " + AppGlobal.StrToLong(IncidentID) + " and IsDelete = 0  order by CoordinateDate asc ";
                     TbHSPRIncidentCoordinate TbHSPRIncidentCoordinate = new TbHSPRIncidentCoordinate();
                     TbHSPRIncidentCoordinate.SQLEx = cmdWhere;
-                    DataTable DataTable1 = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref TbHSPRIncidentCoordinate);
-                    if (DataTable1.Rows.Count > 0)
+                    DataTable dtCoordinate = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref TbHSPRIncidentCoordinate);
+                    if (dtCoordinate.Rows.Count > 0)
                     {
                         AppPrint.SetCell(4, 3, DataRow["CustName"].ToString());
                         AppPrint.SetCell(4, 8, DataRow["CoordinateNum"].ToString());
@@ -56,26 +56,28 @@ namespace ReportSuper
                         AppPrint.SetCell(7, 3, DataRow["ReserveDate"].ToString());
                         AppPrint.SetCell(7, 6, DataRow["Phone"].ToString());
                         AppPrint.SetCell(8, 3, DataRow["IncidentContent"].ToString());
+                        AppPrint.SetCell(18, 3, DataRow["DealMan"].ToString());
+                        AppPrint.SetCell(19, 2, "打印时间:" + AppGlobal.StrToDate(DataRow["DispDate"].ToString()).ToShortDateString());
 
                         DataTable NewDataTable = new DataTable();
                         NewDataTable.Columns.Add("Rowdata", Type.GetType("System.String"));
                         NewDataTable.Columns.Add("CommandData", Type.GetType("System.String"));
                         DataRow NewDataRow = NewDataTable.NewRow();
                         StringBuilder SB = new StringBuilder();
-                        for (int i = 0; i < DataTable1.Rows.Count; i++)
+                        for (int i = 0; i < dtCoordinate.Rows.Count; i++)
                         {
                             SB.Append("<Row>");
-                            SB.Append("<xtr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
-                            SB.Append("<xtsj>" + DataTable1.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            SB.Append("<xtnr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
+                            SB.Append("<xtr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
+                            SB.Append("<xtsj>" + dtCoordinate.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
+                            SB.Append("<xtnr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             SB.Append("</Row>");
                         }
                         NewDataRow["Rowdata"] = SB.ToString();
                         NewDataRow["CommandData"] = "";
                         NewDataTable.Rows.Add(NewDataRow);
                         NewDataTable.AcceptChanges();
-                        int No1 = 21 + (DataTable1.Rows.Count - 1) * 4;
-                        AppPrint.SetCommand("MergeCells 18,2," + No1 + ",2", true);
+                        int RowSpan = 21 + (dtCoordinate.Rows.Count - 1) * 4;
+                        AppPrint.SetCommand("MergeCells 18,2," + RowSpan + ",2", true);
                         AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
                         result = AppPrint.PrintRow(ref NewDataTable, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单B");
                     }
@@ -91,6 +93,8 @@ namespace ReportSuper
                         AppPrint.SetCell(7, 3, DataRow["ReserveDate"].ToString());
                         AppPrint.SetCell(7, 6, DataRow["Phone"].ToString());
                         AppPrint.SetCell(8, 3, DataRow["IncidentContent"].ToString());
+                        AppPrint.SetCell(18, 3, DataRow["DealMan"].ToString());
+                        AppPrint.SetCell(19, 2, "打印时间:" + AppGlobal.StrToDate(DataRow["DispDate"].ToString()).ToShortDateString());
 
                         AppPrint.SetCell(34, 3, DataRow["DealMan"].ToString());
                         AppPrint.SetCell(34, 5, "时间:" + AppGlobal.StrToDate(DataRow["DispDate"].ToString()).ToShortDateString());
@@ -104,34 +108,42 @@ namespace ReportSuper
                             AppPrint.SetCell(4, 3, DataRow["CustName"].ToString());
                             AppPrint.SetCell(6, 6, DataRow["RoomSign"].ToString());
                         }
-                        AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
+                        if (LoginCommID != "132943")
+                        {
+                            AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
+                        }
                         result = AppPrint.Print(ref DataTable, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单A");
                     }
+                 
                 }
                 else
                 {
-                    AppPrint.SetCell(2, 4, "             " + AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "派工单");
+                    AppPrint.SetCell(2, 2, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "派工单");
                     AppPrint.SetCell(4, 3, DataRow["CustName"].ToString());
                     AppPrint.SetCell(4, 8, DataRow["CoordinateNum"].ToString());
                     AppPrint.SetCell(5, 3, DataRow["IncidentNum"].ToString());
-                    AppPrint.SetCell(5, 6, DataRow["IncidentPlace"].ToString());
-                    AppPrint.SetCell(5, 8, DataRow["TypeName"].ToString());
-                    AppPrint.SetCell(6, 3, DataRow["IncidentDate"].ToString());
-                    AppPrint.SetCell(6, 8, DataRow["IncidentMan"].ToString());
-                    AppPrint.SetCell(7, 3, DataRow["ReserveDate"].ToString());
-                    AppPrint.SetCell(7, 6, DataRow["Phone"].ToString());
-                    AppPrint.SetCell(8, 3, DataRow["IncidentContent"].ToString());
-                    AppPrint.SetCell(21, 3, DataRow["DealMan"].ToString());
-
+                    AppPrint.SetCell(5, 7, DataRow["IncidentSource"].ToString());
+                    AppPrint.SetCell(5, 9, DataRow["IncidentPlace"].ToString());
                     if (DataRow["RoomSign"].ToString() == "")
                     {
-                        AppPrint.SetCell(6, 6, DataRow["RegionalName"].ToString());
+                        AppPrint.SetCell(6, 3, DataRow["RegionalPlace"].ToString());
                     }
                     else
                     {
-                        AppPrint.SetCell(6, 6, DataRow["RoomSign"].ToString());
+                        AppPrint.SetCell(6, 3, DataRow["RoomSign"].ToString());
                     }
-                    AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
+                    AppPrint.SetCell(6, 7, DataRow["IncidentMan"].ToString());
+                    AppPrint.SetCell(6, 9, DataRow["Phone"].ToString());
+                    AppPrint.SetCell(7, 3, DataRow["ReserveDate"].ToString());
+                    AppPrint.SetCell(7, 7, DataRow["BigTypeName"].ToString());
+                    AppPrint.SetCell(8, 3, DataRow["IncidentContent"].ToString());
+                    AppPrint.SetCell(14, 3, DataRow["DealMan"].ToString());
+                    AppPrint.SetCell(15, 3, AppGlobal.StrToDate(DateTime.Now.ToString()).ToShortDateString());
+      
+                    if (LoginCommID != "132943")
+                    {
+                        AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
+                    }
                     result = AppPrint.Print(ref DataTable, Common.AppGlobal.StrToInt(LoginCommID), "报事派工单");
                 }
             }
@@ -142,19 +154,19 @@ namespace ReportSuper
 
         public override string GetReportData(DataSet Ds, string Attribute)
         {
-            string Report = "";
-            DataTable EDT = Ds.Tables[0].Copy();
-            DataTable ADT = XmlToDatatTable(Attribute);
-            if (ADT.Rows.Count > 0)
+            string result = "";
+            DataTable dtReport = Ds.Tables[0].Copy();
+            DataTable dtAttribute = XmlToDatatTable(Attribute);
+            if (dtAttribute.Rows.Count > 0)
             {
-                DataRow AAR = ADT.Rows[0];
-                Report = GetIncidentReport(AAR["LoginSQLConnStr"].ToString(), AAR["LoginCommID"].ToString(),
-                                     AAR["LoginCorpID"].ToString(), AAR["LoginCorpRegionCode"].ToString(),
-                                     AAR["LoginUserCode"].ToString(), AAR["LoginUserName"].ToString(),
-                                     AAR["ApplicationPath"].ToString(), AAR["IncidentID"].ToString(), AAR["LoginImgLogo1"].ToString());
+                DataRow drAttribute = dtAttribute.Rows[0];
+                result = GetIncidentReport(drAttribute["LoginSQLConnStr"].ToString(), drAttribute["LoginCommID"].ToString(),
+                                     drAttribute["LoginCorpID"].ToString(), drAttribute["LoginCorpRegionCode"].ToString(),
+                                     drAttribute["LoginUserCode"].ToString(), drAttribute["LoginUserName"].ToString(),
+                                     drAttribute["ApplicationPath"].ToString(), drAttribute["IncidentID"].ToString(), drAttribute["LoginImgLogo1"].ToString());
             }
-            EDT.Dispose();
-            return Report;
+            dtReport.Dispose();
+            return result;
         }
     }
 }

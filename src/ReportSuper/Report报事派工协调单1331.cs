@@ -12,9 +12,9 @@ using Common;
 
 namespace ReportSuper
 {
-    class Report报事派工协调单1329 : Report
+    class Report报事派工协调单1331 : Report
     {
-        public Report报事派工协调单1329()
+        public Report报事派工协调单1331()
             : base()
         {
 
@@ -25,8 +25,7 @@ namespace ReportSuper
             string result = "";
             TbHSPRIncidentAccept TbHSPRIncidentAccept = new TbHSPRIncidentAccept();
             TbHSPRIncidentAccept.IncidentID = AppGlobal.StrToLong(IncidentID);
-            BasePage BasePage = new BasePage();
-            TWBusinRule TWBusinRule = new TWBusinRule(BasePage.LoginSQLConnStr);
+            TWBusinRule TWBusinRule = new TWBusinRule(LoginSQLConnStr);
             DataTable DataTable = TWBusinRule.HSPR_IncidentAccept_Filter(ref TbHSPRIncidentAccept);
             AppPrint AppPrint = new AppPrint();
             AppPrint.ApplicationPath = ApplicationPath;
@@ -42,8 +41,8 @@ namespace ReportSuper
                     string cmdWhere = " and CommID = " + AppGlobal.StrToInt(LoginCommID) + " and IncidentID = " + AppGlobal.StrToLong(IncidentID) + " and IsDelete = 0  order by CoordinateDate asc ";
                     TbHSPRIncidentCoordinate TbHSPRIncidentCoordinate = new TbHSPRIncidentCoordinate();
                     TbHSPRIncidentCoordinate.SQLEx = cmdWhere;
-                    DataTable DataTable1 = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref TbHSPRIncidentCoordinate);
-                    if (DataTable1.Rows.Count > 0)
+                    DataTable dtCoordinate = new TWBusinRule(LoginSQLConnStr).HSPR_IncidentCoordinate_Filter(ref TbHSPRIncidentCoordinate);
+                    if (dtCoordinate.Rows.Count > 0)
                     {
                         AppPrint.SetCell(4, 3, DataRow["CustName"].ToString());
                         AppPrint.SetCell(4, 8, DataRow["CoordinateNum"].ToString());
@@ -56,28 +55,26 @@ namespace ReportSuper
                         AppPrint.SetCell(7, 3, DataRow["ReserveDate"].ToString());
                         AppPrint.SetCell(7, 6, DataRow["Phone"].ToString());
                         AppPrint.SetCell(8, 3, DataRow["IncidentContent"].ToString());
-                        AppPrint.SetCell(18, 3, DataRow["DealMan"].ToString());
-                        AppPrint.SetCell(19, 2, "打印时间:" + AppGlobal.StrToDate(DataRow["DispDate"].ToString()).ToShortDateString());
 
                         DataTable NewDataTable = new DataTable();
                         NewDataTable.Columns.Add("Rowdata", Type.GetType("System.String"));
                         NewDataTable.Columns.Add("CommandData", Type.GetType("System.String"));
                         DataRow NewDataRow = NewDataTable.NewRow();
                         StringBuilder SB = new StringBuilder();
-                        for (int i = 0; i < DataTable1.Rows.Count; i++)
+                        for (int i = 0; i < dtCoordinate.Rows.Count; i++)
                         {
                             SB.Append("<Row>");
-                            SB.Append("<xtr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
-                            SB.Append("<xtsj>" + DataTable1.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
-                            SB.Append("<xtnr>" + System.Security.SecurityElement.Escape(DataTable1.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
+                            SB.Append("<xtr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateMan"].ToString()) + "</xtr>");
+                            SB.Append("<xtsj>" + dtCoordinate.Rows[i]["CoordinateDate"].ToString() + "</xtsj>");
+                            SB.Append("<xtnr>" + System.Security.SecurityElement.Escape(dtCoordinate.Rows[i]["CoordinateContent"].ToString()) + "</xtnr>");
                             SB.Append("</Row>");
                         }
                         NewDataRow["Rowdata"] = SB.ToString();
                         NewDataRow["CommandData"] = "";
                         NewDataTable.Rows.Add(NewDataRow);
                         NewDataTable.AcceptChanges();
-                        int No1 = 21 + (DataTable1.Rows.Count - 1) * 4;
-                        AppPrint.SetCommand("MergeCells 18,2," + No1 + ",2", true);
+                        int RowSpan = 21 + (dtCoordinate.Rows.Count - 1) * 4;
+                        AppPrint.SetCommand("MergeCells 18,2," + RowSpan + ",2", true);
                         AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
                         result = AppPrint.PrintRow(ref NewDataTable, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单B");
                     }
@@ -93,8 +90,6 @@ namespace ReportSuper
                         AppPrint.SetCell(7, 3, DataRow["ReserveDate"].ToString());
                         AppPrint.SetCell(7, 6, DataRow["Phone"].ToString());
                         AppPrint.SetCell(8, 3, DataRow["IncidentContent"].ToString());
-                        AppPrint.SetCell(18, 3, DataRow["DealMan"].ToString());
-                        AppPrint.SetCell(19, 2, "打印时间:" + AppGlobal.StrToDate(DataRow["DispDate"].ToString()).ToShortDateString());
 
                         AppPrint.SetCell(34, 3, DataRow["DealMan"].ToString());
                         AppPrint.SetCell(34, 5, "时间:" + AppGlobal.StrToDate(DataRow["DispDate"].ToString()).ToShortDateString());
@@ -108,42 +103,29 @@ namespace ReportSuper
                             AppPrint.SetCell(4, 3, DataRow["CustName"].ToString());
                             AppPrint.SetCell(6, 6, DataRow["RoomSign"].ToString());
                         }
-                        if (LoginCommID != "132943")
-                        {
-                            AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
-                        }
+                        AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
                         result = AppPrint.Print(ref DataTable, Common.AppGlobal.StrToInt(LoginCommID), "报事协调单A");
                     }
-                 
                 }
                 else
                 {
-                    AppPrint.SetCell(2, 2, AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID), LoginSQLConnStr) + "派工单");
-                    AppPrint.SetCell(4, 3, DataRow["CustName"].ToString());
-                    AppPrint.SetCell(4, 8, DataRow["CoordinateNum"].ToString());
-                    AppPrint.SetCell(5, 3, DataRow["IncidentNum"].ToString());
-                    AppPrint.SetCell(5, 7, DataRow["IncidentSource"].ToString());
-                    AppPrint.SetCell(5, 9, DataRow["IncidentPlace"].ToString());
+                    AppPrint.SetCell(4, 12, DataRow["CoordinateNum"].ToString());
+                    AppPrint.SetCell(5, 3, DataRow["CustName"].ToString());
+                    AppPrint.SetCell(5, 9, DataRow["ReserveDate"].ToString());
+                    AppPrint.SetCell(5, 12, DataRow["Phone"].ToString());
+                    AppPrint.SetCell(6, 2, "            " + DataRow["IncidentContent"].ToString());
+                    AppPrint.SetCell(9, 3, DataRow["AdmiMan"].ToString());
+                    AppPrint.SetCell(9, 7, DataRow["DispDate"].ToString());
+                    AppPrint.SetCell(15, 7, DataRow["DealMan"].ToString());
                     if (DataRow["RoomSign"].ToString() == "")
                     {
-                        AppPrint.SetCell(6, 3, DataRow["RegionalPlace"].ToString());
+                        AppPrint.SetCell(5, 6, DataRow["RegionalName"].ToString());
                     }
                     else
                     {
-                        AppPrint.SetCell(6, 3, DataRow["RoomSign"].ToString());
+                        AppPrint.SetCell(5, 6, DataRow["RoomSign"].ToString());
                     }
-                    AppPrint.SetCell(6, 7, DataRow["IncidentMan"].ToString());
-                    AppPrint.SetCell(6, 9, DataRow["Phone"].ToString());
-                    AppPrint.SetCell(7, 3, DataRow["ReserveDate"].ToString());
-                    AppPrint.SetCell(7, 7, DataRow["BigTypeName"].ToString());
-                    AppPrint.SetCell(8, 3, DataRow["IncidentContent"].ToString());
-                    AppPrint.SetCell(14, 3, DataRow["DealMan"].ToString());
-                    AppPrint.SetCell(15, 3, AppGlobal.StrToDate(DateTime.Now.ToString()).ToShortDateString());
-      
-                    if (LoginCommID != "132943")
-                    {
-                        AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
-                    }
+                    AppPrint.SetCommand("InsertCellImage 2,2,\"" + LoginImgLogo1 + "\",402", true);
                     result = AppPrint.Print(ref DataTable, Common.AppGlobal.StrToInt(LoginCommID), "报事派工单");
                 }
             }
@@ -154,19 +136,19 @@ namespace ReportSuper
 
         public override string GetReportData(DataSet Ds, string Attribute)
         {
-            string Report = "";
-            DataTable EDT = Ds.Tables[0].Copy();
-            DataTable ADT = XmlToDatatTable(Attribute);
-            if (ADT.Rows.Count > 0)
+            string result = "";
+            DataTable dtReport = Ds.Tables[0].Copy();
+            DataTable dtAttribute = XmlToDatatTable(Attribute);
+            if (dtAttribute.Rows.Count > 0)
             {
-                DataRow AAR = ADT.Rows[0];
-                Report = GetIncidentReport(AAR["LoginSQLConnStr"].ToString(), AAR["LoginCommID"].ToString(),
-                                     AAR["LoginCorpID"].ToString(), AAR["LoginCorpRegionCode"].ToString(),
-                                     AAR["LoginUserCode"].ToString(), AAR["LoginUserName"].ToString(),
-                                     AAR["ApplicationPath"].ToString(), AAR["IncidentID"].ToString(), AAR["LoginImgLogo1"].ToString());
+                DataRow drAttribute = dtAttribute.Rows[0];
+                result = GetIncidentReport(drAttribute["LoginSQLConnStr"].ToString(), drAttribute["LoginCommID"].ToString(),
+                                     drAttribute["LoginCorpID"].ToString(), drAttribute["LoginCorpRegionCode"].ToString(),
+                                     drAttribute["LoginUserCode"].ToString(), drAttribute["LoginUserName"].ToString(),
+                                     drAttribute["ApplicationPath"].ToString(), drAttribute["IncidentID"].ToString(), drAttribute["LoginImgLogo1"].ToString());
             }
-            EDT.Dispose();
-            return Report;
+            dtReport.Dispose();
+            return result;
         }
     }
 }
