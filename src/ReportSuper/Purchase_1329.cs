@@ -191,19 +191,19 @@ namespace ReportSuper
             DataSet ds_1= new DataSet();//Data_1数据集
             DataTable dt = new DataTable();
 	  
-            Bll_Tb_Mt_PurchaseDetail bll_Tb_Mt_Storage =new Bll_Tb_Mt_PurchaseDetail(); 
+            Bll_Tb_Mt_PurchaseDetail bll_Tb_Mt_PurchaseDetail =new Bll_Tb_Mt_PurchaseDetail(); 
 	  
-            Bll_Tb_Mt_Purchase bll_Tb_Mt_Storage_Master=new Bll_Tb_Mt_Purchase(); 
-            ELBELIA.Model.Mt.Tb_Mt_Purchase tb_Mt_Storage_Master=new  ELBELIA.Model.Mt.Tb_Mt_Purchase();
+            Bll_Tb_Mt_Purchase bll_Tb_Mt_Purchase=new Bll_Tb_Mt_Purchase(); 
+            ELBELIA.Model.Mt.Tb_Mt_Purchase tb_Mt_Purchase=new  ELBELIA.Model.Mt.Tb_Mt_Purchase();
                  
             dt = Libraries.Purchase.GetPurchaseDetailList(DataPage.Session["LoginSQLConnStr"].ToString(), dr["Id"].ToString()).Tables[0];
             ds_1.Tables.Add(dt.Copy());//添加到第Data_1数据子集
                  
-            tb_Mt_Storage_Master = bll_Tb_Mt_Storage_Master.GetModel(dr["Id"].ToString());
+            tb_Mt_Purchase = bll_Tb_Mt_Purchase.GetModel(dr["Id"].ToString());
 	    
 	  
 	  
-            DataTable dataTable = bll_Tb_Mt_Storage_Master.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+            DataTable dataTable = bll_Tb_Mt_Purchase.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
             //添加打印字段(跟主表一起打印)
             DataColumn dtColumn;
                        

@@ -203,12 +203,12 @@ namespace ReportSuper
                 ds_1.Tables.Add(dt.Copy());//添加到第Data_1数据子集
 
 
-                Bll_Tb_Mt_PurchaseDetail bll_Tb_Mt_Storage = new Bll_Tb_Mt_PurchaseDetail();
-                Bll_Tb_Mt_Purchase bll_Tb_Mt_Storage_Master = new Bll_Tb_Mt_Purchase();
-                ELBELIA.Model.Mt.Tb_Mt_Purchase tb_Mt_Storage_Master = new ELBELIA.Model.Mt.Tb_Mt_Purchase();
-                tb_Mt_Storage_Master = bll_Tb_Mt_Storage_Master.GetModel(dr["Id"].ToString());
+                Bll_Tb_Mt_PurchaseDetail bll_Tb_Mt_PurchaseDetail = new Bll_Tb_Mt_PurchaseDetail();
+                Bll_Tb_Mt_Purchase bll_Tb_Mt_Purchase = new Bll_Tb_Mt_Purchase();
+                ELBELIA.Model.Mt.Tb_Mt_Purchase tb_Mt_Purchase = new ELBELIA.Model.Mt.Tb_Mt_Purchase();
+                tb_Mt_Purchase = bll_Tb_Mt_Purchase.GetModel(dr["Id"].ToString());
 
-                DataTable dataTable = bll_Tb_Mt_Storage_Master.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+                DataTable dataTable = bll_Tb_Mt_Purchase.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
                 //添加打印字段(跟主表一起打印)
                 DataColumn dtColumn;
 
