@@ -206,7 +206,7 @@ namespace ReportSuper
         {
             //转换参数为DataTable表
             DataTable TempTable = XmlToDatatTable(Attribute);
-            DataRow ht = TempTable.Rows[0];
+            DataRow dr = TempTable.Rows[0];
             //生成报表数据集DataSet
             DataSet ds = new DataSet();
             DataTable tbl = new DataTable();
@@ -252,13 +252,13 @@ namespace ReportSuper
             dtHead.Rows.Add(newHeadRow);
 
             dtHead.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + " 供方订货表";
-            dtHead.Rows[0]["WareHouseName"] = ht["WareHouseName"].ToString();
-            dtHead.Rows[0]["SupplierName"] = ht["SupplierName"].ToString();
-            dtHead.Rows[0]["PurchaseStartDate"] = ht["PurchaseStartDate"].ToString();
-            dtHead.Rows[0]["PurchaseEndDate"] = ht["PurchaseEndDate"].ToString();
-            dtHead.Rows[0]["HeadPurchaseType"] = ht["PurchaseType"].ToString();
-            dtHead.Rows[0]["HeadBuyMethod"] = ht["BuyMethod"].ToString();
-            dtHead.Rows[0]["HeadPurchaseNum"] = ht["PurchaseNum"].ToString();
+            dtHead.Rows[0]["WareHouseName"] = dr["WareHouseName"].ToString();
+            dtHead.Rows[0]["SupplierName"] = dr["SupplierName"].ToString();
+            dtHead.Rows[0]["PurchaseStartDate"] = dr["PurchaseStartDate"].ToString();
+            dtHead.Rows[0]["PurchaseEndDate"] = dr["PurchaseEndDate"].ToString();
+            dtHead.Rows[0]["HeadPurchaseType"] = dr["PurchaseType"].ToString();
+            dtHead.Rows[0]["HeadBuyMethod"] = dr["BuyMethod"].ToString();
+            dtHead.Rows[0]["HeadPurchaseNum"] = dr["PurchaseNum"].ToString();
 
             DataSet NodeDs = new DataSet();
             NodeDs.Tables.Add(dtHead);
