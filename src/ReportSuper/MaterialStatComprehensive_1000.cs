@@ -280,8 +280,8 @@ namespace ReportSuper
             EndDate.DataType = System.Type.GetType("System.String");
             HeadDataTable.Columns.Add(EndDate);
             #endregion
-            DataRow w = HeadDataTable.NewRow();
-            HeadDataTable.Rows.Add(w);
+            DataRow newHeadRow = HeadDataTable.NewRow();
+            HeadDataTable.Rows.Add(newHeadRow);
 
              //获取库存综合附加信息
 

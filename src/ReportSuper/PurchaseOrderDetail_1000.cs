@@ -265,8 +265,8 @@ namespace ReportSuper
             HeadDataTable.Columns.Add(HeadPurchaseNum);
 
             #endregion
-            DataRow w = HeadDataTable.NewRow();
-            HeadDataTable.Rows.Add(w);
+            DataRow newHeadRow = HeadDataTable.NewRow();
+            HeadDataTable.Rows.Add(newHeadRow);
 
             HeadDataTable.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + " 采购明细表";
             HeadDataTable.Rows[0]["WareHouseName"] = row["WareHouseName"].ToString();
