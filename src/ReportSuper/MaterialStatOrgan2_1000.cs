@@ -210,7 +210,7 @@ namespace ReportSuper
         /// <summary>
         /// 报表预览
         /// </summary>
-        /// <param name="DataPage">数据传输碚ゑ</param>
+        /// <param name="DataPage">数据传输页面</param>
         public override void PrintScript(Page DataPage)
         {
             //输出报表视图结果
