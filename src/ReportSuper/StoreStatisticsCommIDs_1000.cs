@@ -168,7 +168,6 @@ namespace ReportSuper
         public override void PrintScript(System.Web.UI.Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
-            string str = ReportDataPage.ToString();
             System.Text.StringBuilder sber = new System.Text.StringBuilder();
             sber.Append("<script language=\"javascript\">\r\n");
             sber.Append("CreatePrintViewer(\"\", \"\");\r\n");
