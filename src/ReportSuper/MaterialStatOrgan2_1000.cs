@@ -5,13 +5,14 @@ using System.Data;
 using Exc;
 using System.Web.UI;
 using BusinessRule;
+using DBUtility;
 
 namespace ReportSuper
 {
     /// <summary>
-    /// 物料入出库统计明细表
+    /// 机构别物料入出库统计快速查询表
     /// </summary>
-    public class MaterialStateOrganDepart_1000 : GridReport
+    public class MaterialStatOrgan2_1000 : GridReport
     {
         #region 父类属性重写
         private string _ReportViewPage = "";
@@ -180,13 +181,13 @@ namespace ReportSuper
         /// <summary>
         /// 构造函数
         /// </summary>
-        public MaterialStateOrganDepart_1000()
+        public MaterialStatOrgan2_1000()
         {
             //报表默认参数
             this.LoginCorpId = this.DefaultLoginCorpId;
             this.ReportViewPage = "ReportViewCommon.aspx";
             //报表格式文件命名原则：报表模块模板.grf
-            this.ReportGrf = "MaterialStateOrganDepart.grf";
+            this.ReportGrf = "MaterialStatOrgan_2.grf";
             //程序默认论证页面
             this.ReportDataPage = "ReportDataCommon.aspx";
             //视图地址
@@ -209,7 +210,7 @@ namespace ReportSuper
         /// <summary>
         /// 报表预览
         /// </summary>
-        /// <param name="DataPage">数据传输碚ゑ</param>
+        /// <param name="DataPage">数据传输页面</param>
         public override void PrintScript(Page DataPage)
         {
             //输出报表视图结果
@@ -269,7 +270,7 @@ namespace ReportSuper
 
 
             DataTable dt = new DataTable();
-            dt = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_StoreStaticsOrganCommIDsDepart
+            dt = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_StoreStaticsOrganCommIDs_2
             (
                 drXml["OrganCodes"].ToString(),
                 drXml["CommIDs"].ToString(),
@@ -283,7 +284,36 @@ namespace ReportSuper
             dsData.Tables.Add(dt);
             #endregion
 
-            return base.ReportData.GenNodeXmlData(DataPage, dsData, this.ToCompress);
+            #region 查询条件集
+
+            DataTable dtCondition = new DataTable();
+            DataColumn dcCommNames = new DataColumn();
+            dcCommNames.ColumnName = "CommNames";
+            dcCommNames.DataType = System.Type.GetType("System.String");
+            dtCondition.Columns.Add(dcCommNames);
+
+            DataColumn dcStartDate = new DataColumn();
+            dcStartDate.ColumnName = "StartDate";
+            dcStartDate.DataType = System.Type.GetType("System.String");
+            dtCondition.Columns.Add(dcStartDate);
+
+            DataColumn dcEndDate = new DataColumn();
+            dcEndDate.ColumnName = "EndDate";
+            dcEndDate.DataType = System.Type.GetType("System.String");
+            dtCondition.Columns.Add(dcEndDate);
+
+            DataRow dr = dtCondition.NewRow();
+            dtCondition.Rows.Add(dr);
+            dtCondition.Rows[0]["CommNames"] = DataPage.Session["CommNames"].ToString();
+            dtCondition.Rows[0]["StartDate"] = DataPage.Session["StartDate"].ToString();
+            dtCondition.Rows[0]["EndDate"] = DataPage.Session["EndDate"].ToString();
+
+            DataSet dsConditionData = new DataSet();
+            dsConditionData.Tables.Add(dtCondition);
+
+            #endregion
+
+            return base.ReportData.GenNodeXmlData(DataPage, dsData, dsConditionData, this.ToCompress);
         }
     }
 }

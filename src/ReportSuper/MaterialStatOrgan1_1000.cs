@@ -10,9 +10,9 @@ using DBUtility;
 namespace ReportSuper
 {
     /// <summary>
-    /// 机构别物料入出库统计快速查询表
+    /// 机构别物料入出库统计明细表
     /// </summary>
-    public class MaterialStatOrgan2_1000 : GridReport
+    public class MaterialStatOrgan1_1000 : GridReport
     {
         #region 父类属性重写
         private string _ReportViewPage = "";
@@ -181,13 +181,13 @@ namespace ReportSuper
         /// <summary>
         /// 构造函数
         /// </summary>
-        public MaterialStatOrgan2_1000()
+        public MaterialStatOrgan1_1000()
         {
             //报表默认参数
             this.LoginCorpId = this.DefaultLoginCorpId;
             this.ReportViewPage = "ReportViewCommon.aspx";
             //报表格式文件命名原则：报表模块模板.grf
-            this.ReportGrf = "MaterialStatOrgan_2.grf";
+            this.ReportGrf = "MaterialStatOrgan_1.grf";
             //程序默认论证页面
             this.ReportDataPage = "ReportDataCommon.aspx";
             //视图地址
@@ -210,7 +210,7 @@ namespace ReportSuper
         /// <summary>
         /// 报表预览
         /// </summary>
-        /// <param name="DataPage">数据传输碚ゑ</param>
+        /// <param name="DataPage">数据传输页面</param>
         public override void PrintScript(Page DataPage)
         {
             //输出报表视图结果
@@ -270,7 +270,7 @@ namespace ReportSuper
 
 
             DataTable dt = new DataTable();
-            dt = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_StoreStaticsOrganCommIDs_2
+            dt = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_StoreStaticsOrganCommIDs_1
             (
                 drXml["OrganCodes"].ToString(),
                 drXml["CommIDs"].ToString(),

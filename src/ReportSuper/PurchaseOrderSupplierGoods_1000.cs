@@ -11,7 +11,7 @@ using Libraries;
 
 namespace ReportSuper
 {
-    public class PurchaseOrderDistribution_1000 : GridReport
+    public class PurchaseOrderSupplierGoods_1000 : GridReport
     {
         private string _ReportViewPage = "";
         private string _ReportDataPage = "";
@@ -136,11 +136,11 @@ namespace ReportSuper
         }
 
         #region "构造方法"
-        public PurchaseOrderDistribution_1000()
+        public PurchaseOrderSupplierGoods_1000()
         {
             LoginCorpId = DefaultLoginCorpId;
             ReportViewPage = "ReportViewCommon.aspx";
-            ReportGrf = "Mt_PurchaseOrderDistribution.grf";
+            ReportGrf = "Mt_PurchaseOrderSupplierGoods.grf";
             ReportDataPage = "ReportDataCommon.aspx";
             ReportViewUrl += ReportViewPage;
             ReportGrf = ReportGrfUrl + ReportGrf;
@@ -148,7 +148,7 @@ namespace ReportSuper
 
             PaperSize = "256";
             PaperName = "自定义纸张";
-            PaperLength = "52";
+            PaperLength = "42";
             PaperWidth = "29.7";
             PaperOrientation = "2";
 
@@ -197,7 +197,7 @@ namespace ReportSuper
         {
             //需要将报表类名传递到数据产生页
             //ReportDataPage 数据格式：http://localhost:2010/ELTENIX/Report/Datas/ReportData.aspx
-            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
+            ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute); 
             string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", strScript);
         }
@@ -206,7 +206,7 @@ namespace ReportSuper
         {
             //转换参数为DataTable表
             DataTable TempTable = XmlToDatatTable(Attribute);
-            DataRow ht = TempTable.Rows[0];
+            DataRow dr = TempTable.Rows[0];
             //生成报表数据集DataSet
             DataSet ds = new DataSet();
             DataTable tbl = new DataTable();
@@ -251,14 +251,14 @@ namespace ReportSuper
             newHeadRow = dtHead.NewRow();
             dtHead.Rows.Add(newHeadRow);
 
-            dtHead.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + " 供方配送表";
-            dtHead.Rows[0]["WareHouseName"] = ht["WareHouseName"].ToString();
-            dtHead.Rows[0]["SupplierName"] = ht["SupplierName"].ToString();
-            dtHead.Rows[0]["PurchaseStartDate"] = ht["PurchaseStartDate"].ToString();
-            dtHead.Rows[0]["PurchaseEndDate"] = ht["PurchaseEndDate"].ToString();
-            dtHead.Rows[0]["HeadPurchaseType"] = ht["PurchaseType"].ToString();
-            dtHead.Rows[0]["HeadBuyMethod"] = ht["BuyMethod"].ToString();
-            dtHead.Rows[0]["HeadPurchaseNum"] = ht["PurchaseNum"].ToString();
+            dtHead.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + " 供方订货表";
+            dtHead.Rows[0]["WareHouseName"] = dr["WareHouseName"].ToString();
+            dtHead.Rows[0]["SupplierName"] = dr["SupplierName"].ToString();
+            dtHead.Rows[0]["PurchaseStartDate"] = dr["PurchaseStartDate"].ToString();
+            dtHead.Rows[0]["PurchaseEndDate"] = dr["PurchaseEndDate"].ToString();
+            dtHead.Rows[0]["HeadPurchaseType"] = dr["PurchaseType"].ToString();
+            dtHead.Rows[0]["HeadBuyMethod"] = dr["BuyMethod"].ToString();
+            dtHead.Rows[0]["HeadPurchaseNum"] = dr["PurchaseNum"].ToString();
 
             DataSet NodeDs = new DataSet();
             NodeDs.Tables.Add(dtHead);
