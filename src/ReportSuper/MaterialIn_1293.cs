@@ -257,18 +257,18 @@ namespace ReportSuper
         public string GetToZHString(decimal value)
         {
             string Result = "";
-            string[] Utf16 = new string[] { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
-            char[] Utf8 = new char[] { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
+            string[] unit = new string[] { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
+            char[] number = new char[] { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
             if (value < 0)
             {
                 value = 0 - value;
                 Result = "负";
             }
-            string str = value.ToString("#0.00").Replace(".", string.Empty);
-            int length = str.Length - 1;
+            string digits = value.ToString("#0.00").Replace(".", string.Empty);
+            int length = digits.Length - 1;
             for (int i = 0; i <= length; i++)
             {
-                Result += Utf8[int.Parse(str[i].ToString())].ToString() + Utf16[(length - i)];
+                Result += number[int.Parse(digits[i].ToString())].ToString() + unit[(length - i)];
             }
             return Result;
         }

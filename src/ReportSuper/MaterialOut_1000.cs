@@ -190,8 +190,8 @@ namespace ReportSuper
         public string GetToZHString(decimal value)
         {
             string result = "";
-            string[] w = { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
-            char[] c = { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
+            string[] unit = { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
+            char[] number = { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
 
             if (value < 0)
             {
@@ -202,7 +202,7 @@ namespace ReportSuper
             int k = s.Length - 1;
             for (int i = 0; i <= k; i++)
             {
-                result += c[int.Parse(s[i].ToString())].ToString() + w[k - i];
+                result += number[int.Parse(s[i].ToString())].ToString() + unit[k - i];
             }
             return result;
         }
