@@ -239,9 +239,9 @@ namespace ReportSuper
             this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
 
             //批量打印
-            string str = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
+            string strScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
 
-            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", str);
+            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", strScript);
 
         }
 
@@ -294,11 +294,11 @@ namespace ReportSuper
             // 查询出明细数据
             TbClubReceiptDetail Filter = new TbClubReceiptDetail();
             DataSet ds = new DataSet();
-            DataTable aTable = new DataTable();
+            DataTable dtDetail = new DataTable();
 
             Filter.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString());
-            aTable = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref Filter);
-            ds.Tables.Add(aTable);
+            dtDetail = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref Filter);
+            ds.Tables.Add(dtDetail);
 
             //查询出主表数据
             DBComTables.Club.TbClubReceipt FilterMaster = new DBComTables.Club.TbClubReceipt();

@@ -126,17 +126,17 @@ namespace ReportSuper
             DataTable AttributeTable = XmlToDatatTable(DataPage.Session["Attribute"].ToString());
             DataRow AttributeRow = AttributeTable.Rows[0];
             TbClubReceiptDetail tb_Detail = new TbClubReceiptDetail();
-            DataSet Data = new DataSet();
+            DataSet ds = new DataSet();
 
             #region 表格数据
 
-            DataTable tbData0 = new DataTable();
+            DataTable dtDetail = new DataTable();
 
             tb_Detail.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(AttributeRow["ReceiptID"].ToString());
 
-            tbData0 = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref tb_Detail);
+            dtDetail = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref tb_Detail);
 
-            Data.Tables.Add(tbData0);
+            ds.Tables.Add(dtDetail);
 
             #endregion
 
@@ -170,12 +170,12 @@ namespace ReportSuper
             tbMaster.Rows[0]["SupplierName"] = AttributeRow["SupplierName"].ToString();
             tbMaster.Rows[0]["PrintHistoryData"] = AttributeRow["PrintHistoryData"].ToString();
 
-            DataSet data2 = new DataSet();
-            data2.Tables.Add(tbMaster);
+            DataSet dsMaster = new DataSet();
+            dsMaster.Tables.Add(tbMaster);
 
             #endregion
 
-            return ReportData.GenNodeXmlData(DataPage, Data, data2, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, dsMaster, ToCompress);
         }
 
         public override string ReportViewPage

@@ -218,19 +218,19 @@ namespace ReportSuper
             DataRow dr = dt.Rows[0];
 
             //出库单
-            DBComTables.Club.TbClubReceiptDetail pkEntity = new DBComTables.Club.TbClubReceiptDetail();
+            DBComTables.Club.TbClubReceiptDetail tbClubReceiptDetail = new DBComTables.Club.TbClubReceiptDetail();
             DataSet ds = new DataSet();
             DataTable dtReceiptDetail = new DataTable();
 
-            pkEntity.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
-            dtReceiptDetail = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref pkEntity);
+            tbClubReceiptDetail.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
+            dtReceiptDetail = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref tbClubReceiptDetail);
             ds.Tables.Add(dtReceiptDetail);
 
             //打印相关数据
-            DBComTables.Club.TbClubReceipt pkEntity2 = new DBComTables.Club.TbClubReceipt();
-            pkEntity2.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
+            DBComTables.Club.TbClubReceipt tbClubReceipt = new DBComTables.Club.TbClubReceipt();
+            tbClubReceipt.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
 
-            DataTable dtReceipt = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref pkEntity2);
+            DataTable dtReceipt = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref tbClubReceipt);
             DataColumn colReceipt = new DataColumn();
             colReceipt.ColumnName = "ReportTitle";
             colReceipt.DataType = System.Type.GetType("System.String");
@@ -244,10 +244,10 @@ namespace ReportSuper
             dtReceipt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + dr["Title"].ToString();
             dtReceipt.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(dr["Amount"].ToString()));
 
-            DataSet ds2 = new DataSet();
-            ds2.Tables.Add(dtReceipt);
+            DataSet dsReceipt = new DataSet();
+            dsReceipt.Tables.Add(dtReceipt);
 
-            return ReportData.GenNodeXmlData(DataPage, ds, ds2, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, dsReceipt, ToCompress);
         }
     }
 }

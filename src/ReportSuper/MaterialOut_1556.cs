@@ -316,32 +316,32 @@ namespace ReportSuper
 
             DBComTables.Club.TbClubReceipt tbClubReceipt = new DBComTables.Club.TbClubReceipt();
             tbClubReceipt.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(drAttribute["ReceiptID"].ToString());
-            DataTable ret = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref tbClubReceipt);
+            DataTable dtClubReceipt = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref tbClubReceipt);
             //添加列
             DataColumn dc = new DataColumn();
             dc.ColumnName = "ReportTitle";
             dc.DataType = System.Type.GetType("System.String");
-            ret.Columns.Add(dc);
+            dtClubReceipt.Columns.Add(dc);
             dc = new DataColumn();
             dc.ColumnName = "CAmount";
             dc.DataType = System.Type.GetType("System.String");
-            ret.Columns.Add(dc);
+            dtClubReceipt.Columns.Add(dc);
             dc = new DataColumn();
             dc.ColumnName = "PrintHistoryData";
             dc.DataType = System.Type.GetType("System.String");
-            ret.Columns.Add(dc);
+            dtClubReceipt.Columns.Add(dc);
 
 
-            ret.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + drAttribute["Title"].ToString();
-            ret.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(drAttribute["Amount"].ToString()));
-            ret.Rows[0]["PrintHistoryData"] = drAttribute["PrintHistoryData"].ToString();
+            dtClubReceipt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + drAttribute["Title"].ToString();
+            dtClubReceipt.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(drAttribute["Amount"].ToString()));
+            dtClubReceipt.Rows[0]["PrintHistoryData"] = drAttribute["PrintHistoryData"].ToString();
              
 
-            DataSet ds1 = new DataSet();
-            ds1.Tables.Add(ret);
+            DataSet dsClubReceipt = new DataSet();
+            dsClubReceipt.Tables.Add(dtClubReceipt);
 
 
-            return ReportData.GenNodeXmlData(DataPage, ds, ds1, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, dsClubReceipt, ToCompress);
         }
 	}
 }
