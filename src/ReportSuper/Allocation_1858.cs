@@ -159,29 +159,29 @@ namespace ReportSuper
         /// </summary>
         public override void PrintScript(Page DataPage)
         {
-            StringBuilder Str1 = new StringBuilder();
-            Str1.Append("<script language=\"javascript\">\r\n");
-            Str1.Append("CreatePrintViewer(\"\", \"\");\r\n");
-            Str1.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
-            Str1.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
-            Str1.Append("CreateReport(\"Report\");\r\n");
-            Str1.Append("Report.LoadFromURL(ReportGrf);\r\n");
-            Str1.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
-            Str1.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");        //系统纸张           
-            Str1.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");   //系统纸张           
-            Str1.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");          //纸宽
-            Str1.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");        //纸高     
-            Str1.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");  //纸张方向，1-纵，2-横  0页面方向错误
-            Str1.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");         //左边距
-            Str1.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");          //右边距
-            Str1.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");           //上边距
-            Str1.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");          //下边距
-            Str1.Append("var IFReport= Report.MyInterface;\r\n");
-            Str1.Append("ReportViewer.Report = IFReport;\r\n");
-            Str1.Append("ReportViewer.Stop();\r\n");
-            Str1.Append("ReportViewer.Start();\r\n");
-            Str1.Append("</script>");
-            DataPage.Response.Write(Str1.ToString());
+            StringBuilder sb = new StringBuilder();
+            sb.Append("<script language=\"javascript\">\r\n");
+            sb.Append("CreatePrintViewer(\"\", \"\");\r\n");
+            sb.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
+            sb.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
+            sb.Append("CreateReport(\"Report\");\r\n");
+            sb.Append("Report.LoadFromURL(ReportGrf);\r\n");
+            sb.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
+            sb.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");        //系统纸张           
+            sb.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");   //系统纸张           
+            sb.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");          //纸宽
+            sb.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");        //纸高     
+            sb.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");  //纸张方向，1-纵，2-横  0页面方向错误
+            sb.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");         //左边距
+            sb.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");          //右边距
+            sb.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");           //上边距
+            sb.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");          //下边距
+            sb.Append("var IFReport= Report.MyInterface;\r\n");
+            sb.Append("ReportViewer.Report = IFReport;\r\n");
+            sb.Append("ReportViewer.Stop();\r\n");
+            sb.Append("ReportViewer.Start();\r\n");
+            sb.Append("</script>");
+            DataPage.Response.Write(sb.ToString());
         }
 
         /// <summary>
@@ -190,8 +190,8 @@ namespace ReportSuper
         public override void PrintReport(Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
-            string str = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", str);
+            string script = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", script);
         }
 
         /// <summary>

@@ -296,8 +296,8 @@ namespace ReportSuper
             //Report报表使用
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
             //打印表格报表
-            string getvalue = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", getvalue);
+            string script = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", script);
         }
 
         public override string GetReportData(Page DataPage)
@@ -322,10 +322,10 @@ namespace ReportSuper
             colReportTitle.DataType = System.Type.GetType("System.String");
             replaceDt.Columns.Add(colReportTitle);
             // //大写金额
-            DataColumn colChinaName = new DataColumn();
-            colChinaName.ColumnName = "CAmount";
-            colChinaName.DataType = System.Type.GetType("System.String");
-            replaceDt.Columns.Add(colChinaName);
+            DataColumn colCAmount = new DataColumn();
+            colCAmount.ColumnName = "CAmount";
+            colCAmount.DataType = System.Type.GetType("System.String");
+            replaceDt.Columns.Add(colCAmount);
             //打印流程审批历史数据记录
             DataColumn colCHDName = new DataColumn();
             colCHDName.ColumnName = "CheckHistoryData";

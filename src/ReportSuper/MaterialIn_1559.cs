@@ -144,31 +144,31 @@ namespace ReportSuper
         /// <param name="DataPage"></param>
         public override void PrintScript(Page DataPage)
         {
-            StringBuilder b = new StringBuilder();
-            b.Append("<script language=\"javascript\">\r\n");
-            b.Append("CreatePrintViewer(\"\", \"\");\r\n");
-            b.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
-            b.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
-            b.Append("CreateReport(\"Report\");\r\n");
-            b.Append("Report.LoadFromURL(ReportGrf);\r\n");
-            b.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
+            StringBuilder sb = new StringBuilder();
+            sb.Append("<script language=\"javascript\">\r\n");
+            sb.Append("CreatePrintViewer(\"\", \"\");\r\n");
+            sb.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
+            sb.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
+            sb.Append("CreateReport(\"Report\");\r\n");
+            sb.Append("Report.LoadFromURL(ReportGrf);\r\n");
+            sb.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
 
-            b.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");
-            b.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");
-            b.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");
-            b.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");
-            b.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");
-            b.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");
-            b.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");
-            b.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");
-            b.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");
+            sb.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");
+            sb.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");
+            sb.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");
+            sb.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");
+            sb.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");
+            sb.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");
+            sb.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");
+            sb.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");
+            sb.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");
 
-            b.Append("var IFReport= Report.MyInterface;\r\n");
-            b.Append("ReportViewer.Report = IFReport;\r\n");
-            b.Append("ReportViewer.Stop();\r\n");
-            b.Append("ReportViewer.Start();\r\n");
-            b.Append("</script>");
-            DataPage.Response.Write(b.ToString());
+            sb.Append("var IFReport= Report.MyInterface;\r\n");
+            sb.Append("ReportViewer.Report = IFReport;\r\n");
+            sb.Append("ReportViewer.Stop();\r\n");
+            sb.Append("ReportViewer.Start();\r\n");
+            sb.Append("</script>");
+            DataPage.Response.Write(sb.ToString());
         }
 
         /// <summary>
