@@ -231,14 +231,14 @@ namespace ReportSuper
             DataRow row = dataTable.Rows[0];
             DataSet ds = new DataSet();
             //获取明细表信息
-            DataTable dt1 = new DataTable();
+            DataTable dtDetail = new DataTable();
             
            
-            Bll_Tb_Mt_AllocationDetail bll1 = new Bll_Tb_Mt_AllocationDetail();
+            Bll_Tb_Mt_AllocationDetail bll_Detail = new Bll_Tb_Mt_AllocationDetail();
 
             Bll_Tb_Mt_Allocation bll = new Bll_Tb_Mt_Allocation();
-            dt1 = BusinessRule.DbHelperSQL.Query("SELECT *FROM View_Material_AllocationDetail_Sel_File WHERE AllocationId='" + row["Id"].ToString().Replace("'", "''") + "'").Tables[0];
-            ds.Tables.Add(dt1.Copy());
+            dtDetail = BusinessRule.DbHelperSQL.Query("SELECT *FROM View_Material_AllocationDetail_Sel_File WHERE AllocationId='" + row["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+            ds.Tables.Add(dtDetail.Copy());
 
             //获取主表信息
   
@@ -259,11 +259,11 @@ namespace ReportSuper
             dt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + "调拨单";
             
             //获取审批意见
-            DataTable dt1_1 = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(row["InstanceId"].ToString()), "0015");
+            DataTable dt_History = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(row["InstanceId"].ToString()), "0015");
             //循环把审查记录拼接到数据表
             string strtemp = "";
             
-            foreach (DataRow r in dt1_1.Rows)
+            foreach (DataRow r in dt_History.Rows)
             {
                 strtemp = strtemp + r["RecordUserName"].ToString() + " " + r["WorkDate"].ToString() + " " + r["RecordContent"].ToString() + "\n";
                 

@@ -206,7 +206,7 @@ namespace ReportSuper
             DataTable dtReport = new DataTable();
 
             Bll_Tb_Mt_AllocationDetail bll = new Bll_Tb_Mt_AllocationDetail();
-            Bll_Tb_Mt_Allocation bll_Del = new Bll_Tb_Mt_Allocation();
+            Bll_Tb_Mt_Allocation bll_Allocation = new Bll_Tb_Mt_Allocation();
             IDbConnection conn = new SqlConnection(DataPage.Session["LoginSQLConnStr"].ToString());
             dtReport = Dapper.DataConversion.ToDataSet(Dapper.SqlMapper.ExecuteReader(conn, "SELECT * FROM View_Material_AllocationDetail_Sel_File WHERE AllocationId=@Id", new { Id = drPara["Id"].ToString() }, null, null, System.Data.CommandType.Text)).Tables[0]; ;
           

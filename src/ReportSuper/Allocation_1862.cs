@@ -304,7 +304,7 @@ namespace ReportSuper
             DataRow AttrDr = AttrDt.Rows[0];
             DataSet Ds = new DataSet();
             DataTable tempDt = new DataTable();
-            Bll_Tb_Mt_AllocationDetail allocationbll = new Bll_Tb_Mt_AllocationDetail();
+            Bll_Tb_Mt_AllocationDetail allocationdetailbll = new Bll_Tb_Mt_AllocationDetail();
             Bll_Tb_Mt_Allocation Allocationbll = new Bll_Tb_Mt_Allocation();
             string safeId = AttrDr["Id"].ToString().Replace("'", "''");
             //物资调拨单详版的属性

@@ -197,10 +197,10 @@ namespace ReportSuper
 
                 DataSet ds_1 = new DataSet();//Data_1数据集
                 DataTable dt = new DataTable();
-                Bll_Tb_Mt_StorageDetail bll_Tb_Mt_Storage = new Bll_Tb_Mt_StorageDetail();
+                Bll_Tb_Mt_StorageDetail bll_Tb_Mt_StorageDetail = new Bll_Tb_Mt_StorageDetail();
                 Bll_Tb_Mt_Storage bll_Tb_Mt_Storage_Master = new Bll_Tb_Mt_Storage();
 
-                dt = bll_Tb_Mt_Storage.GetListForPrint("StorageId='" + dr["Id"].ToString().Replace("'", "''") + "' ORDER BY MaterialTypeName ASC").Tables[0];
+                dt = bll_Tb_Mt_StorageDetail.GetListForPrint("StorageId='" + dr["Id"].ToString().Replace("'", "''") + "' ORDER BY MaterialTypeName ASC").Tables[0];
                 ds_1.Tables.Add(dt.Copy());//添加到第Data_1数据子集
 
                 DataTable dataTable = bll_Tb_Mt_Storage_Master.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
