@@ -227,8 +227,8 @@ namespace ReportSuper
             
             //取出属性信息
             
-            DataTable dataTable = XmlToDatatTable(Attribute);
-            DataRow row = dataTable.Rows[0];
+            DataTable dtAttribute = XmlToDatatTable(Attribute);
+            DataRow row = dtAttribute.Rows[0];
             DataSet ds = new DataSet();
             //获取明细表信息
             DataTable dtDetail = new DataTable();

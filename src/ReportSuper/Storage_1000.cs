@@ -203,44 +203,44 @@ namespace ReportSuper
                 dt = bll_Tb_Mt_StorageDetail.GetListForPrint("StorageId='" + dr["Id"].ToString().Replace("'", "''") + "' ORDER BY MaterialTypeName ASC").Tables[0];
                 ds_1.Tables.Add(dt.Copy());//添加到第Data_1数据子集
 
-                DataTable dataTable = bll_Tb_Mt_Storage_Master.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+                DataTable dtMaster = bll_Tb_Mt_Storage_Master.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
                 //添加打印字段(跟主表一起打印)
                 DataColumn dtColumn;
 
                 dtColumn = new DataColumn();
                 dtColumn.ColumnName = "ReportTitle";
                 dtColumn.DataType = System.Type.GetType("System.String");
-                dataTable.Columns.Add(dtColumn);
+                dtMaster.Columns.Add(dtColumn);
 
                 dtColumn = new DataColumn();
                 dtColumn.ColumnName = "CAmount";
                 dtColumn.DataType = System.Type.GetType("System.String");
-                dataTable.Columns.Add(dtColumn);
+                dtMaster.Columns.Add(dtColumn);
 
 
                 dtColumn = new DataColumn();
                 dtColumn.ColumnName = "CheckHistoryData";
                 dtColumn.DataType = System.Type.GetType("System.String");
-                dataTable.Columns.Add(dtColumn);
+                dtMaster.Columns.Add(dtColumn);
 
 
 
-                dataTable.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + "-外购入库单";
+                dtMaster.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + "-外购入库单";
 
-                BusinessRule.TWOAWorkFlow tWOAWorkFlow = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString());
-                DataTable dtHis = tWOAWorkFlow.OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(dr["InstanceId"].ToString()), "0015");
+                BusinessRule.TWOAWorkFlow workFlow = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString());
+                DataTable dtHis = workFlow.OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(dr["InstanceId"].ToString()), "0015");
 
                 string strHis = "";
                 foreach (DataRow drHis in dtHis.Rows)
                 {
                     strHis = strHis + drHis["RecordUserName"].ToString() + " " + drHis["WorkDate"].ToString() + " " + drHis["RecordContent"].ToString() + "\n";
                 }
-                dataTable.Rows[0]["CheckHistoryData"] = strHis;
+                dtMaster.Rows[0]["CheckHistoryData"] = strHis;
 
 
 
                 DataSet ds = new DataSet();
-                ds.Tables.Add(dataTable.Copy());
+                ds.Tables.Add(dtMaster.Copy());
                 return ReportData.GenNodeXmlData(DataPage, ds_1, ds, ToCompress);
         }
 
