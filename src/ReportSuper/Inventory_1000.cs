@@ -146,31 +146,31 @@ namespace ReportSuper
             //得到报表数据
             DataSet ds = new DataSet();
             DataTable dtable = new DataTable();
-            ELBELIA.BLL.Mt.Bll_Tb_Mt_InventoryDetail bll_CD = new ELBELIA.BLL.Mt.Bll_Tb_Mt_InventoryDetail();
-            ELBELIA.BLL.Mt.Bll_Tb_Mt_Inventory bll_C = new ELBELIA.BLL.Mt.Bll_Tb_Mt_Inventory();
+            ELBELIA.BLL.Mt.Bll_Tb_Mt_InventoryDetail bll_ID = new ELBELIA.BLL.Mt.Bll_Tb_Mt_InventoryDetail();
+            ELBELIA.BLL.Mt.Bll_Tb_Mt_Inventory bll_I = new ELBELIA.BLL.Mt.Bll_Tb_Mt_Inventory();
 
-            dtable = bll_CD.GetList("InventoryId='" + dr["Id"].ToString().Replace("'", "''") + "' ORDER BY MaterialTypeName ASC").Tables[0];
+            dtable = bll_ID.GetList("InventoryId='" + dr["Id"].ToString().Replace("'", "''") + "' ORDER BY MaterialTypeName ASC").Tables[0];
             ds.Tables.Add(dtable.Copy());
 
             //产品盘点信息
-            DataTable dt_CheckOut = bll_C.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+            DataTable dt_Inventory = bll_I.GetList("Id='" + dr["Id"].ToString().Replace("'", "''") + "'").Tables[0];
             DataColumn dc = new DataColumn();
             dc.ColumnName = "ReportTitle";
             dc.DataType = System.Type.GetType("System.String");
-            dt_CheckOut.Columns.Add(dc);
+            dt_Inventory.Columns.Add(dc);
 
             dc = new DataColumn();
             dc.ColumnName = "CAmount";
             dc.DataType = System.Type.GetType("System.String");
-            dt_CheckOut.Columns.Add(dc);
+            dt_Inventory.Columns.Add(dc);
 
             //扩展盘点历史审核信息
             dc = new DataColumn();
             dc.ColumnName = "CheckHistoryData";
             dc.DataType = System.Type.GetType("System.String");
-            dt_CheckOut.Columns.Add(dc);
+            dt_Inventory.Columns.Add(dc);
 
-            dt_CheckOut.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + "盘点单";
+            dt_Inventory.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + "盘点单";
 
             //根据 InstanceId，得到操作历史记录
             DataTable dt_History = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(dr["InstanceId"].ToString()), "0015");
@@ -179,13 +179,13 @@ namespace ReportSuper
             {
                 StrTmp = StrTmp + drTmp["RecordUserName"].ToString() + " " + drTmp["WorkDate"].ToString() + " " + drTmp["RecordContent"].ToString() + "\n";
             }
-            dt_CheckOut.Rows[0]["CheckHistoryData"] = StrTmp;
+            dt_Inventory.Rows[0]["CheckHistoryData"] = StrTmp;
 
-            DataSet ds_CheckOut = new DataSet();
-            ds_CheckOut.Tables.Add(dt_CheckOut.Copy());
+            DataSet ds_Inventory = new DataSet();
+            ds_Inventory.Tables.Add(dt_Inventory.Copy());
 
             //调用生成XML数据
-            return ReportData.GenNodeXmlData(DataPage, ds, ds_CheckOut, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, ds_Inventory, ToCompress);
         }	
     }
 
