@@ -216,7 +216,7 @@ namespace ReportSuper
             DataTable ReportParaTable = XmlToDatatTable(Attribute);
             DataRow row = ReportParaTable.Rows[0];
 
-            //第二步：创建DataSet，准备赋值操作
+            //创建DataSet，准备赋值操作
             DataSet PrintDataSet = new DataSet();
             DataTable PrintDataTable = new DataTable();
 
