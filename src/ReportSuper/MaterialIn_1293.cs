@@ -9,10 +9,10 @@ using System.Text;
 
 namespace ReportSuper
 {
-	/// <summary>
-	/// 入库单打印
-	/// </summary>
-	public class MaterialIn_1000 : GridReport
+    /// <summary>
+    ///  外发单批打印
+    /// </summary>
+	public class MaterialIn_1293 : GridReport
 	{
 
         #region  自定义属性 ---------------------------------------
@@ -132,14 +132,14 @@ namespace ReportSuper
         private string _TopMargin = "";
         private string _BottomMargin = "";
 
-		public MaterialIn_1000()
+		public MaterialIn_1293()
 		{
             // 默认公司ID
             this.LoginCorpId = this.DefaultLoginCorpId;
             //查看报表页面
             this.ReportViewPage = "ReportViewCommon.aspx";
             //报表模板名称
-            this.ReportGrf = "MaterialIn.grf";
+            this.ReportGrf = "MaterialIn1293.grf";
             //报表数据页面名称
             this.ReportDataPage = "ReportDataCommon.aspx";
 
@@ -154,12 +154,12 @@ namespace ReportSuper
             #region  默认打印机参数
             //默认打印机参数
             PaperSize = "256";
-            PaperName = "自定义纸张";
-            PaperWidth = "21";
-            PaperLength = "29.7";
+            PaperName = "入出库单";
+            PaperWidth = "21.5";
+            PaperLength = "9.2";
             PaperOrientation = "1";
-            LeftMargin = "2.5";
-            RightMargin = "2.5";
+            LeftMargin = "1";
+            RightMargin = "1";
             TopMargin = "1";
             BottomMargin = "1";
             #endregion
@@ -239,9 +239,9 @@ namespace ReportSuper
             this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
 
             //批量打印
-            string str = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
+            string strScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
 
-            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", str);
+            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", strScript);
 
         }
 
@@ -257,18 +257,18 @@ namespace ReportSuper
         public string GetToZHString(decimal value)
         {
             string Result = "";
-            string[] Utf16 = new string[] { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
-            char[] Utf8 = new char[] { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
+            string[] unit = new string[] { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
+            char[] number = new char[] { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
             if (value < 0)
             {
                 value = 0 - value;
                 Result = "负";
             }
-            string str = value.ToString("#0.00").Replace(".", string.Empty);
-            int length = str.Length - 1;
+            string digits = value.ToString("#0.00").Replace(".", string.Empty);
+            int length = digits.Length - 1;
             for (int i = 0; i <= length; i++)
             {
-                Result += Utf8[int.Parse(str[i].ToString())].ToString() + Utf16[(length - i)];
+                Result += number[int.Parse(digits[i].ToString())].ToString() + unit[(length - i)];
             }
             return Result;
         }
@@ -294,11 +294,11 @@ namespace ReportSuper
             // 查询出明细数据
             TbClubReceiptDetail Filter = new TbClubReceiptDetail();
             DataSet ds = new DataSet();
-            DataTable aTable = new DataTable();
+            DataTable dtDetail = new DataTable();
 
             Filter.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString());
-            aTable = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref Filter);
-            ds.Tables.Add(aTable);
+            dtDetail = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref Filter);
+            ds.Tables.Add(dtDetail);
 
             //查询出主表数据
             DBComTables.Club.TbClubReceipt FilterMaster = new DBComTables.Club.TbClubReceipt();
@@ -315,16 +315,11 @@ namespace ReportSuper
             dc.DataType = System.Type.GetType("System.String");
             dtMaster.Columns.Add(dc);
 
-            dc = new DataColumn();
-            dc.ColumnName = "PrintHistoryData";
-            dc.DataType = System.Type.GetType("System.String");
-            dtMaster.Columns.Add(dc);
 
 
             dtMaster.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + dr["Title"].ToString();
             dtMaster.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(dr["Amount"].ToString()));
             dtMaster.Rows[0]["SupplierName"] = dr["SupplierName"].ToString();
-            dtMaster.Rows[0]["PrintHistoryData"] = dr["PrintHistoryData"].ToString();
 
 
             DataSet dsMaster = new DataSet();

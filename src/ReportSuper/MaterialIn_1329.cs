@@ -8,7 +8,7 @@ namespace ReportSuper
     using System.Text;
     using System.Web.UI;
 
-    public class MaterialIn_1491 : GridReport
+    public class MaterialIn_1329 : GridReport
     {
         private string _BottomMargin = "";
         private bool _ToCompress = false;
@@ -29,30 +29,28 @@ namespace ReportSuper
         private string _PaperLength = "";
         private string _Attribute = "";
 
-
-        /// <summary>
-        /// 报表打印构造方法，设置报表纸张大小、报表模板
-        /// </summary>
-        public MaterialIn_1491()
+        public MaterialIn_1329()
         {
             this.LoginCorpId = DefaultLoginCorpId;
             this.ReportViewPage = "ReportViewCommon.aspx";
-            this.ReportGrf = "MaterialIn1491.grf";
+            this.ReportGrf = "MaterialIn1329.grf";
             this.ReportDataPage = "ReportDataCommon.aspx";
             this.ReportViewUrl = this.ReportViewUrl + this.ReportViewPage;
             this.ReportGrf = ReportGrfUrl + this.ReportGrf;
             this.ToCompress = false;
 
+
             this.PaperSize = "256";
             this.PaperName = "自定义纸张";
-            this.PaperWidth = "24";
-            this.PaperLength = "9.3";
+            this.PaperWidth = "21";
+            this.PaperLength = "29.7";
             this.PaperOrientation = "1";
             this.LeftMargin = "2.5";
             this.RightMargin = "2.5";
             this.TopMargin = "1";
             this.BottomMargin = "1";
         }
+
 
         /// <summary>
         /// 生成页面脚本
@@ -128,17 +126,17 @@ namespace ReportSuper
             DataTable AttributeTable = XmlToDatatTable(DataPage.Session["Attribute"].ToString());
             DataRow AttributeRow = AttributeTable.Rows[0];
             TbClubReceiptDetail tb_Detail = new TbClubReceiptDetail();
-            DataSet Data = new DataSet();
+            DataSet ds = new DataSet();
 
             #region 表格数据
 
-            DataTable tbData0 = new DataTable();
+            DataTable dtDetail = new DataTable();
 
             tb_Detail.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(AttributeRow["ReceiptID"].ToString());
 
-            tbData0 = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref tb_Detail);
+            dtDetail = new TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref tb_Detail);
 
-            Data.Tables.Add(tbData0);
+            ds.Tables.Add(dtDetail);
 
             #endregion
 
@@ -160,16 +158,31 @@ namespace ReportSuper
             CAmount.DataType = System.Type.GetType("System.String");
             tbMaster.Columns.Add(CAmount);
 
+            //加一列:打印记录
+            DataColumn colPrintHistoryData = new DataColumn();
+            colPrintHistoryData.ColumnName = "PrintHistoryData";
+            colPrintHistoryData.DataType = System.Type.GetType("System.String");
+            tbMaster.Columns.Add(colPrintHistoryData);
+
+            //加一列:审核人
+            DataColumn colCheckUserName = new DataColumn();
+            colCheckUserName.ColumnName = "CheckUserName";
+            colCheckUserName.DataType = System.Type.GetType("System.String");
+            tbMaster.Columns.Add(colCheckUserName);
+
+
             tbMaster.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + AttributeRow["Title"].ToString();
             tbMaster.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(AttributeRow["Amount"].ToString()));
             tbMaster.Rows[0]["SupplierName"] = AttributeRow["SupplierName"].ToString();
+            tbMaster.Rows[0]["PrintHistoryData"] = AttributeRow["PrintHistoryData"].ToString();
+            tbMaster.Rows[0]["CheckUserName"] = AttributeRow["CheckUserName"].ToString();
 
-            DataSet data2 = new DataSet();
-            data2.Tables.Add(tbMaster);
+            DataSet dsMaster = new DataSet();
+            dsMaster.Tables.Add(tbMaster);
 
             #endregion
 
-            return ReportData.GenNodeXmlData(DataPage, Data, data2, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, dsMaster, ToCompress);
         }
 
         public override string ReportViewPage

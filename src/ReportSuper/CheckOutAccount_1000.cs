@@ -6,9 +6,13 @@ using System.Web;
 using BusinessRule;
 using ELBELIA.BLL.Mt;
 using ELBELIA.Model;
+
 namespace ReportSuper
 {
-    public class Allocation_1862 : GridReport
+    /// <summary>
+    /// 成本结算单
+    /// </summary>
+    public class CheckOutAccount_1000 : GridReport
     {
         #region 定义变量
         private string _ReportViewPage = "";
@@ -235,11 +239,11 @@ namespace ReportSuper
             }
         }
         #endregion
-        public Allocation_1862()
+        public CheckOutAccount_1000()
         {
             this.LoginCorpId = DefaultLoginCorpId;
             this.ReportViewPage = "ReportViewCommon.aspx";
-            this.ReportGrf = "Mt_Allocation_1862.grf";
+            this.ReportGrf = "Mt_CheckOut_Account.grf";
             this.ReportDataPage = "ReportDataCommon.aspx";
             this.ReportViewUrl += ReportViewPage;
             this.ReportGrf = this.ReportGrfUrl + this.ReportGrf;
@@ -293,8 +297,8 @@ namespace ReportSuper
             //Report报表使用
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
             //打印表格报表
-            string getvalue = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", getvalue);
+            string script = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", script);
         }
 
         public override string GetReportData(Page DataPage)
@@ -304,31 +308,31 @@ namespace ReportSuper
             DataRow AttrDr = AttrDt.Rows[0];
             DataSet Ds = new DataSet();
             DataTable tempDt = new DataTable();
-            Bll_Tb_Mt_AllocationDetail allocationbll = new Bll_Tb_Mt_AllocationDetail();
-            Bll_Tb_Mt_Allocation Allocationbll = new Bll_Tb_Mt_Allocation();
+            Bll_Tb_Mt_CheckOutDetail checkoutdetailbll = new Bll_Tb_Mt_CheckOutDetail();
+            Bll_Tb_Mt_CheckOut checkoutbll = new Bll_Tb_Mt_CheckOut();
             string safeId = AttrDr["Id"].ToString().Replace("'", "''");
-            //物资调拨单详版的属性
-            tempDt = DbHelperSQL.Query("SELECT *FROM View_Material_AllocationDetail_Sel_File WHERE AllocationId='" + safeId + "'").Tables[0];
+
+            tempDt = checkoutdetailbll.GetAccountList("CheckOutId='" + safeId + "' ORDER BY MaterialTypeName ASC").Tables[0];
 
             //插入tempDt所有记录，给Grid
             Ds.Tables.Add(tempDt.Copy());
             //根据grf格式替换数据
-            DataTable replaceDt = DbHelperSQL.Query("SELECT *FROM View_Mt_Sel_Allocation_File WHERE Id='" + safeId + "'").Tables[0];
+            DataTable replaceDt = checkoutbll.GetList("Id='" + safeId + "'").Tables[0];
             DataColumn colReportTitle = new DataColumn();
             colReportTitle.ColumnName = "ReportTitle";
             colReportTitle.DataType = System.Type.GetType("System.String");
             replaceDt.Columns.Add(colReportTitle);
             // //大写金额
-            DataColumn colChinaName = new DataColumn();
-            colChinaName.ColumnName = "CAmount";
-            colChinaName.DataType = System.Type.GetType("System.String");
-            replaceDt.Columns.Add(colChinaName);
+            DataColumn colCAmount = new DataColumn();
+            colCAmount.ColumnName = "CAmount";
+            colCAmount.DataType = System.Type.GetType("System.String");
+            replaceDt.Columns.Add(colCAmount);
             //打印流程审批历史数据记录
             DataColumn colCHDName = new DataColumn();
             colCHDName.ColumnName = "CheckHistoryData";
             colCHDName.DataType = System.Type.GetType("System.String");
             replaceDt.Columns.Add(colCHDName);
-            replaceDt.Rows[0]["ReportTitle"] = "物资调拨单";
+            replaceDt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString()+"-领料成本结算单";
             TWOAWorkFlow workFlowSearchAgent = new TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString());
             DataTable worknodeRecordDt = workFlowSearchAgent.OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(AttrDr["InstanceId"].ToString()), "0015");
             string rData = "";

@@ -7,9 +7,9 @@ using System.Data;
 namespace ReportSuper
 {
 	///<summary>
-	///MaterialOut_1491 的摘要说明
+	///MaterialOut_1556 的摘要说明
 	///</summary>
-	public class MaterialOut_1491 : ReportSuper.GridReport
+	public class MaterialOut_1556 : ReportSuper.GridReport
 	{
        /// <summary>
         /// 报表客户端脚本的连接页
@@ -215,19 +215,19 @@ namespace ReportSuper
             set { _BottomMargin = value; }
         }
 
-        public MaterialOut_1491()
+        public MaterialOut_1556()
         {
             LoginCorpId = DefaultLoginCorpId;
             ReportViewPage = "ReportViewCommon.aspx";
-            ReportGrf = "MaterialOut1491.grf";
+            ReportGrf = "MaterialOut1556.grf";
             ReportDataPage = "ReportDataCommon.aspx";
             ReportViewUrl += ReportViewPage;
             ReportGrf = ReportGrfUrl + ReportGrf;
             ToCompress = false;
             this.PaperSize = "256";
             this.PaperName = "自定义纸张";
-            this.PaperWidth = "24";
-            this.PaperLength = "9.3";
+            this.PaperWidth = "21";
+            this.PaperLength = "29.7";
             this.PaperOrientation = "1";
             this.LeftMargin = "2.5";
             this.RightMargin = "2.5";
@@ -316,27 +316,32 @@ namespace ReportSuper
 
             DBComTables.Club.TbClubReceipt tbClubReceipt = new DBComTables.Club.TbClubReceipt();
             tbClubReceipt.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(drAttribute["ReceiptID"].ToString());
-            DataTable ret = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref tbClubReceipt);
+            DataTable dtClubReceipt = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref tbClubReceipt);
             //添加列
             DataColumn dc = new DataColumn();
             dc.ColumnName = "ReportTitle";
             dc.DataType = System.Type.GetType("System.String");
-            ret.Columns.Add(dc);
+            dtClubReceipt.Columns.Add(dc);
             dc = new DataColumn();
             dc.ColumnName = "CAmount";
             dc.DataType = System.Type.GetType("System.String");
-            ret.Columns.Add(dc);
+            dtClubReceipt.Columns.Add(dc);
+            dc = new DataColumn();
+            dc.ColumnName = "PrintHistoryData";
+            dc.DataType = System.Type.GetType("System.String");
+            dtClubReceipt.Columns.Add(dc);
 
 
-            ret.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + drAttribute["Title"].ToString();
-            ret.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(drAttribute["Amount"].ToString()));
+            dtClubReceipt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + drAttribute["Title"].ToString();
+            dtClubReceipt.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(drAttribute["Amount"].ToString()));
+            dtClubReceipt.Rows[0]["PrintHistoryData"] = drAttribute["PrintHistoryData"].ToString();
              
 
-            DataSet ds1 = new DataSet();
-            ds1.Tables.Add(ret);
+            DataSet dsClubReceipt = new DataSet();
+            dsClubReceipt.Tables.Add(dtClubReceipt);
 
 
-            return ReportData.GenNodeXmlData(DataPage, ds, ds1, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, dsClubReceipt, ToCompress);
         }
 	}
 }

@@ -6,13 +6,12 @@ using System.Web;
 using BusinessRule;
 using ELBELIA.BLL.Mt;
 using ELBELIA.Model;
-
 namespace ReportSuper
 {
-    /// <summary>
-    /// 成本结算单
-    /// </summary>
-    public class CheckOutAccount_1000 : GridReport
+    ///<summary>
+    ///领料单
+    ///</summary>
+    public class CheckOut_1000 : GridReport
     {
         #region 定义变量
         private string _ReportViewPage = "";
@@ -239,11 +238,11 @@ namespace ReportSuper
             }
         }
         #endregion
-        public CheckOutAccount_1000()
+        public CheckOut_1000()
         {
             this.LoginCorpId = DefaultLoginCorpId;
             this.ReportViewPage = "ReportViewCommon.aspx";
-            this.ReportGrf = "Mt_CheckOut_Account.grf";
+            this.ReportGrf = "Mt_CheckOut.grf";
             this.ReportDataPage = "ReportDataCommon.aspx";
             this.ReportViewUrl += ReportViewPage;
             this.ReportGrf = this.ReportGrfUrl + this.ReportGrf;
@@ -297,8 +296,8 @@ namespace ReportSuper
             //Report报表使用
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
             //打印表格报表
-            string getvalue = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", getvalue);
+            string script = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", script);
         }
 
         public override string GetReportData(Page DataPage)
@@ -308,11 +307,11 @@ namespace ReportSuper
             DataRow AttrDr = AttrDt.Rows[0];
             DataSet Ds = new DataSet();
             DataTable tempDt = new DataTable();
-            Bll_Tb_Mt_CheckOutDetail checkoutdetailbll = new Bll_Tb_Mt_CheckOutDetail();
+            Bll_Tb_Mt_CheckOutDetail checkoutingdetailbll = new Bll_Tb_Mt_CheckOutDetail();
             Bll_Tb_Mt_CheckOut checkoutbll = new Bll_Tb_Mt_CheckOut();
             string safeId = AttrDr["Id"].ToString().Replace("'", "''");
 
-            tempDt = checkoutdetailbll.GetAccountList("CheckOutId='" + safeId + "' ORDER BY MaterialTypeName ASC").Tables[0];
+            tempDt = checkoutingdetailbll.GetList("CheckOutId='" + safeId + "' ORDER BY MaterialTypeName ASC", "").Tables[0];
 
             //插入tempDt所有记录，给Grid
             Ds.Tables.Add(tempDt.Copy());
@@ -323,16 +322,16 @@ namespace ReportSuper
             colReportTitle.DataType = System.Type.GetType("System.String");
             replaceDt.Columns.Add(colReportTitle);
             // //大写金额
-            DataColumn colChinaName = new DataColumn();
-            colChinaName.ColumnName = "CAmount";
-            colChinaName.DataType = System.Type.GetType("System.String");
-            replaceDt.Columns.Add(colChinaName);
+            DataColumn colCAmount = new DataColumn();
+            colCAmount.ColumnName = "CAmount";
+            colCAmount.DataType = System.Type.GetType("System.String");
+            replaceDt.Columns.Add(colCAmount);
             //打印流程审批历史数据记录
             DataColumn colCHDName = new DataColumn();
             colCHDName.ColumnName = "CheckHistoryData";
             colCHDName.DataType = System.Type.GetType("System.String");
             replaceDt.Columns.Add(colCHDName);
-            replaceDt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString()+"-领料成本结算单";
+            replaceDt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + "-领料单";
             TWOAWorkFlow workFlowSearchAgent = new TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString());
             DataTable worknodeRecordDt = workFlowSearchAgent.OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(AttrDr["InstanceId"].ToString()), "0015");
             string rData = "";

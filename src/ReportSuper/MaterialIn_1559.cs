@@ -5,7 +5,7 @@ using System.Text;
 
 namespace ReportSuper
 {
-    public class MaterialOut_1293 : GridReport
+    public class MaterialIn_1559 : GridReport
     {
         private string _ReportViewPage = "";
         public override string ReportViewPage
@@ -116,11 +116,11 @@ namespace ReportSuper
             set { _BottomMargin = value; }
         }
 
-        public MaterialOut_1293()
+        public MaterialIn_1559()
 	    {
             LoginCorpId = DefaultLoginCorpId;
             ReportViewPage = "ReportViewCommon.aspx";
-            ReportGrf = "MaterialOut1293.grf";
+            ReportGrf = "MaterialIn1559.grf";
             ReportDataPage = "ReportDataCommon.aspx";
 
             ReportViewUrl += ReportViewPage;
@@ -128,12 +128,12 @@ namespace ReportSuper
             ToCompress = false;
 
             PaperSize = "256";
-            PaperName = "入出库单";
-            PaperWidth = "21.5";
-            PaperLength = "9.2";
+            PaperName = "自定义纸张";
+            PaperWidth = "21";
+            PaperLength = "29.7";
             PaperOrientation = "1";
-            LeftMargin = "1";
-            RightMargin = "1";
+            LeftMargin = "2.5";
+            RightMargin = "2.5";
             TopMargin = "1";
             BottomMargin = "1";
         }
@@ -144,31 +144,31 @@ namespace ReportSuper
         /// <param name="DataPage"></param>
         public override void PrintScript(Page DataPage)
         {
-            StringBuilder b = new StringBuilder();
-            b.Append("<script language=\"javascript\">\r\n");
-            b.Append("CreatePrintViewer(\"\", \"\");\r\n");
-            b.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
-            b.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
-            b.Append("CreateReport(\"Report\");\r\n");
-            b.Append("Report.LoadFromURL(ReportGrf);\r\n");
-            b.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
+            StringBuilder sb = new StringBuilder();
+            sb.Append("<script language=\"javascript\">\r\n");
+            sb.Append("CreatePrintViewer(\"\", \"\");\r\n");
+            sb.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
+            sb.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
+            sb.Append("CreateReport(\"Report\");\r\n");
+            sb.Append("Report.LoadFromURL(ReportGrf);\r\n");
+            sb.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
 
-            b.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");
-            b.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");
-            b.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");
-            b.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");
-            b.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");
-            b.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");
-            b.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");
-            b.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");
-            b.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");
+            sb.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");
+            sb.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");
+            sb.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");
+            sb.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");
+            sb.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");
+            sb.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");
+            sb.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");
+            sb.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");
+            sb.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");
 
-            b.Append("var IFReport= Report.MyInterface;\r\n");
-            b.Append("ReportViewer.Report = IFReport;\r\n");
-            b.Append("ReportViewer.Stop();\r\n");
-            b.Append("ReportViewer.Start();\r\n");
-            b.Append("</script>");
-            DataPage.Response.Write(b.ToString());
+            sb.Append("var IFReport= Report.MyInterface;\r\n");
+            sb.Append("ReportViewer.Report = IFReport;\r\n");
+            sb.Append("ReportViewer.Stop();\r\n");
+            sb.Append("ReportViewer.Start();\r\n");
+            sb.Append("</script>");
+            DataPage.Response.Write(sb.ToString());
         }
 
         /// <summary>
@@ -190,8 +190,8 @@ namespace ReportSuper
         public string GetToZHString(decimal value)
         {
             string result = "";
-            string[] w = { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
-            char[] c = { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
+            string[] unit = { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
+            char[] number = { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
 
             if (value < 0)
             {
@@ -202,7 +202,7 @@ namespace ReportSuper
             int k = s.Length - 1;
             for (int i = 0; i <= k; i++)
             {
-                result += c[int.Parse(s[i].ToString())].ToString() + w[k - i];
+                result += number[int.Parse(s[i].ToString())].ToString() + unit[k - i];
             }
             return result;
         }
@@ -217,20 +217,26 @@ namespace ReportSuper
             DataTable dt = XmlToDatatTable(DataPage.Session["Attribute"].ToString());
             DataRow dr = dt.Rows[0];
 
-            //出库单
-            DBComTables.Club.TbClubReceiptDetail pkEntity = new DBComTables.Club.TbClubReceiptDetail();
+            //入库单
+            DBComTables.Club.TbClubReceiptDetail tbClubReceiptDetail = new DBComTables.Club.TbClubReceiptDetail();
             DataSet ds = new DataSet();
             DataTable dtReceiptDetail = new DataTable();
 
-            pkEntity.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
-            dtReceiptDetail = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref pkEntity);
+            tbClubReceiptDetail.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
+            dtReceiptDetail = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_ReceiptDetail_Base_GetDetailFilter(ref tbClubReceiptDetail);
+
+            foreach (DataRow drDetail in dtReceiptDetail.Rows)
+            {
+                drDetail["Amount"] = AppGlobal.StrTrimZero(AppGlobal.StrToDec(drDetail["Quantity"].ToString()) * AppGlobal.StrToDec(drDetail["Price"].ToString()));
+            }
+
             ds.Tables.Add(dtReceiptDetail);
 
             //打印相关数据
-            DBComTables.Club.TbClubReceipt pkEntity2 = new DBComTables.Club.TbClubReceipt();
-            pkEntity2.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
+            DBComTables.Club.TbClubReceipt tbClubReceipt = new DBComTables.Club.TbClubReceipt();
+            tbClubReceipt.SQLEx = " AND ReceiptID=" + AppGlobal.StrToLong(dr["ReceiptID"].ToString()).ToString();
 
-            DataTable dtReceipt = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref pkEntity2);
+            DataTable dtReceipt = new BusinessRule.TWMaterial(DataPage.Session["LoginSQLConnStr"].ToString()).Club_Receipt_Base_Filter(ref tbClubReceipt);
             DataColumn colReceipt = new DataColumn();
             colReceipt.ColumnName = "ReportTitle";
             colReceipt.DataType = System.Type.GetType("System.String");
@@ -240,14 +246,21 @@ namespace ReportSuper
             colReceipt.ColumnName = "CAmount";
             colReceipt.DataType = System.Type.GetType("System.String");
             dtReceipt.Columns.Add(colReceipt);
-            
-            dtReceipt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCorpName"].ToString() + dr["Title"].ToString();
+
+            colReceipt = new DataColumn();
+            colReceipt.ColumnName = "PrintHistoryData";
+            colReceipt.DataType = System.Type.GetType("System.String");
+            dtReceipt.Columns.Add(colReceipt);
+
+            dtReceipt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCurrentOrganName"].ToString() + dr["Title"].ToString();
             dtReceipt.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(dr["Amount"].ToString()));
+            dtReceipt.Rows[0]["SupplierName"] = dr["SupplierName"].ToString();
+            dtReceipt.Rows[0]["PrintHistoryData"] = dr["PrintHistoryData"].ToString();
 
-            DataSet ds2 = new DataSet();
-            ds2.Tables.Add(dtReceipt);
+            DataSet dsReceipt = new DataSet();
+            dsReceipt.Tables.Add(dtReceipt);
 
-            return ReportData.GenNodeXmlData(DataPage, ds, ds2, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, dsReceipt, ToCompress);
         }
     }
 }
