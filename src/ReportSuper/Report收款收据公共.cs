@@ -97,8 +97,8 @@ namespace ReportSuper
                 string referReason = "";
                 #endregion
 
-                string CorpName = AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID),LoginSQLConnStr);
-                string corpRegionCode = AppGlobal.GetCorpRegionCode(LoginCorpRegionCode, LoginSQLConnStr);
+                string CommName = AppGlobal.GetCommName(AppGlobal.StrToInt(LoginCommID),LoginSQLConnStr);
+                string corpRegionName = AppGlobal.GetCorpRegionCode(LoginCorpRegionCode, LoginSQLConnStr);
                 string printDate = "";
 
                 long AppReceID = AppGlobal.StrToLong(strReceID);
@@ -185,16 +185,16 @@ namespace ReportSuper
                     }
                     else if (LoginCommID.Substring(0, 4) == "1295")
                     {
-                        RepHead = CorpName + "项目专用收据";
+                        RepHead = CommName + "项目专用收据";
                     }
                     else
                     {
-                        RepHead = corpRegionCode + CorpName + "项目专用收据";
+                        RepHead = corpRegionName + CommName + "项目专用收据";
                     }
                 }
                 else if (strReceiptType == "3")
                 {
-                    RepHead = corpRegionCode + CorpName + "项目专用收据(垫付)";
+                    RepHead = corpRegionName + CommName + "项目专用收据(垫付)";
                 }
                 OffsetPrecAmount = LoadPreAmount(AppReceID, LoginSQLConnStr);
 
@@ -274,7 +274,7 @@ namespace ReportSuper
                 lstFixedReplaceFour.Append("<zh>$BankAccount$</zh>");
                 if (LoginCommID.Substring(0, 4) == "1300")
                 {
-                    lstFixedReplaceFour.Append("<lk>收款单位:" + System.Security.SecurityElement.Escape(CorpName) + "（盖章）</lk>");
+                    lstFixedReplaceFour.Append("<lk>收款单位:" + System.Security.SecurityElement.Escape(CommName) + "（盖章）</lk>");
                 }
 
                 StringBuilder lstFixedReplaceFive = new StringBuilder("");
@@ -313,7 +313,7 @@ namespace ReportSuper
                         ref Lstreplace,
                         ref Lstcommand,
                         RepHead,
-                        CorpName,
+                        CommName,
                         CustName,
                         RoomSign,
                         BillsDate,
