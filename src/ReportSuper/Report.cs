@@ -620,7 +620,7 @@ namespace ReportSuper
             NewDueAmount = 0;
             NewLateFeeAmount = 0;
 
-            int iCommID = AppGlobal.StrToInt(LoginCommID.Substring(0, 4));
+            int iCorpID = AppGlobal.StrToInt(LoginCommID.Substring(0, 4));
             int DataCount = dTableDetail.Rows.Count;
             int i = 0;
             foreach (System.Data.DataRow dr in dTableDetail.Rows)
@@ -911,7 +911,7 @@ namespace ReportSuper
                         , HandID
                         , strMeterSummary
                         , strOtherSummary
-                        , iCommID, LoginSQLConnStr
+                        , iCorpID, LoginSQLConnStr
                         );
                     NewFeesStateDate = "";
                     NewFeesEndDate = "";
