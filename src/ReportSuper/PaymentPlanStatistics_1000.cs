@@ -277,74 +277,74 @@ namespace ReportSuper
         /// <returns></returns>
         public override string GetReportData(Page DataPage)
         {
-            DataTable PlanYill_Dt = XmlToDatatTable(DataPage.Session["PaymentPlanStatistics_Attribute"].ToString());
-            DataRow PlanYill_Row = PlanYill_Dt.Rows[0];
+            DataTable dtPara = XmlToDatatTable(DataPage.Session["PaymentPlanStatistics_Attribute"].ToString());
+            DataRow drPara = dtPara.Rows[0];
 
-            System.Text.StringBuilder str = new System.Text.StringBuilder();
-            str.Append(" SELECT * FROM View_Tb_CM_PlanCharge_Statistics_Filter WHERE ISNULL(IsDelete,0)=0 and ISNULL(PlanIs,0)=0");
-            if (PlanYill_Row.Table.Columns.Contains("CommId") && PlanYill_Row["CommId"].ToString() != "")
+            System.Text.StringBuilder strSql = new System.Text.StringBuilder();
+            strSql.Append(" SELECT * FROM View_Tb_CM_PlanCharge_Statistics_Filter WHERE ISNULL(IsDelete,0)=0 and ISNULL(PlanIs,0)=0");
+            if (drPara.Table.Columns.Contains("CommId") && drPara["CommId"].ToString() != "")
             {
-                str.Append(" AND  CommId IN (" + ToSqlInList(PlanYill_Row["CommId"].ToString()) + ") ");
+                strSql.Append(" AND  CommId IN (" + ToSqlInList(drPara["CommId"].ToString()) + ") ");
             }
-            if (PlanYill_Row.Table.Columns.Contains("DepCode") && PlanYill_Row["DepCode"].ToString() != "")
+            if (drPara.Table.Columns.Contains("DepCode") && drPara["DepCode"].ToString() != "")
             {
-                str.Append(" AND  SortDepCode IN (" + ToSqlInList(PlanYill_Row["DepCode"].ToString()) + ") ");
+                strSql.Append(" AND  SortDepCode IN (" + ToSqlInList(drPara["DepCode"].ToString()) + ") ");
             }
-            if (PlanYill_Row.Table.Columns.Contains("ContractNo1") && PlanYill_Row["ContractNo1"].ToString() != "")
+            if (drPara.Table.Columns.Contains("ContractNo1") && drPara["ContractNo1"].ToString() != "")
             {
-                if (PlanYill_Row["ContractNo1"].ToString().Trim() == "1")
+                if (drPara["ContractNo1"].ToString().Trim() == "1")
                 {
-                    str.Append(" AND  ContractNo !=''");
+                    strSql.Append(" AND  ContractNo !=''");
                 }
                 else
                 {
-                    str.Append(" AND ISNULL(ContractNo,'')='' ");
+                    strSql.Append(" AND ISNULL(ContractNo,'')='' ");
                 }
             }
-            if (PlanYill_Row.Table.Columns.Contains("DateStart") && PlanYill_Row["DateStart"].ToString() != "")
+            if (drPara.Table.Columns.Contains("DateStart") && drPara["DateStart"].ToString() != "")
             {
-                str.Append(" AND  PlanMonth >='" + PlanYill_Row["DateStart"].ToString().Replace("'", "''") + "' ");
+                strSql.Append(" AND  PlanMonth >='" + drPara["DateStart"].ToString().Replace("'", "''") + "' ");
             }
-            if (PlanYill_Row.Table.Columns.Contains("DateEnd") && PlanYill_Row["DateEnd"].ToString() != "")
+            if (drPara.Table.Columns.Contains("DateEnd") && drPara["DateEnd"].ToString() != "")
             {
-                str.Append(" AND  PlanMonth <='" + PlanYill_Row["DateEnd"].ToString().Replace("'", "''") + "' ");
+                strSql.Append(" AND  PlanMonth <='" + drPara["DateEnd"].ToString().Replace("'", "''") + "' ");
             }
-            if (PlanYill_Row.Table.Columns.Contains("PayMonthDateStart") && PlanYill_Row["PayMonthDateStart"].ToString() != "")
+            if (drPara.Table.Columns.Contains("PayMonthDateStart") && drPara["PayMonthDateStart"].ToString() != "")
             {
-                str.Append(" AND  PayMonth >='" + PlanYill_Row["PayMonthDateStart"].ToString().Replace("'", "''") + "' ");
+                strSql.Append(" AND  PayMonth >='" + drPara["PayMonthDateStart"].ToString().Replace("'", "''") + "' ");
             }
-            if (PlanYill_Row.Table.Columns.Contains("PayMonthDateEnd") && PlanYill_Row["PayMonthDateEnd"].ToString() != "")
+            if (drPara.Table.Columns.Contains("PayMonthDateEnd") && drPara["PayMonthDateEnd"].ToString() != "")
             {
-                str.Append(" AND  PayMonth <='" + PlanYill_Row["PayMonthDateEnd"].ToString().Replace("'", "''") + "' ");
+                strSql.Append(" AND  PayMonth <='" + drPara["PayMonthDateEnd"].ToString().Replace("'", "''") + "' ");
             }
 
             string[,] DataColumns = new string[,] { 
                 { "ContractNo", "string" }, 
                 { "ContractName", "string" }, 
             };
-            str.Append(Libraries.BaseFun.ConvertSearchSql(PlanYill_Row, DataColumns));
+            strSql.Append(Libraries.BaseFun.ConvertSearchSql(drPara, DataColumns));
 
-            str.Append(" order by  CommId ,SortDepCode ");
+            strSql.Append(" order by  CommId ,SortDepCode ");
 
-            DataTable dt1 = BusinessRule.DbHelperSQL.Query(str.ToString()).Tables[0];
-            DataTable dt2 = dt1.Clone();
-            dt2.Clear();
+            DataTable dtSource = BusinessRule.DbHelperSQL.Query(strSql.ToString()).Tables[0];
+            DataTable dtReport = dtSource.Clone();
+            dtReport.Clear();
 
             //加一列增加一个判断"有"或"无"的合同编号列
-            DataColumn column_1 = new DataColumn();
-            column_1.ColumnName = "ContractNoOrYes";
-            column_1.DataType = System.Type.GetType("System.String");
-            dt2.Columns.Add(column_1);
+            DataColumn dc = new DataColumn();
+            dc.ColumnName = "ContractNoOrYes";
+            dc.DataType = System.Type.GetType("System.String");
+            dtReport.Columns.Add(dc);
 
-            column_1 = new DataColumn();
-            column_1.ColumnName = "ContractNoOrYes";
-            column_1.DataType = System.Type.GetType("System.String");
-            dt1.Columns.Add(column_1);
+            dc = new DataColumn();
+            dc.ColumnName = "ContractNoOrYes";
+            dc.DataType = System.Type.GetType("System.String");
+            dtSource.Columns.Add(dc);
 
             string OldId = "";
             string OldName = "";
-            int Count = dt1.Rows.Count;
-            DataRow d_new = dt2.NewRow();
+            int Count = dtSource.Rows.Count;
+            DataRow d_new = dtReport.NewRow();
 
             decimal CommAllContractMoney = 0;
             decimal CommALLContractPayedMoney = 0;
@@ -364,13 +364,13 @@ namespace ReportSuper
             {
                 if (i == 0)
                 {
-                    OldId = dt1.Rows[i]["CommId"].ToString();
-                    OldName = dt1.Rows[i]["CommName"].ToString();
+                    OldId = dtSource.Rows[i]["CommId"].ToString();
+                    OldName = dtSource.Rows[i]["CommName"].ToString();
                 }
 
-                if (OldId != dt1.Rows[i]["CommId"].ToString())
+                if (OldId != dtSource.Rows[i]["CommId"].ToString())
                 {
-                    d_new = dt2.NewRow();
+                    d_new = dtReport.NewRow();
                     d_new["CommName"] = OldName + "_小计";
                     d_new["ContractMoney"] = CommAllContractMoney;
                     d_new["ContractPayedMoney"] = CommALLContractPayedMoney;
@@ -378,10 +378,10 @@ namespace ReportSuper
                     d_new["PayedMoney"] = CommALLPayedMoney;
                     d_new["DeclareMoney"] = CommALLDeclareMoney;
                     d_new["AgreeMoney"] = CommALLAgreeMoney;
-                    dt2.Rows.Add(d_new);
+                    dtReport.Rows.Add(d_new);
 
-                    OldId = dt1.Rows[i]["CommId"].ToString();
-                    OldName = dt1.Rows[i]["CommName"].ToString();
+                    OldId = dtSource.Rows[i]["CommId"].ToString();
+                    OldName = dtSource.Rows[i]["CommName"].ToString();
 
                     CommAllContractMoney = 0;
                     CommALLContractPayedMoney = 0;
@@ -392,35 +392,35 @@ namespace ReportSuper
                 }
 
                 //分类小计
-                CommAllContractMoney = CommAllContractMoney + Convert.ToDecimal(dt1.Rows[i]["ContractMoney"].ToString());
-                CommALLContractPayedMoney = CommALLContractPayedMoney + Convert.ToDecimal(dt1.Rows[i]["ContractPayedMoney"].ToString());
-                CommAllPayMoney = CommAllPayMoney + Convert.ToDecimal(dt1.Rows[i]["PayMoney"].ToString());
-                CommALLPayedMoney = CommALLPayedMoney + Convert.ToDecimal(dt1.Rows[i]["PayedMoney"].ToString());
-                CommALLDeclareMoney = CommALLDeclareMoney + Convert.ToDecimal(dt1.Rows[i]["DeclareMoney"].ToString());
-                CommALLAgreeMoney = CommALLAgreeMoney + Convert.ToDecimal(dt1.Rows[i]["AgreeMoney"].ToString());
+                CommAllContractMoney = CommAllContractMoney + Convert.ToDecimal(dtSource.Rows[i]["ContractMoney"].ToString());
+                CommALLContractPayedMoney = CommALLContractPayedMoney + Convert.ToDecimal(dtSource.Rows[i]["ContractPayedMoney"].ToString());
+                CommAllPayMoney = CommAllPayMoney + Convert.ToDecimal(dtSource.Rows[i]["PayMoney"].ToString());
+                CommALLPayedMoney = CommALLPayedMoney + Convert.ToDecimal(dtSource.Rows[i]["PayedMoney"].ToString());
+                CommALLDeclareMoney = CommALLDeclareMoney + Convert.ToDecimal(dtSource.Rows[i]["DeclareMoney"].ToString());
+                CommALLAgreeMoney = CommALLAgreeMoney + Convert.ToDecimal(dtSource.Rows[i]["AgreeMoney"].ToString());
 
                 //最终总计
-                ContractMoney = ContractMoney + Convert.ToDecimal(dt1.Rows[i]["ContractMoney"].ToString());
-                ContractPayedMoney = ContractPayedMoney + Convert.ToDecimal(dt1.Rows[i]["ContractPayedMoney"].ToString());
-                PayMoney = PayMoney + Convert.ToDecimal(dt1.Rows[i]["PayMoney"].ToString());
-                PayedMoney = PayedMoney + Convert.ToDecimal(dt1.Rows[i]["PayedMoney"].ToString());
-                DeclareMoney = DeclareMoney + Convert.ToDecimal(dt1.Rows[i]["DeclareMoney"].ToString());
-                AgreeMoney = AgreeMoney + Convert.ToDecimal(dt1.Rows[i]["AgreeMoney"].ToString());
+                ContractMoney = ContractMoney + Convert.ToDecimal(dtSource.Rows[i]["ContractMoney"].ToString());
+                ContractPayedMoney = ContractPayedMoney + Convert.ToDecimal(dtSource.Rows[i]["ContractPayedMoney"].ToString());
+                PayMoney = PayMoney + Convert.ToDecimal(dtSource.Rows[i]["PayMoney"].ToString());
+                PayedMoney = PayedMoney + Convert.ToDecimal(dtSource.Rows[i]["PayedMoney"].ToString());
+                DeclareMoney = DeclareMoney + Convert.ToDecimal(dtSource.Rows[i]["DeclareMoney"].ToString());
+                AgreeMoney = AgreeMoney + Convert.ToDecimal(dtSource.Rows[i]["AgreeMoney"].ToString());
 
-                if (dt1.Rows[i]["ContractNo"].ToString() != "")
+                if (dtSource.Rows[i]["ContractNo"].ToString() != "")
                 {
-                    dt1.Rows[i]["ContractNoOrYes"] = "有";
+                    dtSource.Rows[i]["ContractNoOrYes"] = "有";
                 }
                 else
                 {
-                    dt1.Rows[i]["ContractNoOrYes"] = "无";
+                    dtSource.Rows[i]["ContractNoOrYes"] = "无";
                 }
 
-                dt2.Rows.Add(dt1.Rows[i].ItemArray);
+                dtReport.Rows.Add(dtSource.Rows[i].ItemArray);
 
                 if (i == Count - 1)
                 {
-                    d_new = dt2.NewRow();
+                    d_new = dtReport.NewRow();
                     d_new["CommName"] = OldName + "_小计";
                     d_new["ContractMoney"] = CommAllContractMoney;
                     d_new["ContractPayedMoney"] = CommALLContractPayedMoney;
@@ -428,11 +428,11 @@ namespace ReportSuper
                     d_new["PayedMoney"] = CommALLPayedMoney;
                     d_new["DeclareMoney"] = CommALLDeclareMoney;
                     d_new["AgreeMoney"] = CommALLAgreeMoney;
-                    dt2.Rows.Add(d_new);
+                    dtReport.Rows.Add(d_new);
                 }
             }
 
-            d_new = dt2.NewRow();
+            d_new = dtReport.NewRow();
             d_new["CommName"] = "总计";
             d_new["ContractMoney"] = ContractMoney;
             d_new["ContractPayedMoney"] = ContractPayedMoney;
@@ -440,15 +440,15 @@ namespace ReportSuper
             d_new["PayedMoney"] = PayedMoney;
             d_new["DeclareMoney"] = DeclareMoney;
             d_new["AgreeMoney"] = AgreeMoney;
-            dt2.Rows.Add(d_new);
+            dtReport.Rows.Add(d_new);
 
-            DataSet PlanYill_DataSet3 = new DataSet();
-            PlanYill_DataSet3.Tables.Add(dt2.Copy());
+            DataSet dsReport = new DataSet();
+            dsReport.Tables.Add(dtReport.Copy());
 
-            DataSet PlanYill_DataSet2 = new DataSet();
-            PlanYill_DataSet2.Tables.Add(dt2.Copy());
+            DataSet dsParam = new DataSet();
+            dsParam.Tables.Add(dtReport.Copy());
 
-            return ReportData.GenNodeXmlData(DataPage, PlanYill_DataSet3, PlanYill_DataSet2, this.ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, dsReport, dsParam, this.ToCompress);
         }
 
         /// <summary>
