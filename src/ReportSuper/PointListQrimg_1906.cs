@@ -207,7 +207,7 @@ namespace ReportSuper
         /// <summary>
         /// 报表预览
         /// </summary>
-        /// <param name="DataPage">数据传输碚ゑ</param>
+        /// <param name="DataPage">数据传输页面</param>
         public override void PrintScript(Page DataPage)
         {
             //输出报表视图结果
@@ -260,8 +260,8 @@ namespace ReportSuper
             //查询SQL
             DataTable dtRuleXml = this.XmlToDatatTable(this.Attribute);
             DataRow drXml = dtRuleXml.Rows[0];
-            DataTable dtPriceLow = new DataTable();
-            DataTable dtPriceHeight = new DataTable();
+            DataTable dtPointList = new DataTable();
+            DataTable dtPointListHeight = new DataTable();
             if (drXml["IdList"] != null)
             {
                 int Pagesize;
@@ -269,8 +269,8 @@ namespace ReportSuper
                 int intBeginPageIndex = 1;
                 int intEndPageIndex = 65535;
                 string[] strIdList = drXml["IdList"].ToString().Split(',');
-                string strWherePriceLow = "AND ISNULL(ISDELETE,0)=0 ";
-                string strWherePriceHeight = "AND ISNULL(ISDELETE,0)=0 ";
+                string strWhere = "AND ISNULL(ISDELETE,0)=0 ";
+                string strWhereHeight = "AND ISNULL(ISDELETE,0)=0 ";
                 if (strIdList != null)
                 {
                     string IdList = "";
@@ -290,30 +290,30 @@ namespace ReportSuper
                     if (IdList.Length > 0)
                     {
                         IdList = IdList.Substring(1, IdList.Length - 1);
-                        strWherePriceLow = strWherePriceLow + " AND PointId IN (" + IdList + ")";
+                        strWhere = strWhere + " AND PointId IN (" + IdList + ")";
                     }
-                    else strWherePriceLow = strWherePriceLow + " AND 1 = 0";
+                    else strWhere = strWhere + " AND 1 = 0";
                     if (IdListHeight.Length > 0)
                     {
                         IdListHeight = IdListHeight.Substring(1, IdListHeight.Length - 1);
-                        strWherePriceHeight = strWherePriceHeight + " AND PointId IN (" + IdListHeight + ")";
+                        strWhereHeight = strWhereHeight + " AND PointId IN (" + IdListHeight + ")";
                     }
-                    dtPriceLow = this.GetList(out Pagesize, out PageCount,
+                    dtPointList = this.GetList(out Pagesize, out PageCount,
                     DataPage.Session["LoginSQLConnStr"].ToString(),
-                   strWherePriceLow, intBeginPageIndex, intEndPageIndex, "View_Tb_Cp_PointList", "Sort", "PointId", 1).Tables[0];
-                    dtPriceHeight = this.GetList(out  Pagesize, out PageCount,
+                   strWhere, intBeginPageIndex, intEndPageIndex, "View_Tb_Cp_PointList", "Sort", "PointId", 1).Tables[0];
+                    dtPointListHeight = this.GetList(out  Pagesize, out PageCount,
                     DataPage.Session["LoginSQLConnStr"].ToString(),
-                   strWherePriceHeight, intBeginPageIndex, intEndPageIndex, "View_Tb_Cp_PointList", "Sort", "PointId", 1).Tables[0];
+                   strWhereHeight, intBeginPageIndex, intEndPageIndex, "View_Tb_Cp_PointList", "Sort", "PointId", 1).Tables[0];
                     if (IdListHeight.Length > 0)
                     {
-                        dtPriceLow.Merge(dtPriceHeight);
+                        dtPointList.Merge(dtPointListHeight);
                     }
                 }
             }
 
             #region 打印数据集
             DataSet SourceData = new DataSet();
-            SourceData.Tables.Add(dtPriceLow.Copy());
+            SourceData.Tables.Add(dtPointList.Copy());
             //右部查询列表
             DataSet NewData = new DataSet();
             DataTable dtRight = new DataTable();
