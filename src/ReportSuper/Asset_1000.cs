@@ -241,33 +241,33 @@ namespace ReportSuper
             System.Data.DataTable tblAttribute = XmlToDatatTable(DataPage.Session["Attribute"].ToString());
             DataRow drAttribute = tblAttribute.Rows[0];
 
-            DBComTables.Asset.TbAssetReceiptDetail tb1 = new DBComTables.Asset.TbAssetReceiptDetail();            
+            DBComTables.Asset.TbAssetReceiptDetail tbReceiptDetail = new DBComTables.Asset.TbAssetReceiptDetail();            
             
             DataSet dsReport = new DataSet();
-            DataTable dtCond = new DataTable();
+            DataTable dtReport = new DataTable();
 
             
-            tb1.SQLEx = " AND ReceiptID='" + drAttribute["ReceiptID"].ToString().Replace("'", "''") + "'";
+            tbReceiptDetail.SQLEx = " AND ReceiptID='" + drAttribute["ReceiptID"].ToString().Replace("'", "''") + "'";
             
-            dtCond = new BusinessRule.TWAsset(DataPage.Session["LoginSQLConnStr"].ToString()).ReceiptDetailFilter(ref tb1);
-            dsReport.Tables.Add(dtCond);
+            dtReport = new BusinessRule.TWAsset(DataPage.Session["LoginSQLConnStr"].ToString()).ReceiptDetailFilter(ref tbReceiptDetail);
+            dsReport.Tables.Add(dtReport);
 
-            DBComTables.Asset.TbAssetReceipt tb2 = new DBComTables.Asset.TbAssetReceipt();
+            DBComTables.Asset.TbAssetReceipt tbReceipt = new DBComTables.Asset.TbAssetReceipt();
 
-            tb2.SQLEx = " AND ReceiptID='" + drAttribute["ReceiptID"].ToString().Replace("'", "''") + "'";
+            tbReceipt.SQLEx = " AND ReceiptID='" + drAttribute["ReceiptID"].ToString().Replace("'", "''") + "'";
 
-            DataTable dtCond2 = new BusinessRule.TWAsset(DataPage.Session["LoginSQLConnStr"].ToString()).ReceiptFilter(ref tb2);
+            DataTable dtCond = new BusinessRule.TWAsset(DataPage.Session["LoginSQLConnStr"].ToString()).ReceiptFilter(ref tbReceipt);
             DataColumn dc = new DataColumn();
 
             dc = new DataColumn();
             dc.ColumnName = "CAmount";
             dc.DataType = System.Type.GetType("System.String");
-            dtCond2.Columns.Add(dc);
+            dtCond.Columns.Add(dc);
 
-            dtCond2.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(drAttribute["Amount"].ToString()));
+            dtCond.Rows[0]["CAmount"] = GetToZHString(AppGlobal.StrToDec(drAttribute["Amount"].ToString()));
             
             DataSet dsCond = new DataSet();
-            dsCond.Tables.Add(dtCond2);
+            dsCond.Tables.Add(dtCond);
             
             return ReportData.GenNodeXmlData(DataPage, dsReport, dsCond, ToCompress);
             
