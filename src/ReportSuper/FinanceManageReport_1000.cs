@@ -153,29 +153,29 @@ namespace ReportSuper
         /// </summary>
         public override void PrintScript(Page DataPage)
         {
-            StringBuilder Str1 = new StringBuilder();
-            Str1.Append("<script language=\"javascript\">\r\n");
-            Str1.Append("CreatePrintViewer(\"\", \"\");\r\n");
-            Str1.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
-            Str1.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
-            Str1.Append("CreateReport(\"Report\");\r\n");
-            Str1.Append("Report.LoadFromURL(ReportGrf);\r\n");
-            Str1.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
-            Str1.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");        //系统纸张           
-            Str1.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");   //系统纸张           
-            Str1.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");          //纸宽
-            Str1.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");        //纸高     
-            Str1.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");  //纸张方向，1-纵，2-横  0页面方向错误
-            Str1.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");         //左边距
-            Str1.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");          //右边距
-            Str1.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");           //上边距
-            Str1.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");          //下边距
-            Str1.Append("var IFReport= Report.MyInterface;\r\n");
-            Str1.Append("ReportViewer.Report = IFReport;\r\n");
-            Str1.Append("ReportViewer.Stop();\r\n");
-            Str1.Append("ReportViewer.Start();\r\n");
-            Str1.Append("</script>");
-            DataPage.Response.Write(Str1.ToString());
+            StringBuilder strScript = new StringBuilder();
+            strScript.Append("<script language=\"javascript\">\r\n");
+            strScript.Append("CreatePrintViewer(\"\", \"\");\r\n");
+            strScript.Append("var ReportGrf = \"" + ReportGrf + "\";\r\n");
+            strScript.Append("var ReportDataPage = \"" + Data.ToString() + "\";\r\n");
+            strScript.Append("CreateReport(\"Report\");\r\n");
+            strScript.Append("Report.LoadFromURL(ReportGrf);\r\n");
+            strScript.Append("Report.LoadDataFromURL(ReportDataPage);\r\n");
+            strScript.Append("Report.DesignPaperSize = " + PaperSize + ";\r\n");        //系统纸张           
+            strScript.Append("Report.DesignPaperName = \"" + PaperName + "\";\r\n");   //系统纸张           
+            strScript.Append("Report.DesignPaperWidth = " + PaperWidth + ";\r\n");          //纸宽
+            strScript.Append("Report.DesignPaperLength = " + PaperLength + ";\r\n");        //纸高     
+            strScript.Append("Report.DesignPaperOrientation = " + PaperOrientation + ";\r\n");  //纸张方向，1-纵，2-横  0页面方向错误
+            strScript.Append("Report.DesignLeftMargin = " + LeftMargin + ";\r\n");         //左边距
+            strScript.Append("Report.DesignRightMargin = " + RightMargin + ";\r\n");          //右边距
+            strScript.Append("Report.DesignTopMargin = " + TopMargin + ";\r\n");           //上边距
+            strScript.Append("Report.DesignBottomMargin = " + BottomMargin + ";\r\n");          //下边距
+            strScript.Append("var IFReport= Report.MyInterface;\r\n");
+            strScript.Append("ReportViewer.Report = IFReport;\r\n");
+            strScript.Append("ReportViewer.Stop();\r\n");
+            strScript.Append("ReportViewer.Start();\r\n");
+            strScript.Append("</script>");
+            DataPage.Response.Write(strScript.ToString());
         }
 
         /// <summary>
@@ -184,8 +184,8 @@ namespace ReportSuper
         public override void PrintReport(Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + HttpUtility.UrlEncode(ReportName) + "&Attribute=" + HttpUtility.UrlEncode(Attribute);
-            string str = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", str);
+            string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", strScript);
         }
 
         /// <summary>
@@ -221,8 +221,8 @@ namespace ReportSuper
             dc.DataType = System.Type.GetType("System.String");
             dt.Columns.Add(dc);
 
-            DataRow dr1 = dt.NewRow();
-            dt.Rows.Add(dr1);
+            DataRow dr = dt.NewRow();
+            dt.Rows.Add(dr);
             dt.Rows[0]["ReportTitle"] = DataPage.Session["LoginCurrentOrganName"].ToString() + " 财务管理报表";
             dt.Rows[0]["CostNames"] = drPara["CostNames"].ToString();
             dt.Rows[0]["StartDate"] = drPara["StartDate"].ToString();
