@@ -258,10 +258,10 @@ namespace ReportSuper
             dtConditionnew.Rows[0]["SubjectName"] = drParameter["SubjectName"].ToString();
             dtConditionnew.Rows[0]["ContractBegin"] = drParameter["ContractBegin"].ToString();
             dtConditionnew.Rows[0]["ContractEnd"] = drParameter["ContractEnd"].ToString();
-            DataSet ds1 = new DataSet();
-            ds1.Tables.Add(dtConditionnew.Copy());
+            DataSet dsCondition = new DataSet();
+            dsCondition.Tables.Add(dtConditionnew.Copy());
 
-            return ReportData.GenNodeXmlData(DataPage, ds, ds1, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, ds, dsCondition, ToCompress);
         }
 
     }
