@@ -227,9 +227,7 @@ namespace ReportSuper
             dtMain = new BusinessRule.TWBusinRule(DataPage.Session["LoginSQLConnStr"].ToString()).HSPR_OffsetWaivDetail_Base_Filter(ref tbHSPROffsetWaivDetail);
 
             ds.Tables.Add(dtMain);
-            string DataValue = ReportData.GenNodeXmlData(DataPage, ds, ToCompress);
-
-            return DataValue;
+            return ReportData.GenNodeXmlData(DataPage, ds, ToCompress);
         }
 
 
