@@ -225,26 +225,26 @@ namespace ReportSuper
                 int recordCount;
                 int startIndex = 1;
                 int endIndex = 65535;
-                string[] str = pAttrDr["IdList"].ToString().Split(',');
+                string[] ids = pAttrDr["IdList"].ToString().Split(',');
                 string pWhere = "AND ISNULL(ISDELETE,0)=0 ";
                 string pWhere1 = "AND ISNULL(ISDELETE,0)=0 ";
 
-                if (str != null)
+                if (ids != null)
                 {
                     string strIdList = "";
                     string strIdList1 = "";
                     long parsedId;
 
-                    for (int i = 0; i < str.Length; i++)
+                    for (int i = 0; i < ids.Length; i++)
                     {
                         if (i > 150)
                         {
-                            if (!string.IsNullOrEmpty(str[i]) && long.TryParse(str[i], out parsedId))
+                            if (!string.IsNullOrEmpty(ids[i]) && long.TryParse(ids[i], out parsedId))
                                 strIdList1 = strIdList1 + "," + parsedId;
                         }
                         else
                         {
-                            if (!string.IsNullOrEmpty(str[i]) && long.TryParse(str[i], out parsedId))
+                            if (!string.IsNullOrEmpty(ids[i]) && long.TryParse(ids[i], out parsedId))
                                 strIdList = strIdList + "," + parsedId;
                         }
                     }

@@ -225,26 +225,26 @@ namespace ReportSuper
                 int recordCount;
                 int startIndex = 1;
                 int endIndex = 65535;
-                string[] str = pAttrDr["IdList"].ToString().Split(',');
+                string[] ids = pAttrDr["IdList"].ToString().Split(',');
                 string pWhere = "AND ISNULL(ISDELETE,0)=0 ";
                 string pWhere1 = "AND ISNULL(ISDELETE,0)=0 ";
 
-                if (str != null)
+                if (ids != null)
                 {
                     string strIdList = "";
                     string strIdList1 = "";
 
-                    for (int i = 0; i < str.Length; i++)
+                    for (int i = 0; i < ids.Length; i++)
                     {
                         if (i > 150)
                         {
-                            if (!string.IsNullOrEmpty(str[i]))
-                                strIdList1 = strIdList1 + ",'" + str[i].Replace("'", "''") + "'";
+                            if (!string.IsNullOrEmpty(ids[i]))
+                                strIdList1 = strIdList1 + ",'" + ids[i].Replace("'", "''") + "'";
                         }
                         else
                         {
-                            if (!string.IsNullOrEmpty(str[i]))
-                                strIdList = strIdList + ",'" + str[i].Replace("'", "''") + "'";
+                            if (!string.IsNullOrEmpty(ids[i]))
+                                strIdList = strIdList + ",'" + ids[i].Replace("'", "''") + "'";
                         }
                     }
 
