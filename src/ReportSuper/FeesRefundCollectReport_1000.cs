@@ -283,8 +283,8 @@ namespace ReportSuper
 
             _CommRow = _TableParam.NewRow();
             _CommRow["CommName"] = new ELBELIA.Web.WebUser(DataPage.Session["LoginSQLConnStr"].ToString(), DataPage.Session["UserCode"].ToString(), DataPage.Session["CommName"].ToString()).GetCommName(CommID);
-            _CommRow["BeginDate"] = BeginDate.ToString();
-            _CommRow["EndDate"] = EndDate.ToString();
+            _CommRow["BeginDate"] = BeginDate;
+            _CommRow["EndDate"] = EndDate;
             _TableParam.Rows.Add(_CommRow);
 
             //生成报表数据集

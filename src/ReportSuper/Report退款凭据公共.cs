@@ -65,7 +65,7 @@ namespace ReportSuper
 				{
 					sbRowData.Append("<gsmc>样例丁号站</gsmc>");
 				}
-                else if (LoginCommID.Substring(0,4).ToString() == "1380" || LoginCommID.Substring(0, 4).ToString() == "1295")
+                else if (LoginCommID.Substring(0,4) == "1380" || LoginCommID.Substring(0, 4) == "1295")
                 {
                     sbRowData.Append("<gsmc></gsmc>");
                 }
