@@ -11,9 +11,9 @@ using Libraries;
 namespace ReportSuper
 {
     /// <summary>
-    /// 集成网打印
+    ///  签订合同统计分析表
     /// </summary>
-    public class 预交冲抵查询客户分组列表_1000 : GridReport
+    public class ReportContractChargeStatistics_1000 : GridReport
     {
         private string _ReportViewPage = "";
 
@@ -154,12 +154,12 @@ namespace ReportSuper
         }
 
 
-        public 预交冲抵查询客户分组列表_1000()
+        public ReportContractChargeStatistics_1000()
         {
             LoginCorpId = DefaultLoginCorpId;
 
             ReportViewPage = "ReportViewCommon.aspx";
-            ReportGrf = "WaiversFeeOffSetList.grf";
+            ReportGrf = "Cm_GetContractChargeStatistics.grf";
             ReportDataPage = "ReportDataCommon.aspx";
 
             ReportViewUrl += ReportViewPage;
@@ -174,8 +174,8 @@ namespace ReportSuper
             PaperOrientation = "2";
             LeftMargin = "2.5";
             RightMargin = "2.5";
-            TopMargin = "2.5";
-            BottomMargin = "2.5";
+            TopMargin = "1";
+            BottomMargin = "1";
 
 
         }
@@ -216,26 +216,53 @@ namespace ReportSuper
 
         public override string GetReportData(Page DataPage)
         {
-            System.Data.DataTable dtParameter = XmlToDatatTable(Attribute);
+            System.Data.DataTable dtParameter = XmlToDatatTable(DataPage.Session["Attribute"].ToString());
             System.Data.DataRow drParameter = dtParameter.Rows[0];
-
-            DBComTables.Charges.TbHSPROffsetWaivDetail tbHSPROffsetWaivDetail = new DBComTables.Charges.TbHSPROffsetWaivDetail();
-            tbHSPROffsetWaivDetail.SQLEx = DataPage.Session["strSQL"].ToString();
-
             DataSet ds = new DataSet();
             DataTable dtMain = new DataTable();
-            dtMain = new BusinessRule.TWBusinRule(DataPage.Session["LoginSQLConnStr"].ToString()).HSPR_OffsetWaivDetail_Base_Filter(ref tbHSPROffsetWaivDetail);
+            //获得打印主表数据
+            dtMain = new Libraries.CsCost().GetContractChargeStatisticsDatatable(drParameter);
+            ds.Tables.Add(dtMain.Copy());
 
-            ds.Tables.Add(dtMain);
-            string DataValue = ReportData.GenNodeXmlData(DataPage, ds, ToCompress);
+            //生成列表头参数
+            DataTable dtConditionnew = new DataTable();
+            DataColumn dc = new DataColumn();
+            dc.ColumnName = "StatisticsType";
+            dc.DataType = System.Type.GetType("System.String");
+            dtConditionnew.Columns.Add(dc);
+            dc = new DataColumn();
+            dc.ColumnName = "CompanyType";
+            dc.DataType = System.Type.GetType("System.String");
+            dtConditionnew.Columns.Add(dc);
+            dc = new DataColumn();
+            dc.ColumnName = "CastName";
+            dc.DataType = System.Type.GetType("System.String");
+            dtConditionnew.Columns.Add(dc);
+            dc = new DataColumn();
+            dc.ColumnName = "SubjectName";
+            dc.DataType = System.Type.GetType("System.String");
+            dtConditionnew.Columns.Add(dc);
+            dc = new DataColumn();
+            dc.ColumnName = "ContractBegin";
+            dc.DataType = System.Type.GetType("System.String");
+            dtConditionnew.Columns.Add(dc);
+            dc = new DataColumn();
+            dc.ColumnName = "ContractEnd";
+            dc.DataType = System.Type.GetType("System.String");
+            dtConditionnew.Columns.Add(dc);
+            DataRow dr_new = dtConditionnew.NewRow();
+            dtConditionnew.Rows.Add(dr_new);
+            dtConditionnew.Rows[0]["StatisticsType"] =drParameter["StatisticsType"].ToString();  
+            dtConditionnew.Rows[0]["CompanyType"] = drParameter["CompanyType"].ToString();
+            dtConditionnew.Rows[0]["CastName"] = drParameter["CastName"].ToString();
+            dtConditionnew.Rows[0]["SubjectName"] = drParameter["SubjectName"].ToString();
+            dtConditionnew.Rows[0]["ContractBegin"] = drParameter["ContractBegin"].ToString();
+            dtConditionnew.Rows[0]["ContractEnd"] = drParameter["ContractEnd"].ToString();
+            DataSet dsCondition = new DataSet();
+            dsCondition.Tables.Add(dtConditionnew.Copy());
 
-            return DataValue;
+            return ReportData.GenNodeXmlData(DataPage, ds, dsCondition, ToCompress);
         }
-
-
-
-
-
 
     }
 }

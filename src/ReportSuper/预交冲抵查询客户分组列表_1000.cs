@@ -11,9 +11,9 @@ using Libraries;
 namespace ReportSuper
 {
     /// <summary>
-    ///  签订合同统计分析表
+    /// 集成网打印
     /// </summary>
-    public class ReportContractChargeStatistics_1000 : GridReport
+    public class 预交冲抵查询客户分组列表_1000 : GridReport
     {
         private string _ReportViewPage = "";
 
@@ -154,12 +154,12 @@ namespace ReportSuper
         }
 
 
-        public ReportContractChargeStatistics_1000()
+        public 预交冲抵查询客户分组列表_1000()
         {
             LoginCorpId = DefaultLoginCorpId;
 
             ReportViewPage = "ReportViewCommon.aspx";
-            ReportGrf = "Cm_GetContractChargeStatistics.grf";
+            ReportGrf = "WaiversFeeOffSetList.grf";
             ReportDataPage = "ReportDataCommon.aspx";
 
             ReportViewUrl += ReportViewPage;
@@ -174,8 +174,8 @@ namespace ReportSuper
             PaperOrientation = "2";
             LeftMargin = "2.5";
             RightMargin = "2.5";
-            TopMargin = "1";
-            BottomMargin = "1";
+            TopMargin = "2.5";
+            BottomMargin = "2.5";
 
 
         }
@@ -216,53 +216,24 @@ namespace ReportSuper
 
         public override string GetReportData(Page DataPage)
         {
-            System.Data.DataTable dtParameter = XmlToDatatTable(DataPage.Session["Attribute"].ToString());
+            System.Data.DataTable dtParameter = XmlToDatatTable(Attribute);
             System.Data.DataRow drParameter = dtParameter.Rows[0];
+
+            DBComTables.Charges.TbHSPROffsetWaivDetail tbHSPROffsetWaivDetail = new DBComTables.Charges.TbHSPROffsetWaivDetail();
+            tbHSPROffsetWaivDetail.SQLEx = DataPage.Session["strSQL"].ToString();
+
             DataSet ds = new DataSet();
             DataTable dtMain = new DataTable();
-            //获得打印主表数据
-            dtMain = new Libraries.CsCost().GetContractChargeStatisticsDatatable(drParameter);
-            ds.Tables.Add(dtMain.Copy());
+            dtMain = new BusinessRule.TWBusinRule(DataPage.Session["LoginSQLConnStr"].ToString()).HSPR_OffsetWaivDetail_Base_Filter(ref tbHSPROffsetWaivDetail);
 
-            //生成列表头参数
-            DataTable dtConditionnew = new DataTable();
-            DataColumn dc = new DataColumn();
-            dc.ColumnName = "StatisticsType";
-            dc.DataType = System.Type.GetType("System.String");
-            dtConditionnew.Columns.Add(dc);
-            dc = new DataColumn();
-            dc.ColumnName = "CompanyType";
-            dc.DataType = System.Type.GetType("System.String");
-            dtConditionnew.Columns.Add(dc);
-            dc = new DataColumn();
-            dc.ColumnName = "CastName";
-            dc.DataType = System.Type.GetType("System.String");
-            dtConditionnew.Columns.Add(dc);
-            dc = new DataColumn();
-            dc.ColumnName = "SubjectName";
-            dc.DataType = System.Type.GetType("System.String");
-            dtConditionnew.Columns.Add(dc);
-            dc = new DataColumn();
-            dc.ColumnName = "ContractBegin";
-            dc.DataType = System.Type.GetType("System.String");
-            dtConditionnew.Columns.Add(dc);
-            dc = new DataColumn();
-            dc.ColumnName = "ContractEnd";
-            dc.DataType = System.Type.GetType("System.String");
-            dtConditionnew.Columns.Add(dc);
-            DataRow dr_new = dtConditionnew.NewRow();
-            dtConditionnew.Rows.Add(dr_new);
-            dtConditionnew.Rows[0]["StatisticsType"] =drParameter["StatisticsType"].ToString();  
-            dtConditionnew.Rows[0]["CompanyType"] = drParameter["CompanyType"].ToString();
-            dtConditionnew.Rows[0]["CastName"] = drParameter["CastName"].ToString();
-            dtConditionnew.Rows[0]["SubjectName"] = drParameter["SubjectName"].ToString();
-            dtConditionnew.Rows[0]["ContractBegin"] = drParameter["ContractBegin"].ToString();
-            dtConditionnew.Rows[0]["ContractEnd"] = drParameter["ContractEnd"].ToString();
-            DataSet ds1 = new DataSet();
-            ds1.Tables.Add(dtConditionnew.Copy());
-
-            return ReportData.GenNodeXmlData(DataPage, ds, ds1, ToCompress);
+            ds.Tables.Add(dtMain);
+            return ReportData.GenNodeXmlData(DataPage, ds, ToCompress);
         }
+
+
+
+
+
 
     }
 }

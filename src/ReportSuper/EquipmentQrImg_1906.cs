@@ -3,7 +3,7 @@ namespace ReportSuper
     /// <summary>
     /// 设备二维码打印
     /// </summary>
-    public class SpaceEquipmentQrimg_1906 : GridReport
+    public class EquipmentQrImg_1906 : GridReport
     {
         private string _ReportViewPage = "";
         public override string ReportViewPage
@@ -140,11 +140,11 @@ namespace ReportSuper
             set { _BottomMargin = value; }
         }
 
-        public SpaceEquipmentQrimg_1906()
+        public EquipmentQrImg_1906()
         {
             LoginCorpId = DefaultLoginCorpId;
             ReportViewPage = "ReportViewCommon.aspx";
-            ReportGrf = "SpaceEquipmentQrimg_1906.grf";
+            ReportGrf = "EquipmentQrimg_1906.grf";
             ReportDataPage = "ReportDataCommon.aspx";
 
             ReportViewUrl = ReportViewUrl + ReportViewPage;
@@ -225,53 +225,52 @@ namespace ReportSuper
                 int recordCount;
                 int startIndex = 1;
                 int endIndex = 65535;
-                string[] str = pAttrDr["IdList"].ToString().Split(',');
+                string[] ids = pAttrDr["IdList"].ToString().Split(',');
                 string pWhere = "AND ISNULL(ISDELETE,0)=0 ";
                 string pWhere1 = "AND ISNULL(ISDELETE,0)=0 ";
 
-                if (str != null)
+                if (ids != null)
                 {
                     string strIdList = "";
                     string strIdList1 = "";
+                    long parsedId;
 
-                    for (int i = 0; i < str.Length; i++)
+                    for (int i = 0; i < ids.Length; i++)
                     {
                         if (i > 150)
                         {
-                            if (!string.IsNullOrEmpty(str[i]))
-                                strIdList1 = strIdList1 + ",'" + str[i].Replace("'", "''") + "'";
+                            if (!string.IsNullOrEmpty(ids[i]) && long.TryParse(ids[i], out parsedId))
+                                strIdList1 = strIdList1 + "," + parsedId;
                         }
                         else
                         {
-                            if (!string.IsNullOrEmpty(str[i]))
-                                strIdList = strIdList + ",'" + str[i].Replace("'", "''") + "'";
+                            if (!string.IsNullOrEmpty(ids[i]) && long.TryParse(ids[i], out parsedId))
+                                strIdList = strIdList + "," + parsedId;
                         }
                     }
 
                     if (strIdList.Length > 0)
                     {
                         strIdList = strIdList.Substring(1, strIdList.Length - 1);
-                        pWhere = pWhere + " AND SpaceId IN (" + strIdList + ")";
+                        pWhere = pWhere + " AND EquipmentId IN (" + strIdList + ")";
                     }
                     else pWhere = pWhere + " AND 1 = 0";
 
                     if (strIdList1.Length > 0)
                     {
                         strIdList1 = strIdList1.Substring(1, strIdList1.Length - 1);
-                        pWhere1 = pWhere1 + " AND SpaceId IN (" + strIdList1 + ")";
+                        pWhere1 = pWhere1 + " AND EquipmentId IN (" + strIdList1 + ")";
                     }
 
                     dtEquipmentList = GetList(out recordCount, out recordCount, DataPage.Session["LoginSQLConnStr"].ToString(), pWhere, startIndex, endIndex,
-                       "VIEW_Tb_EQ_Space_Filter", "Sort", "SpaceId", 1).Tables[0];
+                       "View_Tb_Eq_EquipmentFilter", "Sort", "EquipmentId", 1).Tables[0];
 
                     dtVEQEquipmentList = GetList(out recordCount, out recordCount, DataPage.Session["LoginSQLConnStr"].ToString(), pWhere1, startIndex, endIndex,
-                       "VIEW_Tb_EQ_Space_Filter", "Sort", "SpaceId", 1).Tables[0];
-                    if (strIdList1.Length > 0) dtEquipmentList.Merge(dtVEQEquipmentList);
+                       "View_Tb_Eq_EquipmentFilter", "Sort", "EquipmentId", 1).Tables[0];
 
-                    for (int i = 0; i < dtEquipmentList.Rows.Count; i++)
+                    if (strIdList1.Length > 0)
                     {
-                        if (dtEquipmentList.Rows[i]["SpaceAddress"].ToString().Trim().Length > 18) dtEquipmentList.Rows[i]["SpaceAddress"] = dtEquipmentList.Rows[i]["SpaceAddress"].ToString().Trim().Substring(0, 18) + "...";
-                        else dtEquipmentList.Rows[i]["SpaceAddress"] = dtEquipmentList.Rows[i]["SpaceAddress"].ToString().Trim();
+                        dtEquipmentList.Merge(dtVEQEquipmentList);
                     }
 
                 }

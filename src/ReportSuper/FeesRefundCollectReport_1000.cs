@@ -1,9 +1,6 @@
 namespace ReportSuper
 {
-    /// <summary>
-    /// 设备二维码打印
-    /// </summary>
-    public class EquipmentQrImg_1906 : GridReport
+    public class FeesRefundCollectReport_1000 : GridReport
     {
         private string _ReportViewPage = "";
         public override string ReportViewPage
@@ -140,29 +137,27 @@ namespace ReportSuper
             set { _BottomMargin = value; }
         }
 
-        public EquipmentQrImg_1906()
+        public FeesRefundCollectReport_1000()
         {
             LoginCorpId = DefaultLoginCorpId;
             ReportViewPage = "ReportViewCommon.aspx";
-            ReportGrf = "EquipmentQrimg_1906.grf";
+            ReportGrf = "HSPR_FeesRefundCollectReport.grf";
             ReportDataPage = "ReportDataCommon.aspx";
 
             ReportViewUrl = ReportViewUrl + ReportViewPage;
             ReportGrf = ReportGrfUrl + ReportGrf;
-            ToCompress = false;
 
+            ToCompress = false;
             PaperSize = "256";//自定义纸张
             PaperName = "自定义纸张";
-
-            PaperWidth = "7.5";
-            PaperLength = "5.2";
-
+            PaperWidth = "29.7";
+            PaperLength = "21";
             PaperOrientation = "1";
 
-            LeftMargin = "0";
-            RightMargin = "0";
-            TopMargin = "0";
-            BottomMargin = "0";
+            LeftMargin = "2.5";
+            RightMargin = "2.5";
+            TopMargin = "1";
+            BottomMargin = "1";
         }
 
         public override void PrintScript(System.Web.UI.Page DataPage)
@@ -200,96 +195,107 @@ namespace ReportSuper
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);
-            string scriptStr = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
+            string scriptStr = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportViewUrl + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName.ToString()) + "&ReportGrf=" + System.Web.HttpUtility.UrlEncode(ReportGrf) + "&ReportDataPage=" + System.Web.HttpUtility.UrlEncode(ReportDataPage)) + "');</script>";
             DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", scriptStr);
         }
 
         /// <summary>
-        /// 设备二维码打印
+        /// 创建汉字大写的数字
+        /// </summary>
+        /// <param name="value"></param>
+        /// <returns></returns>
+        public string GetToZHString(decimal value)
+        {
+            string result = "";
+
+            //单位
+            string[] danwei = { "分", "角", "元", "拾", "佰", "仟", "万", "拾", "佰", "仟", "亿", "拾", "佰", "仟" };
+            //可能的数字
+            char[] cnn = new char[] { '零', '壹', '贰', '叁', '肆', '伍', '陆', '柒', '捌', '玖' };
+
+            //负的先转正的，最后前面补上‘负’
+            bool _Negative = value < 0;
+            if (_Negative)
+            {
+                value = -value;
+                result = "负";
+            }
+
+            string strValue = value.ToString("#0.00").Replace(".", string.Empty);
+            int length = strValue.Length - 1;
+            for (int i = 0; i <= length; i++)
+            {
+                result += cnn[int.Parse(strValue[i].ToString())] + danwei[length - i];
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        ///  生成报表数据
         /// </summary>
         /// <param name="DataPage"></param>
         /// <returns></returns>
         public override string GetReportData(System.Web.UI.Page DataPage)
         {
-
-            ELBELIA.BLL.Eq.Bll_Tb_Eq_Equipment Bll_Eq_Equipment = new ELBELIA.BLL.Eq.Bll_Tb_Eq_Equipment();
-
-            System.Data.DataTable AttributeDt = XmlToDatatTable(Attribute);
+            System.Data.DataTable AttributeDt = XmlToDatatTable(DataPage.Session["Attribute"].ToString());
             System.Data.DataRow pAttrDr = AttributeDt.Rows[0];
 
-            System.Data.DataTable dtEquipmentList = new System.Data.DataTable();
-            System.Data.DataTable dtVEQEquipmentList = new System.Data.DataTable();
+            System.Data.DataSet dsReport = new System.Data.DataSet();   //定义数据集
+            System.Data.DataTable dtReport = new System.Data.DataTable();   //定义报表场景值对应的数据表
 
-            if (pAttrDr["IdList"] != null)
+            string BeginDate = "";  //处理时间起始值
+            string EndDate = "";    //处理时间结束值
+            string CommID = DataPage.Session["LoginCommID"].ToString();     //登录社区
+            string UserCode = DataPage.Session["UserCode"].ToString();      //当前用户
+            string pwhere = "  and CommID = " + CommID + " and UserCode = '" + UserCode.Replace("'", "''") + "' "; //(1)向后台传过滤条件 
+            DBComTables.HSPR.TbHSPRRefundCollectReport myHSPR_RefundCollectReportFilter = new DBComTables.HSPR.TbHSPRRefundCollectReport();
+            myHSPR_RefundCollectReportFilter.SQLEx = pwhere;
+            dtReport = new BusinessRule.TWBusinRule(DataPage.Session["LoginSQLConnStr"].ToString()).HSPR_RefundCollectReport_Filter(ref myHSPR_RefundCollectReportFilter);
+            if (dtReport.Rows.Count > 0)
             {
-                int recordCount;
-                int startIndex = 1;
-                int endIndex = 65535;
-                string[] str = pAttrDr["IdList"].ToString().Split(',');
-                string pWhere = "AND ISNULL(ISDELETE,0)=0 ";
-                string pWhere1 = "AND ISNULL(ISDELETE,0)=0 ";
-
-                if (str != null)
-                {
-                    string strIdList = "";
-                    string strIdList1 = "";
-                    long parsedId;
-
-                    for (int i = 0; i < str.Length; i++)
-                    {
-                        if (i > 150)
-                        {
-                            if (!string.IsNullOrEmpty(str[i]) && long.TryParse(str[i], out parsedId))
-                                strIdList1 = strIdList1 + "," + parsedId;
-                        }
-                        else
-                        {
-                            if (!string.IsNullOrEmpty(str[i]) && long.TryParse(str[i], out parsedId))
-                                strIdList = strIdList + "," + parsedId;
-                        }
-                    }
-
-                    if (strIdList.Length > 0)
-                    {
-                        strIdList = strIdList.Substring(1, strIdList.Length - 1);
-                        pWhere = pWhere + " AND EquipmentId IN (" + strIdList + ")";
-                    }
-                    else pWhere = pWhere + " AND 1 = 0";
-
-                    if (strIdList1.Length > 0)
-                    {
-                        strIdList1 = strIdList1.Substring(1, strIdList1.Length - 1);
-                        pWhere1 = pWhere1 + " AND EquipmentId IN (" + strIdList1 + ")";
-                    }
-
-                    dtEquipmentList = GetList(out recordCount, out recordCount, DataPage.Session["LoginSQLConnStr"].ToString(), pWhere, startIndex, endIndex,
-                       "View_Tb_Eq_EquipmentFilter", "Sort", "EquipmentId", 1).Tables[0];
-
-                    dtVEQEquipmentList = GetList(out recordCount, out recordCount, DataPage.Session["LoginSQLConnStr"].ToString(), pWhere1, startIndex, endIndex,
-                       "View_Tb_Eq_EquipmentFilter", "Sort", "EquipmentId", 1).Tables[0];
-
-                    if (strIdList1.Length > 0)
-                    {
-                        dtEquipmentList.Merge(dtVEQEquipmentList);
-                    }
-
-                }
+                System.Data.DataRow _dr = dtReport.Rows[0];
+                BeginDate = System.Convert.ToDateTime(_dr["BeginDate"].ToString()).ToString("yyyy-MM-dd");
+                EndDate = System.Convert.ToDateTime(_dr["EndDate"].ToString()).ToString("yyyy-MM-dd");
             }
+            dsReport.Tables.Add(dtReport);
 
-            //生成报表数据集
-            System.Data.DataSet dsPageDataLoad = new System.Data.DataSet();
-            dsPageDataLoad.Tables.Add(dtEquipmentList.Copy());
+            #region 报表参数区对应的表
+
+            //定义数据表对象
+            var _TableParam = new System.Data.DataTable();
+            System.Data.DataColumn _Column1 = new System.Data.DataColumn();
+            _Column1.ColumnName = "CommName";
+            _Column1.DataType = System.Type.GetType("System.String");
+            _TableParam.Columns.Add(_Column1);
+
+            System.Data.DataColumn _Column2 = new System.Data.DataColumn();
+            _Column2.ColumnName = "BeginDate";
+            _Column2.DataType = System.Type.GetType("System.String");
+            _TableParam.Columns.Add(_Column2);
+
+            System.Data.DataColumn _Column3 = new System.Data.DataColumn();
+            _Column3.ColumnName = "EndDate";
+            _Column3.DataType = System.Type.GetType("System.String");
+            _TableParam.Columns.Add(_Column3);
+
+            System.Data.DataRow _CommRow; //一行对象
+
+            _CommRow = _TableParam.NewRow();
+            _CommRow["CommName"] = new ELBELIA.Web.WebUser(DataPage.Session["LoginSQLConnStr"].ToString(), DataPage.Session["UserCode"].ToString(), DataPage.Session["CommName"].ToString()).GetCommName(CommID);
+            _CommRow["BeginDate"] = BeginDate;
+            _CommRow["EndDate"] = EndDate;
+            _TableParam.Rows.Add(_CommRow);
 
             //生成报表数据集
             System.Data.DataSet dsParam = new System.Data.DataSet();
+            dsParam.Tables.Add(_TableParam);
+            #endregion 报表参数区对应的表
 
-            //定义数据表对象
-            var dtableParam = new System.Data.DataTable();
+            dtReport.Dispose();
+            System.GC.Collect();
 
-            dsParam.Tables.Add(dtableParam);
-
-            return ReportData.GenNodeXmlData(DataPage, dsPageDataLoad, dsPageDataLoad, ToCompress);
+            return ReportData.GenNodeXmlData(DataPage, dsReport, dsParam, ToCompress);
         }
-
     }
 }
