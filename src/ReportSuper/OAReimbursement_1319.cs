@@ -121,41 +121,41 @@ namespace ReportSuper
         public override void PrintReport(Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?SubReportEvent=1&ReportName=" + Uri.EscapeDataString(ReportName ?? "") + "&Attribute=" + Uri.EscapeDataString(Attribute ?? "");
-            string url = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", url);
+            string strScript = "<script language=\"javascript\" >window.open('" + ReportDataPage + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", strScript);
         }
 
         public override string GetReportData(Page DataPage)
         {
 			DataRow Attr = XmlToDatatTable(DataPage.Session["Attribute"].ToString()).Rows[0];
-			DataTable ClubCode = null;
+			DataTable dtActive = null;
 			if (SubReportEvent.ToString() == "1")
 			{
 				BusinessRule.TWOAWorkFlow tWOAWorkFlow = new TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString());
-				ClubCode = tWOAWorkFlow.OAWorkFlow_GetWorkFlowNodeRecord_Filter(Convert.ToInt32(Attr["InstanceId"].ToString()), Attr["InstanceTypeCode"].ToString());
+				dtActive = tWOAWorkFlow.OAWorkFlow_GetWorkFlowNodeRecord_Filter(Convert.ToInt32(Attr["InstanceId"].ToString()), Attr["InstanceTypeCode"].ToString());
 				DataColumn dc = new DataColumn();
 				dc.ColumnName = "HandSign";
 				dc.DataType = Type.GetType("System.String");
-				ClubCode.Columns.Add(dc);
+				dtActive.Columns.Add(dc);
 				TbSysUser UserEntity = new TbSysUser();
-				foreach (DataRow drClubCode in ClubCode.Rows)
+				foreach (DataRow drActive in dtActive.Rows)
 				{
-					UserEntity.SQLEx = " AND UserCode='" + drClubCode["UserCode"].ToString().Replace("'", "''") + "'";
+					UserEntity.SQLEx = " AND UserCode='" + drActive["UserCode"].ToString().Replace("'", "''") + "'";
 					DataTable dbSignData = (new TWBusinRule(DataPage.Session["LoginSQLConnStr"].ToString())).Sys_User_Base_Filter(ref UserEntity);
 					if (dbSignData.Rows.Count > 0)
 					{
-						drClubCode["HandSign"] = dbSignData.Rows[0]["HandSign"].ToString();
+						drActive["HandSign"] = dbSignData.Rows[0]["HandSign"].ToString();
 					}
 				}
 			}
 			else
 			{
-				ClubCode = ((DataTable)DataPage.Session["Tb_OAPublicWork_TbOAPublicWorkReimbursementDetail"]).Copy();
+				dtActive = ((DataTable)DataPage.Session["Tb_OAPublicWork_TbOAPublicWorkReimbursementDetail"]).Copy();
 			}
             //============================数据
-			TbOAPublicWorkReimbursement TablesAssetEntity = new TbOAPublicWorkReimbursement();
-			TablesAssetEntity.SQLEx = " AND InfoID=" + AppGlobal.StrToInt(Attr["InfoId"].ToString()).ToString();
-			DataTable dtMain = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAPublicWork_Reimbursement_Filter(ref TablesAssetEntity);
+			TbOAPublicWorkReimbursement ReimbursementEntity = new TbOAPublicWorkReimbursement();
+			ReimbursementEntity.SQLEx = " AND InfoID=" + AppGlobal.StrToInt(Attr["InfoId"].ToString()).ToString();
+			DataTable dtMain = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAPublicWork_Reimbursement_Filter(ref ReimbursementEntity);
 			DataColumn dc1 = new DataColumn();
 			dc1.ColumnName = "AllFileCount";
 			dc1.DataType = Type.GetType("System.String");
@@ -163,7 +163,7 @@ namespace ReportSuper
 			if (SubReportEvent.ToString() != "1")
 			{
                 int iAllFileCount = 0;//申请报销总附件数量
-                foreach (DataRow dr in ClubCode.Rows)
+                foreach (DataRow dr in dtActive.Rows)
                 {
                     iAllFileCount = iAllFileCount + AppGlobal.StrToInt(dr["FileCount"].ToString());
                 }
@@ -177,7 +177,7 @@ namespace ReportSuper
 			DataSet ReportDS = new DataSet();
 			ReportDS.Tables.Add(dtMain);
 			DataSet GridDS = new DataSet();
-			GridDS.Tables.Add(ClubCode);
+			GridDS.Tables.Add(dtActive);
             return ReportData.GenNodeXmlData(DataPage, GridDS, ReportDS, ToCompress);
         }
     }
