@@ -116,8 +116,8 @@ namespace ReportSuper
         public override void PrintReport(Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + Uri.EscapeDataString(ReportName ?? "") + "&Attribute=" + Uri.EscapeDataString(Attribute ?? "");
-            string url = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportViewUrl + "?ReportName=" + Uri.EscapeDataString(ReportName.ToString()) + "&ReportGrf=" + Uri.EscapeDataString(ReportGrf) + "&ReportDataPage=" + Uri.EscapeDataString(ReportDataPage)) + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", url);
+            string strScript = "<script language=\"javascript\" >window.open('" + HttpUtility.JavaScriptStringEncode(ReportViewUrl + "?ReportName=" + Uri.EscapeDataString(ReportName.ToString()) + "&ReportGrf=" + Uri.EscapeDataString(ReportGrf) + "&ReportDataPage=" + Uri.EscapeDataString(ReportDataPage)) + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", strScript);
         }
 
         public override string GetReportData(Page DataPage)
