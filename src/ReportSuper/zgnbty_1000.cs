@@ -253,8 +253,8 @@ namespace ReportSuper
         public override void PrintReport(System.Web.UI.Page DataPage)
         {
             ReportDataPage = ReportDataUrl + ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(Attribute);//查询数据
-            string response = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
-            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", response);
+            string ReportScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(ReportDataPage) + "');</script>";
+            DataPage.ClientScript.RegisterStartupScript(this.GetType(), "PrintGridReport", ReportScript);
         }
         /// <summary>
         /// 得到打印数据
@@ -270,11 +270,11 @@ namespace ReportSuper
             {
                 lstDT.Rows[i]["CorpName"] = dr["CorpName"].ToString();
             }
-            DataSet Ds1 = new DataSet();
-            Ds1.Tables.Add(lstDT);
+            DataSet MainSet = new DataSet();
+            MainSet.Tables.Add(lstDT);
 
-            DataSet DsErrorMsg = new DataSet();
-            return ReportData.GenNodeXmlData(DataPage, DsErrorMsg, Ds1, ToCompress);//生成带格式的XML文件
+            DataSet SubSet = new DataSet();
+            return ReportData.GenNodeXmlData(DataPage, SubSet, MainSet, ToCompress);//生成带格式的XML文件
         }
     }
 }
