@@ -240,9 +240,9 @@ namespace ReportSuper
             this.ReportDataPage = this.ReportDataUrl + this.ReportDataPage + "?ReportName=" + System.Web.HttpUtility.UrlEncode(this.ReportName) + "&Attribute=" + System.Web.HttpUtility.UrlEncode(this.Attribute);
 
             //批量打印
-            string str = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
+            string ReportScript = "<script language=\"javascript\" >window.open('" + System.Web.HttpUtility.JavaScriptStringEncode(this.ReportDataPage) + "');</script>";
 
-            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", str);
+            DataPage.ClientScript.RegisterStartupScript(GetType(), "PrintGridReport", ReportScript);
 
         }
 
@@ -263,16 +263,16 @@ namespace ReportSuper
             DataRow dr = dtAttribute.Rows[0];
 
             BusinessRule.TWBusinRule rule = new BusinessRule.TWBusinRule(DataPage.Session["LoginSQLConnStr"].ToString());
-            DataTable MataitalExportTable = rule.Personnel_UserFilesReport(dr["IID"].ToString(), "Proc_Personnel_Report", dr["UserFilesPrintNum"].ToString().PadLeft(3,'0'));
+            DataTable MainTable = rule.Personnel_UserFilesReport(dr["IID"].ToString(), "Proc_Personnel_Report", dr["UserFilesPrintNum"].ToString().PadLeft(3,'0'));
 
-            MataitalExportTable.Columns.Add(new DataColumn("CorpName", typeof(string)));
-            for (int i = 0; i < MataitalExportTable.Rows.Count; i++)
+            MainTable.Columns.Add(new DataColumn("CorpName", typeof(string)));
+            for (int i = 0; i < MainTable.Rows.Count; i++)
             {
-                MataitalExportTable.Rows[i]["CorpName"] = dr["CorpName"].ToString();
+                MainTable.Rows[i]["CorpName"] = dr["CorpName"].ToString();
             }
 
             DataSet ds = new DataSet();
-            ds.Tables.Add(MataitalExportTable);
+            ds.Tables.Add(MainTable);
 
             //字段合计的DS
             DataSet dsSum = new DataSet();
