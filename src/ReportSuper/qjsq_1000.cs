@@ -219,11 +219,11 @@ namespace ReportSuper
 
             for (int i = 0; i < SecondTable.Rows.Count; i++)
             {
-                DataTable NoFilterDataTable = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(SecondTable.Rows[i]["CheckId"].ToString()), "0015");
+                DataTable TechnologicalProcessMsg = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(SecondTable.Rows[i]["CheckId"].ToString()), "0015");
                 ReturnStr = "";
-                foreach (DataRow k1 in NoFilterDataTable.Rows)
+                foreach (DataRow dr in TechnologicalProcessMsg.Rows)
                 {
-                    ReturnStr = ReturnStr + k1["RecordUserName"].ToString() +" "+ k1["WorkDate"].ToString() + " " + k1["RecordContent"].ToString() + "\n";
+                    ReturnStr = ReturnStr + dr["RecordUserName"].ToString() +" "+ dr["WorkDate"].ToString() + " " + dr["RecordContent"].ToString() + "\n";
                 }
                 if (ReturnStr == "") { ReturnStr = "尚没有审批信息\n"; }
                 TotolTable.Rows[0]["TechnologicalProcessMsg"] += ReturnStr;

@@ -205,9 +205,9 @@ namespace ReportSuper
             DataTable TotolTable = new DataTable();
             DataTable TechnologicalProcessMsg = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(AttributeRow["InstanceId"].ToString()), "0015");
             string ReturnStr = "";
-            foreach (DataRow k1 in TechnologicalProcessMsg.Rows)
+            foreach (DataRow dr in TechnologicalProcessMsg.Rows)
             {
-                ReturnStr = ReturnStr + k1["RecordUserName"].ToString() +" "+ k1["WorkDate"].ToString() + " " + k1["RecordContent"].ToString() + "\n";
+                ReturnStr = ReturnStr + dr["RecordUserName"].ToString() +" "+ dr["WorkDate"].ToString() + " " + dr["RecordContent"].ToString() + "\n";
             }
             //界面DataTable结果集赋值
             TotolTable = BusinessRule.DbHelperSQL.Query("SELECT *FROM View_Pm_LeaveShowFilter WHERE LeaveFlowId='" + AttributeRow["Id"].ToString().Replace("'", "''") + "'").Tables[0];
