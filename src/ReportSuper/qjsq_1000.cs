@@ -11,8 +11,8 @@ namespace ReportSuper
     /// <summary>
     /// 休假申请
     /// </summary>
-    public class xjsq_1000 : GridReport
-    { 
+    public class qjsq_1000 : GridReport
+    {
         private string _ReportViewPage = "";
         public override string ReportViewPage
         {
@@ -139,12 +139,12 @@ namespace ReportSuper
             get { return _BottomMargin; }
         }
 
-        public xjsq_1000()
+        public qjsq_1000()
         {
             LoginCorpId = DefaultLoginCorpId;
             ReportViewPage = "ReportViewCommon.aspx"; 
-            ReportGrf = "xjsq.grf";
-            ReportDataPage = "ReportDataCommon.aspx";
+            ReportGrf = "qjsq.grf";
+            ReportDataPage = "ReportDataCommon.aspx";           
             ReportViewUrl += ReportViewPage;
             ReportGrf = ReportGrfUrl + ReportGrf;
             ToCompress = false;
@@ -197,47 +197,43 @@ namespace ReportSuper
 
         public override string GetReportData(System.Web.UI.Page DataPage)
         {
-            DataTable AttributeTable = XmlToDatatTable(Attribute);
-            DataRow AttributeRow = AttributeTable.Rows[0];
-            DataSet TechnologicalProcessMsgTable = new DataSet();
-            DataSet SecondSet = new DataSet();
+            DataTable AttributeTable = XmlToDatatTable(Attribute);         
+            DataRow AttributeRow = AttributeTable.Rows[0];          
 
+            DataSet TechnologicalProcessMsgTable = new DataSet();
             DataTable TotolTable = new DataTable();
-            DataTable TechnologicalProcessMsg = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(AttributeRow["InstanceId"].ToString()), "0015");
-            string ReturnStr = "";
-            foreach (DataRow k1 in TechnologicalProcessMsg.Rows)
-            {
-                ReturnStr = ReturnStr + k1["RecordUserName"].ToString() +" "+ k1["WorkDate"].ToString() + " " + k1["RecordContent"].ToString() + "\n";
-            }
-            //界面DataTable结果集赋值
-            TotolTable = BusinessRule.DbHelperSQL.Query("SELECT *FROM View_Pm_LeaveShowFilter WHERE LeaveFlowId='" + AttributeRow["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+            TotolTable = BusinessRule.DbHelperSQL.Query("SELECT *FROM View_Pm_LeaveFilter WHERE LeaveFlowId='" + AttributeRow["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+            DataTable SecondTable = BusinessRule.DbHelperSQL.Query("SELECT *FROM View_Pm_LeaveShowFilter WHERE LeaveFlowId='" + AttributeRow["Id"].ToString().Replace("'", "''") + "'").Tables[0];
+            DataColumn Rt = new DataColumn();
+            Rt.ColumnName = "ReportTitle";
+            Rt.DataType = System.Type.GetType("System.String");
 
             DataColumn P1 = new DataColumn();
-            P1.ColumnName = "CheckHistoryData";
+            P1.ColumnName = "TechnologicalProcessMsg";
             P1.DataType = System.Type.GetType("System.String");
 
+            TotolTable.Columns.Add(Rt);
+            TotolTable.Columns.Add(P1);
+
+            string ReturnStr = "";
+
+            for (int i = 0; i < SecondTable.Rows.Count; i++)
+            {
+                DataTable TechnologicalProcessMsg = new BusinessRule.TWOAWorkFlow(DataPage.Session["LoginSQLConnStr"].ToString()).OAWorkFlow_GetWorkFlowNodeRecord_Filter(AppGlobal.StrToInt(SecondTable.Rows[i]["CheckId"].ToString()), "0015");
+                ReturnStr = "";
+                foreach (DataRow dr in TechnologicalProcessMsg.Rows)
+                {
+                    ReturnStr = ReturnStr + dr["RecordUserName"].ToString() +" "+ dr["WorkDate"].ToString() + " " + dr["RecordContent"].ToString() + "\n";
+                }
+                if (ReturnStr == "") { ReturnStr = "尚没有审批信息\n"; }
+                TotolTable.Rows[0]["TechnologicalProcessMsg"] += ReturnStr;
+            }
             TechnologicalProcessMsgTable.Tables.Add(TotolTable.Copy());
 
-            DataTable FromTable_1 = BusinessRule.DbHelperSQL.Query("SELECT * FROM View_Pm_LeaveFilter WHERE LeaveFlowId='" + AttributeRow["Id"].ToString().Replace("'", "''") + "'").Tables[0];
-            DataColumn P2 = new DataColumn();
-            P2.ColumnName = "OnLeave";
-            P2.DataType = System.Type.GetType("System.String");
-            FromTable_1.Columns.Add(P2);
-            for (int j = 0; j < FromTable_1.Rows.Count; j++)
-            {
-                if (FromTable_1.Rows[j]["BeOnLeave"].ToString() == "1")
-                {
-                    FromTable_1.Rows[j]["OnLeave"] = "已休假";
-                }
-                else
-                {
-                    FromTable_1.Rows[j]["OnLeave"] = "未休假";
-                }
-            }
-            FromTable_1.Columns.Add(P1);
-            FromTable_1.Rows[0]["CheckHistoryData"] = ReturnStr;
-            SecondSet.Tables.Add(FromTable_1.Copy());
-            return ReportData.GenNodeXmlData(DataPage, SecondSet, TechnologicalProcessMsgTable, ToCompress);
+            DataSet SecondSet = new DataSet();
+            SecondSet.Tables.Add(SecondTable.Copy());
+            return ReportData.GenNodeXmlData(DataPage, TechnologicalProcessMsgTable, SecondSet, ToCompress);
         }
+     
     }
 }
